@@ -1,0 +1,8 @@
+using UnityEngine;
+using System.Numerics;
+
+/// <summary>
+/// Declares no members, so it adds no behavior.
+/// </summary>
+public class MegaFormatTests {
+}
