@@ -47,7 +47,7 @@ public class AchievementsController : Singleton<AchievementsController> {
 
                 // Crystals equal to the granted points are added only once the COLLECTM dialog is
                 // finished.
-                if(GS.DialogsFinished.Contains(GRANT_CONDITION_TYPE.COLLECTM)) {
+                if(GS.DialogsFinished.Contains((int)DIALOG_SEQUENCE.FIRST_NEXUS_BOUGHT)) {
                     GS.Crystal.AdjustCountAndPlayerStat((Quadruple.Quad)(long)ai.AD.AchievementPointsGranted, false);
                 }
 

@@ -104,7 +104,7 @@ public class AdsController : Singleton<AdsController>
 
     private void AttemptGoldBugSpawn()
     {
-        if (!GS.DialogsFinished.Contains(GRANT_CONDITION_TYPE.COLLECTM))
+        if (!GS.DialogsFinished.Contains((int)DIALOG_SEQUENCE.FIRST_NEXUS_BOUGHT))
             return;
 
         // No gold bug while any CloseablePanel exists in the scene.

@@ -53,7 +53,7 @@ public class BuyQtyController : MonoBehaviour, IActionMenu
         // Row is the screen resource type plus one; the slot index joins row and column digits, so
         // row 2 with the right button gives 23.
         int currentTabRow = (int)Singleton<GlobalUIController>.Instance.CurrentScreenController.ScreenResourceType + 1;
-        if (currentTabRow == (int)TAB_ROW_TYPE.ENERGY)
+        if (currentTabRow == (int)RESOURCE_TYPE.ENERGY + 1)
         {
             ENERGY_UNIT_TYPE unitType = (ENERGY_UNIT_TYPE)Singleton<GlobalUIController>.Instance.CurrentScreenController.SelectedItemIndex;
             List<ENERGY_UNIT_TYPE> tradableUnits = new List<ENERGY_UNIT_TYPE>

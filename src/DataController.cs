@@ -341,7 +341,7 @@ public class DataController : Singleton<DataController>
         // Saves up to 1.4 get the chosen-mutation buy quantity reset to a 50% custom percentage.
         if (version[0] <= 1 && version[1] <= 4)
         {
-            GS.ScreenButtonsBuyQtyInfo[(int)SCREEN_BUTTON.CHOSEN_MUTATION] = new ScreenButtonBuyQtyInfo(BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, 50, 50);
+            GS.ScreenButtonsBuyQtyInfo[((int)RESOURCE_TYPE.MUTAGEN + 1) * 10 + (int)SCREEN_BUTTON_POSITION.MID + 1] = new ScreenButtonBuyQtyInfo(BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, 50, 50);
         }
 
         // Being lazy, this is a step of the cleanup I finished after the 1.5.5 release.
@@ -360,9 +360,9 @@ public class DataController : Singleton<DataController>
         }
 
         // Older saves lack this entry, so a default is added only when the key is missing.
-        if (!GS.ScreenButtonsBuyQtyInfo.ContainsKey((int)SCREEN_BUTTON.NEW_INVASION))
+        if (!GS.ScreenButtonsBuyQtyInfo.ContainsKey(((int)RESOURCE_TYPE.INVASION + 1) * 10 + (int)SCREEN_BUTTON_POSITION.MID + 1))
         {
-            GS.ScreenButtonsBuyQtyInfo[(int)SCREEN_BUTTON.NEW_INVASION] = new ScreenButtonBuyQtyInfo(BUY_QTY_PREFERENCE.PERCENTAGE, BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE,100, 100);
+            GS.ScreenButtonsBuyQtyInfo[((int)RESOURCE_TYPE.INVASION + 1) * 10 + (int)SCREEN_BUTTON_POSITION.MID + 1] = new ScreenButtonBuyQtyInfo(BUY_QTY_PREFERENCE.PERCENTAGE, BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE,100, 100);
         }
 
         GS.UpdateSkinsUnlocked();

@@ -663,7 +663,7 @@ public class EnergyScreenController : ScreenController {
             }
             // The info text is only pushed to the panel while it is open. The unit count label is
             // still set above either way.
-            if (Singleton<GlobalUIController>.Instance.ScreenInfoMode != SCREEN_INFO_MODE.CLOSED) {
+            if (Singleton<GlobalUIController>.Instance.ScreenInfoMode != SCREEN_INFO_MODE.NONE) {
                 Singleton<GlobalUIController>.Instance.SetScreenInfo(sb.ToString());
             }
         }

@@ -351,7 +351,7 @@ public class GameController : Singleton<GameController> {
         var scrollingTextPanel = NotificationsController.Instance.ShowUpdateNotes(false);
         if (scrollingTextPanel != null)
             scrollingTextPanel.ClosedCallback = ProcessIdleOfflineTimeAfterPatchNotes;
-        else if (GS.DialogsFinished.Contains(DIALOG_SEQUENCE.INTRO)) ProcessOfflineTime();
+        else if (GS.DialogsFinished.Contains((int)DIALOG_SEQUENCE.INTRO)) ProcessOfflineTime();
         TutorialController.Instance.CheckDialogSpawnsAndTriggers();
     }
 
@@ -714,7 +714,7 @@ public class GameController : Singleton<GameController> {
     }
 
     public void GrantGoldBugReward(bool fromVideoAd) {
-        var totalGoldBugsCaptured = GS.PlayerStats[PLAYER_STAT_TYPE.GOLD_BUGS_CAPTURED];
+        var totalGoldBugsCaptured = GS.PlayerStats[(int)PLAYER_STAT_TYPE.GOLD_BUGS_CAPTURED];
         GameSparksController.Instance.UpdateLeaderboardValue(LEADERBOARD.GOLD_BUGS_CAPTURED, totalGoldBugsCaptured);
         // Ad rewards and no-ads owners get 3 rolls, and everyone else gets 1.
         var numGoldBugBuckets = fromVideoAd || GS.PurchaseItemOwned("com.britelix.swarmsimulator.packnoads") ? 3 : 1;
@@ -1062,7 +1062,7 @@ public class GameController : Singleton<GameController> {
         if (GS.PurchaseItemOwned("com.britelix.swarmsimulator.packnoads"))
             sb.Append("\nAll earnings doubled by no ads pack!");
         else if (timeDelta >= 30 * 60) {
-            if (GS.DialogsFinished.Contains(DIALOG_SEQUENCE.FIRST_AD))
+            if (GS.DialogsFinished.Contains((int)DIALOG_SEQUENCE.FIRST_AD))
                 sb.Append(
                     "\nWatch an ad to double earnings, or buy the no-ads pack to gain 2x automatically in future!");
             else

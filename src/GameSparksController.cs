@@ -138,8 +138,8 @@ public class GameSparksController : Singleton<GameSparksController> {
             }
         );
 
-        UpdateLeaderboardValue(LEADERBOARD.MUTAGEN_ACTIVATED, GS.PlayerStats[(int)Stat.PlayerStatsID.GoldBugBecameMutagen]);
-        UpdateLeaderboardValue(LEADERBOARD.GOLD_BUGS_CAPTURED, GS.PlayerStats[(int)Stat.PlayerStatsID.GoldBugsCaptured]);
+        UpdateLeaderboardValue(LEADERBOARD.MUTAGEN_ACTIVATED, GS.PlayerStats[(int)PLAYER_STAT_TYPE.MUTAGEN_ACTIVATED]);
+        UpdateLeaderboardValue(LEADERBOARD.GOLD_BUGS_CAPTURED, GS.PlayerStats[(int)PLAYER_STAT_TYPE.GOLD_BUGS_CAPTURED]);
 
         CancelInvoke("UpdateLeaderboardStats");
         InvokeRepeating("UpdateLeaderboardStats", 1f, 60f);
@@ -147,10 +147,10 @@ public class GameSparksController : Singleton<GameSparksController> {
 
     private void UpdateLeaderboardStats ()
     {
-        UpdateLeaderboardValue(LEADERBOARD.LARVAE_SPAWNED, GS.PlayerStats[(int)Stat.PlayerStatsID.LarvaeSpawned]);
-        UpdateLeaderboardValue(LEADERBOARD.TERRITORY_CONQUERED, GS.PlayerStats[(int)Stat.PlayerStatsID.TerritoryConquered]);
-        UpdateLeaderboardValue(LEADERBOARD.MEAT_COLLECTED, GS.PlayerStats[(int)Stat.PlayerStatsID.MeatCollected]);
-        UpdateLeaderboardValue(LEADERBOARD.ENERGY_GENERATED, GS.PlayerStats[(int)Stat.PlayerStatsID.EnergyerateLifetime]);
+        UpdateLeaderboardValue(LEADERBOARD.LARVAE_SPAWNED, GS.PlayerStats[(int)PLAYER_STAT_TYPE.LARVAE_SPAWNED]);
+        UpdateLeaderboardValue(LEADERBOARD.TERRITORY_CONQUERED, GS.PlayerStats[(int)PLAYER_STAT_TYPE.TERRITORY_CONQUERED]);
+        UpdateLeaderboardValue(LEADERBOARD.MEAT_COLLECTED, GS.PlayerStats[(int)PLAYER_STAT_TYPE.MEAT_GENERATED]);
+        UpdateLeaderboardValue(LEADERBOARD.ENERGY_GENERATED, GS.PlayerStats[(int)PLAYER_STAT_TYPE.ENERGY_GENERATED]);
     }
 
     private string PlayerDisplayName()

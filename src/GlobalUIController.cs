@@ -545,7 +545,7 @@ public class GlobalUIController : Singleton<GlobalUIController> {
     public void SpawnInvasionBug() {
         CloseablePanel openPanel = FindObjectOfType<CloseablePanel>();
         if (openPanel != null) return;
-        if (Singleton<TutorialController>.Instance.CurrentDialogSequence != TUTORIAL_SEQUENCE_INDEX.COMPLETE) return;
+        if (Singleton<TutorialController>.Instance.CurrentDialogSequence != DIALOG_SEQUENCE.NONE) return;
         
         InvasionUnitData id = GameData.InvasionUnits.Find(i => i.UnitType == GS.ActiveInvasionUnitType);
         int imax = GS.PurchaseItemOwned("com.britelix.swarmsimulator.packchallengecrusher") ? 2 : 1;

@@ -59,7 +59,7 @@ public class GoldBugController : PooledObject
         GameState gameState = Singleton<DataController>.Instance.GS;
         // Read before AddGoldBugCapture raises the count, otherwise the first capture would never
         // be seen as first.
-        bool isFirstBug = gameState.PlayerStats[PLAYER_STATS_INDEX.GOLD_BUGS_CAPTURED] == 0;
+        bool isFirstBug = gameState.PlayerStats[(int)PLAYER_STAT_TYPE.GOLD_BUGS_CAPTURED] == 0;
 
         Singleton<GameController>.Instance.AddGoldBugCapture();
         Singleton<GlobalUIController>.Instance.SpawnFloatingLabel("+1", "skitter_goldenbug"

@@ -177,7 +177,7 @@ public class MeatScreenController : ScreenController
 
         // The info text is built only when it will be shown. The unit count line above is always
         // updated.
-        if (GlobalUIController.Instance.ScreenInfoMode != SCREEN_INFO_MODE.HIDDEN)
+        if (GlobalUIController.Instance.ScreenInfoMode != SCREEN_INFO_MODE.NONE)
         {
             sb.Length = 0;
 
@@ -444,7 +444,7 @@ public class MeatScreenController : ScreenController
     }
     public override void UpdateShardsUI()
     {
-        if (selectedUnitItem.UnitType != MEAT_UNIT_TYPE.ENDLESS && GS.PlayerStats[(int)PLAYER_STATS.CARAPACE_SHARDS] > 0L)
+        if (selectedUnitItem.UnitType != MEAT_UNIT_TYPE.ENDLESS && GS.PlayerStats[(int)PLAYER_STAT_TYPE.SHARDS_EARNED] > 0L)
         {
             GlobalUIController.Instance.ShardsUI.SetActive(true);
             GlobalUIController.Instance.ShardsCountLabel.text = NumberFormatting.MegaFormat(selectedUnitItem.Shards, true);

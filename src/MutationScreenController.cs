@@ -202,7 +202,7 @@ public class MutationScreenController : ScreenController
 	{
 		Singleton<GlobalUIController>.Instance.SetScreenUnitCount(string.Empty);
 
-		if (GS.MutationScreenUnlocked && Singleton<GlobalUIController>.Instance.ScreenInfoMode != SCREEN_INFO_MODE.UNIT_STATS)
+		if (GS.MutationScreenUnlocked && Singleton<GlobalUIController>.Instance.ScreenInfoMode != SCREEN_INFO_MODE.NONE)
 		{
 			sb.Length = 0;
 

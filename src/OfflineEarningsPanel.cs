@@ -43,7 +43,7 @@ public class OfflineEarningsPanel : CloseablePanel {
 			// no purchase item, can play vid ad and close panel
 			if (offlineTime >= 1800) {
 				PanelButtons.SetActive(true);
-				if (GS.DialogsFinished.Contains((int)GAME_DIALOG.OFFLINE_ADS_SURFACED)) {
+				if (GS.DialogsFinished.Contains((int)DIALOG_SEQUENCE.OFFLINE_EARNING)) {
 					PurchaseNoAdsButton.gameObject.SetActive(true);
 				} else {
 					PurchaseNoAdsButton.gameObject.SetActive(false);

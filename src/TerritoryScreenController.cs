@@ -130,7 +130,7 @@ public class TerritoryScreenController : ScreenController
 			sb.Append("[-] ");
 			sb.Append(selectedUnitItem.Count == 1 ? selectedUnitItem.UnitData.Name : selectedUnitItem.UnitData.Plural);
 			Singleton<GlobalUIController>.Instance.SetScreenUnitCount(sb.ToString());
-			if (Singleton<GlobalUIController>.Instance.ScreenInfoMode != SCREEN_INFO_MODE.OFF)
+			if (Singleton<GlobalUIController>.Instance.ScreenInfoMode != SCREEN_INFO_MODE.NONE)
 			{
 				sb.Length = 0;
 				switch(selectedUnitItem.UnitType)

@@ -203,17 +203,17 @@ public class TutorialController : Singleton<TutorialController>
           break;
         case DIALOG_GAME_OBJECT.TWINS_BUTTON:
           GlobalUIController.Instance.SwitchScreenIfNeeded(RESOURCE_TYPE.MEAT);
-          GlobalUIController.Instance.CurrentScreenController.SelectScreenItemController((int) ScreenItemType.DRONE, true);
+          GlobalUIController.Instance.CurrentScreenController.SelectScreenItemController((int) MEAT_UNIT_TYPE.DRONE, true);
           AddTutorialGameObject(GlobalUIController.Instance.CurrentScreenController.LeftActionButtonController.gameObject);
           break;
         case DIALOG_GAME_OBJECT.FASTER_BUTTON:
           GlobalUIController.Instance.SwitchScreenIfNeeded(RESOURCE_TYPE.MEAT);
-          GlobalUIController.Instance.CurrentScreenController.SelectScreenItemController((int) ScreenItemType.DRONE, true);
+          GlobalUIController.Instance.CurrentScreenController.SelectScreenItemController((int) MEAT_UNIT_TYPE.DRONE, true);
           AddTutorialGameObject(GlobalUIController.Instance.CurrentScreenController.RightActionButtonController.gameObject);
           break;
         case DIALOG_GAME_OBJECT.DRONE_BUTTON:
           GlobalUIController.Instance.SwitchScreenIfNeeded(RESOURCE_TYPE.MEAT);
-          AddTutorialGameObject(GlobalUIController.Instance.CurrentScreenController.ScreenItemControllers[(int) ScreenItemType.DRONE].gameObject);
+          AddTutorialGameObject(GlobalUIController.Instance.CurrentScreenController.ScreenItemControllers[(int) MEAT_UNIT_TYPE.DRONE].gameObject);
           break;
         case DIALOG_GAME_OBJECT.SCREEN_INFO:
           AddTutorialGameObject(GlobalUIController.Instance.ScreenInfoLabel.gameObject);
@@ -225,7 +225,7 @@ public class TutorialController : Singleton<TutorialController>
           break;
         case DIALOG_GAME_OBJECT.QUEEN_BUTTON:
           GlobalUIController.Instance.SwitchScreenIfNeeded(RESOURCE_TYPE.MEAT);
-          AddTutorialGameObject(GlobalUIController.Instance.CurrentScreenController.ScreenItemControllers[(int) ScreenItemType.QUEEN].gameObject);
+          AddTutorialGameObject(GlobalUIController.Instance.CurrentScreenController.ScreenItemControllers[(int) MEAT_UNIT_TYPE.QUEEN].gameObject);
           break;
         case DIALOG_GAME_OBJECT.QUEEN_UI:
           GlobalUIController.Instance.SwitchScreenIfNeeded(RESOURCE_TYPE.MEAT);
@@ -235,7 +235,7 @@ public class TutorialController : Singleton<TutorialController>
           break;
         case DIALOG_GAME_OBJECT.SWARMLING_BUTTON:
           GlobalUIController.Instance.SwitchScreenIfNeeded(RESOURCE_TYPE.TERRITORY);
-          AddTutorialGameObject(GlobalUIController.Instance.CurrentScreenController.ScreenItemControllers[(int) ScreenItemType.TERRITORY].gameObject);
+          AddTutorialGameObject(GlobalUIController.Instance.CurrentScreenController.ScreenItemControllers[(int) TERRITORY_UNIT_TYPE.SWARMLING].gameObject);
           break;
         case DIALOG_GAME_OBJECT.EXPANSION_BUTTON:
           GlobalUIController.Instance.SwitchScreenIfNeeded(RESOURCE_TYPE.LARVAE);
@@ -243,12 +243,12 @@ public class TutorialController : Singleton<TutorialController>
           break;
         case DIALOG_GAME_OBJECT.EMPOWER_BUTTON:
           GlobalUIController.Instance.SwitchScreenIfNeeded(RESOURCE_TYPE.TERRITORY);
-          GlobalUIController.Instance.CurrentScreenController.SelectScreenItemController((int) ScreenItemType.TERRITORY, true);
+          GlobalUIController.Instance.CurrentScreenController.SelectScreenItemController((int) TERRITORY_UNIT_TYPE.SWARMLING, true);
           AddTutorialGameObject(GlobalUIController.Instance.CurrentScreenController.RightActionButtonController.gameObject);
           break;
         case DIALOG_GAME_OBJECT.CRYSTAL_BUTTON:
           GlobalUIController.Instance.SwitchScreenIfNeeded(RESOURCE_TYPE.ENERGY);
-          AddTutorialGameObject(GlobalUIController.Instance.CurrentScreenController.ScreenItemControllers[(int) ScreenItemType.ENERGY].gameObject);
+          AddTutorialGameObject(GlobalUIController.Instance.CurrentScreenController.ScreenItemControllers[(int) ENERGY_UNIT_TYPE.CRYSTAL].gameObject);
           break;
         case DIALOG_GAME_OBJECT.ELIXIRS_MENU_BUTTON:
           ElixirMenuController.Instance.SetElixirsMenuButtonState();
@@ -394,7 +394,7 @@ public class TutorialController : Singleton<TutorialController>
 
           break;
         case DIALOG_TRIGGER_CONDITION.DRONE_FASTER_UPGRADE_AVAILABLE:
-          spawnDialog = GS.MeatUnits[(int) ScreenItemType.DRONE].CanAffordFasterUpgradeLevels(1);
+          spawnDialog = GS.MeatUnits[(int) MEAT_UNIT_TYPE.DRONE].CanAffordFasterUpgradeLevels(1);
           if (spawnDialog)
           {
             SpawnDialog(DIALOG_SEQUENCE.DRONE_FASTER_UPGRADE_AVAILABLE);
@@ -402,7 +402,7 @@ public class TutorialController : Singleton<TutorialController>
 
           break;
         case DIALOG_TRIGGER_CONDITION.TWINS_UPGRADE_AVAILABLE:
-          spawnDialog = GS.MeatUnits[(int) ScreenItemType.DRONE].CanAffordTwinUpgradeLevels(1);
+          spawnDialog = GS.MeatUnits[(int) MEAT_UNIT_TYPE.DRONE].CanAffordTwinUpgradeLevels(1);
           if (spawnDialog)
           {
             SpawnDialog(DIALOG_SEQUENCE.TWINS_UPGRADE_AVAILABLE);
@@ -472,7 +472,7 @@ public class TutorialController : Singleton<TutorialController>
 
           break;
         case DIALOG_TRIGGER_CONDITION.EMPOWER_AVAILABLE:
-          spawnDialog = GS.TerritoryUnits[(int) ScreenItemType.TERRITORY].MaxPossibleEmpowerUpgrades() > 0;
+          spawnDialog = GS.TerritoryUnits[(int) TERRITORY_UNIT_TYPE.SWARMLING].MaxPossibleEmpowerUpgrades() > 0;
           if (spawnDialog)
           {
             SpawnDialog(DIALOG_SEQUENCE.EMPOWER_AVAILABLE);
@@ -553,32 +553,32 @@ public class TutorialController : Singleton<TutorialController>
         advanceDialog = GS.PlayerStats[(int) PLAYER_STAT_TYPE.NUMBER_OF_DRONES_BOUGHT - 1] > 0;
         break;
       case DIALOG_ADVANCE_CONDITION.SELECTED_DRONE:
-        advanceDialog = GlobalUIController.Instance.CurrentScreenController.SelectedItemIndex == (int) ScreenItemType.DRONE;
+        advanceDialog = GlobalUIController.Instance.CurrentScreenController.SelectedItemIndex == (int) MEAT_UNIT_TYPE.DRONE;
         break;
       case DIALOG_ADVANCE_CONDITION.HATCHERY_BOUGHT:
         DefaultBuyQtyPreference(RESOURCE_TYPE.LARVAE, SCREEN_BUTTON_POSITION.LEFT, 1, BUY_QTY_PREFERENCE.CUSTOM_INTEGER);
         advanceDialog = GS.Larvae.HatcheryUpgrade.Count > 0;
         break;
       case DIALOG_ADVANCE_CONDITION.SELECTED_QUEEN:
-        advanceDialog = GlobalUIController.Instance.CurrentScreenController.SelectedItemIndex == (int) ScreenItemType.QUEEN;
+        advanceDialog = GlobalUIController.Instance.CurrentScreenController.SelectedItemIndex == (int) MEAT_UNIT_TYPE.QUEEN;
         break;
       case DIALOG_ADVANCE_CONDITION.FASTER_BOUGHT:
         DefaultBuyQtyPreference(RESOURCE_TYPE.MEAT, SCREEN_BUTTON_POSITION.RIGHT, 1, BUY_QTY_PREFERENCE.CUSTOM_INTEGER);
-        advanceDialog = GS.MeatUnits[(int) ScreenItemType.DRONE].FasterUpgrade.Count > 0;
+        advanceDialog = GS.MeatUnits[(int) MEAT_UNIT_TYPE.DRONE].FasterUpgrade.Count > 0;
         break;
       case DIALOG_ADVANCE_CONDITION.TWINS_BOUGHT:
         DefaultBuyQtyPreference(RESOURCE_TYPE.MEAT, SCREEN_BUTTON_POSITION.LEFT, 1, BUY_QTY_PREFERENCE.CUSTOM_INTEGER);
-        advanceDialog = GS.MeatUnits[(int) ScreenItemType.DRONE].TwinsUpgrade.Count > 0;
+        advanceDialog = GS.MeatUnits[(int) MEAT_UNIT_TYPE.DRONE].TwinsUpgrade.Count > 0;
         break;
       case DIALOG_ADVANCE_CONDITION.SELECTED_SWARMLING:
-        advanceDialog = GlobalUIController.Instance.CurrentScreenController.SelectedItemIndex == (int) ScreenItemType.TERRITORY;
+        advanceDialog = GlobalUIController.Instance.CurrentScreenController.SelectedItemIndex == (int) TERRITORY_UNIT_TYPE.SWARMLING;
         break;
       case DIALOG_ADVANCE_CONDITION.EXPANSION_BOUGHT:
         DefaultBuyQtyPreference(RESOURCE_TYPE.LARVAE, SCREEN_BUTTON_POSITION.RIGHT, 1, BUY_QTY_PREFERENCE.CUSTOM_INTEGER);
         advanceDialog = GS.Larvae.ExpansionUpgrade.Count > 0;
         break;
       case DIALOG_ADVANCE_CONDITION.SELECTED_CRYSTAL:
-        advanceDialog = GlobalUIController.Instance.CurrentScreenController.SelectedItemIndex == (int) ScreenItemType.ENERGY;
+        advanceDialog = GlobalUIController.Instance.CurrentScreenController.SelectedItemIndex == (int) ENERGY_UNIT_TYPE.CRYSTAL;
         if (advanceDialog)
         {
           // Runs on the same poll that advances the line, so the award happens once per time this
