@@ -333,7 +333,10 @@ namespace Quadruple
                 return grows ? PosInf : Zero;
             }
             Quad r;
-            if (isInt && Math.Abs(exponent) <= 9.2e18)
+            if (isInt && TryExactPow(mag, exponent, out r))
+            {
+            }
+            else if (isInt && Math.Abs(exponent) <= 9.2e18)
             {
                 ulong n = (ulong)Math.Abs(exponent);
                 r = OneValue;
@@ -357,6 +360,31 @@ namespace Quadruple
                 r = Finite(false, r._sig, r._exp + (long)whole);
             }
             return negResult ? -r : r;
+        }
+
+        // mag^n correctly rounded, for a whole n whose result needs no more than about 20000 bits of working precision
+        private static bool TryExactPow(Quad mag, double n, out Quad r)
+        {
+            r = Zero;
+            int tz = BitOperations.TrailingZeroCount(mag._sig);
+            ulong odd = mag._sig >> tz;
+            long exp2 = mag._exp + tz;
+            int bits = 64 - BitOperations.LeadingZeroCount(odd);
+            double abs = Math.Abs(n);
+            if (abs * bits > 20000 || Math.Abs(exp2 * abs) > MaxExp) return false;
+            int k = (int)abs;
+            BigInteger p = BigInteger.Pow(odd, k);
+            long e = exp2 * k;
+            if (n > 0)
+            {
+                r = RoundBig(false, p, e, false);
+                return true;
+            }
+            // 1 / (p * 2^e)
+            long s = 66 + (long)p.GetBitLength();
+            BigInteger q = BigInteger.DivRem(BigInteger.One << (int)s, p, out BigInteger rem);
+            r = RoundBig(false, q, -s - e, !rem.IsZero);
+            return true;
         }
 
         // log2 of a finite positive value
