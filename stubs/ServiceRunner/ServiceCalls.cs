@@ -90,8 +90,9 @@ public sealed class ServiceCallRunner : MonoBehaviour
             try {
                 p.Action();
             } catch (Exception e) {
-                // As in the engine: an exception in a callback is logged, and the frame goes on.
+                // As in the engine: an exception in a callback is logged (and kept for tests), and the frame goes on.
                 Debug.LogException(e);
+                EngineHost.Exceptions.Add(e);
             }
         }
     }
