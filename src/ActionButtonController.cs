@@ -1,7 +1,4 @@
 using System;
-using System.Numerics;
-using DarkTonic.MasterAudio;
-using DG.Tweening;
 using UnityEngine;
 
 /// <summary>
@@ -101,7 +98,7 @@ public class ActionButtonController : UnitScreenUIController
         }
     }
 
-    public void UpdateUI(AffordableQty buyQty, AffordableQty[] costs)
+    public void UpdateUI(AffordableQty buyQty, params AffordableQty[] costs)
     {
         UpdateBuyQtyUI(buyQty);
 

@@ -1,4 +1,3 @@
-using ClockStone;
 using UnityEngine;
 
 /// <summary>

@@ -149,7 +149,7 @@ public class BuyQtyController : MonoBehaviour, IActionMenu
 
     private string CustomEntryLabelContents()
     {
-        string result = this.keyboardText + " = " + Constants.COLOR_GREEN_HEX + this.BuyQtyLabel.text;
+        string result = this.keyboardText + " = " + Constants.GREEN_TEXT + this.BuyQtyLabel.text;
         return result;
     }
 

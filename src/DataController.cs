@@ -1,7 +1,5 @@
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Security;
-using Stores;
 using System;
 using System.Collections.Generic;
 using System.Text;

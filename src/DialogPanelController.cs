@@ -1,7 +1,5 @@
 using System;
-using TMPro;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 /// <summary>
 /// Pooled dialog overlay that fades in a blackout, then the dialog box, and pages through the

@@ -115,7 +115,7 @@ public class ElixirItem : ISerializable
     /// Only a positive delta adds to the acquired stat, refreshes the elixir menu and may notify
     /// the player. A negative delta only lowers Count, and zero does nothing.
     /// </summary>
-    public void AdjustCountAndAcquireStat(int delta, bool notifyPlayer)
+    public void AdjustCountAndAcquireStat(int delta, bool notifyPlayer = false)
     {
         if (delta == 0) return;
         

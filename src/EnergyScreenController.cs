@@ -99,7 +99,7 @@ public class EnergyScreenController : ScreenController {
             case ENERGY_UNIT_TYPE.ENERGY: {
                 RemoveActionButtonController(ref MidActionButtonController);
                 AddProgressButtonController(ref ProgressButtonController, SCREEN_BUTTON_POSITION.MID, BuyMoreEnergyButtonPressed);
-                ProgressButtonController.InitWithDetails(null, selectedUnitData.Name, "All your stored energy, thaw crystals to instantly refill.", "energy");
+                ProgressButtonController.InitWithDetails(null, selectedUnitData.Name, "All your stored energy, thaw crystals to instantly refill.", "energy", "energy");
                 break;
             }
             case ENERGY_UNIT_TYPE.NEXUS: {

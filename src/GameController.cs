@@ -404,6 +404,8 @@ public class GameController : Singleton<GameController> {
                 StartCoroutine(_GetServerTime(null, null, false, false));
             }
 
+            // A key press or click leaves idle mode (showing the idle earnings) or restarts the idle counter.
+            if (Input.anyKeyDown || Input.GetMouseButtonDown(0)) SetIdleStatus(false);
             // don't increment idle counter while a rewarded video ad is playing
             if (!AdsController.Instance.RewardedVideoAdPlaying) {
                 SecondsIdle += deltaTime;
@@ -775,10 +777,10 @@ public class GameController : Singleton<GameController> {
 
             if (fromVideoAd || !GS.PurchaseItemOwned("com.britelix.swarmsimulator.packnoads"))
                 GlobalUIController.Instance.SpawnFloatingLabel("+" + amount, floatyText,
-                    GlobalUIController.Instance.GlobalOverlayUI, Constants.GOLD_COLOR, secondsLifetime: localColorTimer);
+                    GlobalUIController.Instance.GlobalOverlayUI, Constants.GOLD_COLOR, delay: localColorTimer);
             else
                 GlobalUIController.Instance.SpawnFloatingLabel("+" + amount, floatyText,
-                    UIButton.current.transform, Constants.GOLD_COLOR, secondsLifetime: localColorTimer);
+                    UIButton.current.transform, Constants.GOLD_COLOR, delay: localColorTimer);
             localColorTimer += .5f;
         }
     }

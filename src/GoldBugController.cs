@@ -1,5 +1,4 @@
 using System;
-using ClockStone;
 using UnityEngine;
 
 /// <summary>

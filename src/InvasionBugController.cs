@@ -1,5 +1,4 @@
 using System.Collections;
-using ClockStone;
 using UnityEngine;
 
 /// <summary>
@@ -187,7 +186,7 @@ public class InvasionBugController : PooledObject
             Singleton<GlobalUIController>.Instance.SpawnFloatingLabel("-" + NumberFormatting.MegaFormat(toSteal, shouldFormatAmountUnder1000: false)
                 , itemToSteal.UnitData.AssetName, BugSprite.transform, Constants.RED_COLOR);
             Singleton<NotificationsController>.Instance.SpawnGenericNotification(itemToSteal.UnitData.Name + " Stolen", string.Format("{0} invader stole {1}{2}[-] {3}!", gs.ActiveInvasionUnit.UnitData.Name
-                , Constants.COLOR_GREEN_HEX, NumberFormatting.MegaFormat(toSteal, shouldFormatAmountUnder1000: false), itemToSteal.UnitData.Name)
+                , Constants.GREEN_TEXT, NumberFormatting.MegaFormat(toSteal, shouldFormatAmountUnder1000: false), itemToSteal.UnitData.Name)
                 , itemToSteal.UnitData.AssetName, UI_ATLAS.ONE);
         }
         

@@ -1,7 +1,5 @@
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Data;
-using TMPro;
 
 
 #pragma warning disable 0108

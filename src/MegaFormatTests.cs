@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Numerics;
 
 /// <summary>
 /// Declares no members, so it adds no behavior.

@@ -35,7 +35,7 @@ public class NotificationsController : Singleton<NotificationsController>
         StartCoroutine(_ShowNextQueuedNotification(true));
     }
 
-    public void SpawnGenericNotification(string title, string contents, string iconName = "", UI_ATLAS atlas = UI_ATLAS.ONE)
+    public void SpawnGenericNotification(string title, string contents = "", string iconName = "", UI_ATLAS atlas = UI_ATLAS.ONE)
     {
         notifications.Enqueue(new GenericNotification(title, contents, iconName, atlas));
         StartCoroutine(_ShowNextQueuedNotification(true));

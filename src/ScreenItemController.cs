@@ -1,5 +1,3 @@
-using System.Numerics;
-using DarkTonic.MasterAudio;
 using UnityEngine;
 
 /// <summary>

@@ -168,12 +168,12 @@ public class ShopItemController : PooledObject
 		switch (ShopItemData.ShopItemType)
 		{
 			case SHOP_ITEM_TYPE.CRYSTAL:
-				if (ShopItemData.IAPID == Constants.IAPID_50_CRYSTALS)
+				if (ShopItemData.IAPID == Constants.IAPID_CRYSTALS_50)
 				{
 					Sticker.gameObject.SetActive(true);
 					StickerLabel.text = "BEST VALUE";
 				}
-				else if (ShopItemData.IAPID == Constants.IAPID_10_CRYSTALS)
+				else if (ShopItemData.IAPID == Constants.IAPID_CRYSTALS_10)
 				{
 					Sticker.gameObject.SetActive(true);
 					StickerLabel.text = "MOST POPULAR";
@@ -191,7 +191,7 @@ public class ShopItemController : PooledObject
 				{
 					StickerLabel.text = "2X EARNING!";
 				}
-				else if (ShopItemData.IAPID == Constants.IAPID_PACK_CRYSTALLINE_KING_2)
+				else if (ShopItemData.IAPID == Constants.IAPID_PACK_CRYSTALLINE_KING)
 				{
 					StickerLabel.text = "2X VALUE!";
 				}
@@ -231,7 +231,7 @@ public class ShopItemController : PooledObject
 				break;
 
 			case SHOP_ITEM_TYPE.SHARDS:
-				if (ShopItemData.IAPID == Constants.IAPID_SHARDS10)
+				if (ShopItemData.IAPID == Constants.IAPID_SHARDS_10)
 				{
 					Sticker.gameObject.SetActive(true);
 					StickerLabel.text = "BEST VALUE";
@@ -253,7 +253,7 @@ public class ShopItemController : PooledObject
 		{
 			case SHOP_ITEM_TYPE.CRYSTAL:
 				// The 5-crystal item never gets a banner.
-				if (ShopItemData.IAPID != Constants.IAPID_5_CRYSTALS)
+				if (ShopItemData.IAPID != Constants.IAPID_CRYSTALS_5)
 				{
 					Banner.gameObject.SetActive(true);
 
@@ -261,19 +261,19 @@ public class ShopItemController : PooledObject
 					// plain string constant.
 					switch (ShopItemData.IAPID.GetDecrypted())
 					{
-						case Constants.IAPID_10_CRYSTALS:
+						case Constants.IAPID_CRYSTALS_10:
 							BannerLabel.text = "+10% Free!";
 							break;
 
-						case Constants.IAPID_20_CRYSTALS:
+						case Constants.IAPID_CRYSTALS_20:
 							BannerLabel.text = "+20% Free!";
 							break;
 
-						case Constants.IAPID_30_CRYSTALS:
+						case Constants.IAPID_CRYSTALS_30:
 							BannerLabel.text = "+33% Free!";
 							break;
 
-						case Constants.IAPID_50_CRYSTALS:
+						case Constants.IAPID_CRYSTALS_50:
 							BannerLabel.text = "+50% Free!";
 							break;
 					}
@@ -294,17 +294,17 @@ public class ShopItemController : PooledObject
 				break;
 			case SHOP_ITEM_TYPE.SHARDS:
 				// Every shard ID except SHARDS1 shows the banner.
-				if (ShopItemData.IAPID != Constants.IAPID_SHARDS1)
+				if (ShopItemData.IAPID != Constants.IAPID_SHARDS_1)
 				{
 					Banner.gameObject.SetActive(true);
 
 					switch (ShopItemData.IAPID.GetDecrypted())
 					{
-						case Constants.IAPID_SHARDS5:
+						case Constants.IAPID_SHARDS_5:
 							BannerLabel.text = "+1 Free!";
 							break;
 
-						case Constants.IAPID_SHARDS10:
+						case Constants.IAPID_SHARDS_10:
 							BannerLabel.text = "+3 Free!";
 							break;
 					}

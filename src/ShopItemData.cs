@@ -49,7 +49,7 @@ public class ShopItemData : ISerializable {
 					case Constants.IAPID_PACK_NO_ADS:
 						spriteName = "no video ads";
 						break;
-					case Constants.IAPID_PACK_CRYSTALLINE_KING_2:
+					case Constants.IAPID_PACK_CRYSTALLINE_KING:
 						spriteName = "crystalline king";
 						break;
 					case Constants.IAPID_PACK_ARCANE_AMPLIFIER:
@@ -82,22 +82,22 @@ public class ShopItemData : ISerializable {
 			case SHOP_ITEM_TYPE.CRYSTAL:
 				switch (IAPID.GetDecrypted())
 				{
-					case Constants.IAPID_2_CRYSTALS:
+					case Constants.IAPID_CRYSTALS_2:
 						spriteName = "Crystals-Handful";
 						break;
-					case Constants.IAPID_5_CRYSTALS:
+					case Constants.IAPID_CRYSTALS_5:
 						spriteName = "Crystals-pouch";
 						break;
-					case Constants.IAPID_10_CRYSTALS:
+					case Constants.IAPID_CRYSTALS_10:
 						spriteName = "Crystals-bag";
 						break;
-					case Constants.IAPID_20_CRYSTALS:
+					case Constants.IAPID_CRYSTALS_20:
 						spriteName = "Crystals-barrel";
 						break;
-					case Constants.IAPID_30_CRYSTALS:
+					case Constants.IAPID_CRYSTALS_30:
 						spriteName = "Crystals-cart";
 						break;
-					case Constants.IAPID_50_CRYSTALS:
+					case Constants.IAPID_CRYSTALS_50:
 						spriteName = "Crystals-storehouse";
 						break;
 				}

@@ -1,6 +1,4 @@
 using System.Text;
-using DarkTonic.MasterAudio;
-using DG.Tweening;
 using UnityEngine;
 
 /// <summary>
