@@ -47,11 +47,8 @@ namespace UnityEngine
         {
             if (!scenes.TryGetValue(name, out var build)) throw new ArgumentException("Scene '" + name + "' is not registered");
             string old = ActiveScene;
-            if (!string.IsNullOrEmpty(old))
-            {
-                Engine.UnloadScene();
-                SceneManagement.SceneManager.RaiseUnloaded(old);
-            }
+            Engine.UnloadScene();
+            if (!string.IsNullOrEmpty(old)) SceneManagement.SceneManager.RaiseUnloaded(old);
             ActiveScene = name;
             Engine.sceneHandle++;
             BeginScene();

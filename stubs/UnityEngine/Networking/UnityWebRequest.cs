@@ -14,7 +14,7 @@ namespace UnityEngine.Networking
     public class UnityWebRequest : IDisposable
     {
         // host -> base URL, e.g. "norlafen.com" -> "http://127.0.0.1:5123"
-        public static readonly Dictionary<string, string> HostMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        public static Dictionary<string, string> HostMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public const string kHttpVerbGET = "GET";
         public const string kHttpVerbPOST = "POST";
