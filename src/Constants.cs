@@ -113,6 +113,12 @@ public class Constants {
 	/// </summary>
 	public const int DEFAULT_HFL_ENERGY_COST = 500;
 	public const float HFL_UPGRADE_BENEFIT = 0.8f;
+	/// <summary>
+	/// Crystals to activate the HFL, then times the ratio for each level already bought:
+	/// 100, 150, 225, 337 ... (GameState.CostToUpgradeHFL, rounded down).
+	/// </summary>
+	public const int HFL_UPGRADE_STARTING_COST = 100;
+	public const double HFL_UPGRADE_COST_RATIO = 1.5d;
 	public const int MAX_NUMBER_OF_NEXUS = 5;
 	public const int MAX_TIME_OFFLINE_TO_TRIGGER_RESET = 60; // In seconds
 	public const int MIN_EXPANSIONS_LEVEL_TO_GRANT_MUTAGEN = 80;
@@ -133,9 +139,27 @@ public class Constants {
 	/// </summary>
 	public const int UNITS_TO_UNLOCK_ENERGY_SCREEN = 100;
 	public const int QUEENS_TO_UNLOCK_TERRITORY_SCREEN = 10;
+	public const int ASCENSIONS_TO_UNLOCK_INVASION_SCREEN = 2;
 	public const int MAX_POSSIBLE_UPGRADES = 1000;
 
 	public const int MUTAGEN_RESPEC_COST = 10; // How much it currently costs to respec mutant mode
+
+	/// <summary>
+	/// Rocket fuel for the first ascension, then times the ratio for each ascension made:
+	/// 50, 75, 112, 168 ... (GameState.AscensionCost, rounded down). Fuel comes at 1/1000 of the
+	/// energy spent on abilities, so the first ascension takes 50000 energy, less any fuel found.
+	/// </summary>
+	public const int ASCENSION_STARTING_COST = 50;
+	public const double ASCENSION_COST_RATIO = 1.5d;
+
+	/// <summary>
+	/// What a new game starts with.
+	/// </summary>
+	public const int STARTING_MEAT = 100;
+	public const int STARTING_LARVAE = 10;
+	public const int STARTING_TERRITORY = 0;
+	public const int STARTING_ENERGY = 0;
+	public const int STARTING_CRYSTALS = 0;
 
 	public const int ENERGY_FROM_THAWING = 500;
 
@@ -144,6 +168,11 @@ public class Constants {
 	public const int GOLD_SKIN_THRESHOLD = 10;
 
 	public const int DEFAULT_MAX_GOLD_BUGS_PER_DAY = 10;
+	/// <summary>
+	/// Level L of a gold-bug upgrade costs L times this many gold bugs (10, 20, 30 ...), as
+	/// GoldBugUpgradesPanel.UpgradeCost charges.
+	/// </summary>
+	public const int GOLD_BUG_UPGRADE_COST_STEP = 10;
 
 	/// <summary>
 	/// Example: 50 fused crystals raise the energy cap by 1000.

@@ -5,6 +5,7 @@ using System.Runtime.Serialization;
 /// One stack of a single elixir type. Count is how many are owned. Duration is the remaining active
 /// time; energy production treats the elixir as active only while Duration is above zero.
 /// </summary>
+[Serializable]
 public class ElixirItem : ISerializable
 {
     public ELIXIR_TYPE ElixirType;

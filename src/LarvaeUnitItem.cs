@@ -9,6 +9,7 @@ using Quadruple;
 /// Larva and cocoon units, whose state includes three upgrade items that are serialized with the
 /// unit.
 /// </summary>
+[Serializable]
 public class LarvaeUnitItem : UnitItem, ISerializable
 {
     public LARVAE_UNIT_TYPE UnitType;

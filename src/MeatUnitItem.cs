@@ -238,7 +238,7 @@ public class MeatUnitItem : UnitItem, System.Runtime.Serialization.ISerializable
         info.AddValue("T", TwinsUpgrade);
         info.AddValue("F", FasterUpgrade);
 
-        info.AddValue("S", Shards);
+        info.AddValue("S", (int)Shards);
         info.AddValue("K", SkinSelected);
     }
 

@@ -9,7 +9,7 @@ public class PurchaseItem : System.Runtime.Serialization.ISerializable
 
     public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
     {
-        info.AddValue("C", PurchaseCount);
+        info.AddValue("C", (int)PurchaseCount);
         info.AddValue("I", IAPID);
     }
 

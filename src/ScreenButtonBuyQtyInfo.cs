@@ -5,6 +5,7 @@ using Quadruple;
 /// Holds the player's buy-quantity choice for a screen: the selected preference and quantity, plus
 /// a separate custom preference and quantity.
 /// </summary>
+[System.Serializable]
 public class ScreenButtonBuyQtyInfo : ISerializable
 {
     public BUY_QTY_PREFERENCE SelectedBuyQtyPreference;

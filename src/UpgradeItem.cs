@@ -6,6 +6,7 @@ using UnityEngine;
 /// <summary>
 /// One upgrade's level and badge settings, saved through ISerializable with short keys.
 /// </summary>
+[Serializable]
 public class UpgradeItem : ISerializable
 {
     public UPGRADE_TYPE UpgradeType;
