@@ -143,8 +143,6 @@ public class UIButton : UIButtonColor
 /// <summary>NGUI's event camera: the static state of presses and tooltips.</summary>
 public class UICamera : MonoBehaviour
 {
-	public static List<UICamera> list = new List<UICamera>();
-
 	/// <summary>The event camera handling the current event.</summary>
 	public static UICamera current;
 	public static Camera currentCamera;
@@ -196,16 +194,6 @@ public class UICamera : MonoBehaviour
 	{
 		if (current == null) current = this;
 		if (currentCamera == null) currentCamera = GetComponent<Camera>();
-	}
-
-	protected virtual void OnEnable()
-	{
-		if (!list.Contains(this)) list.Add(this);
-	}
-
-	protected virtual void OnDisable()
-	{
-		list.Remove(this);
 	}
 
 	protected virtual void OnDestroy()

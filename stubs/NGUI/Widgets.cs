@@ -401,9 +401,6 @@ public class UIPanel : UIRect
 {
 	public enum Clipping { None, TextureMask, SoftClip, ConstrainButDontClip }
 
-	/// <summary>Every enabled panel.</summary>
-	public static List<UIPanel> list = new List<UIPanel>();
-
 	[SerializeField] float mAlpha = 1f;
 	[SerializeField] int mDepth = 0;
 	[SerializeField] int mSortingOrder = 0;
@@ -444,16 +441,6 @@ public class UIPanel : UIRect
 		get { return new Vector4(mClipRange.x + mClipOffset.x, mClipRange.y + mClipOffset.y, mClipRange.z, mClipRange.w); }
 	}
 
-	protected virtual void OnEnable()
-	{
-		if (!list.Contains(this)) list.Add(this);
-	}
-
-	protected virtual void OnDisable()
-	{
-		list.Remove(this);
-	}
-
 	public void Refresh() { }
 	public void RebuildAllDrawCalls() { }
 }
@@ -462,8 +449,6 @@ public class UIPanel : UIRect
 public class UIRoot : MonoBehaviour
 {
 	public enum Scaling { Flexible, Constrained, ConstrainedOnMobiles }
-
-	public static List<UIRoot> list = new List<UIRoot>();
 
 	public Scaling scalingStyle = Scaling.Constrained;
 	public int manualWidth = 720;
@@ -474,16 +459,6 @@ public class UIRoot : MonoBehaviour
 	public bool fitHeight = true;
 
 	public int activeHeight { get { return manualHeight; } }
-
-	protected virtual void OnEnable()
-	{
-		if (!list.Contains(this)) list.Add(this);
-	}
-
-	protected virtual void OnDisable()
-	{
-		list.Remove(this);
-	}
 }
 
 /// <summary>A sprite atlas. Nothing is drawn; it may list its sprite names (empty list = any name).</summary>
