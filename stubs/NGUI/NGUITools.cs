@@ -241,60 +241,65 @@ public class RealTime : MonoBehaviour
 	public static float deltaTime { get { return Time.unscaledDeltaTime; } }
 }
 
-/// <summary>Sends a message to every component of an object, as NGUI's UICamera does (private methods too).</summary>
+/// <summary>Sends a message to every component of an object, as NGUI's UICamera does (private methods too,
+/// disabled components too, as the engine's SendMessage). An exception thrown by a receiver is logged and kept in
+/// EngineHost.Exceptions, and the next receiver still gets the message, as in the engine.</summary>
 static class NGUIMessages
 {
+	static readonly object NoArg = new object();
+
 	internal static void Send(GameObject go, string method, object arg)
 	{
-		if (go == null) return;
-		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-		{
-			if (mb == null || !mb.enabled) continue;
-			Invoke(mb, method, arg);
-		}
+		Deliver(go, method, arg);
 	}
 
 	internal static void Send(GameObject go, string method)
 	{
+		Deliver(go, method, NoArg);
+	}
+
+	static void Deliver(GameObject go, string method, object arg)
+	{
 		if (go == null) return;
 		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
 		{
-			if (mb == null || !mb.enabled) continue;
-			Invoke(mb, method, NoArg);
-		}
-	}
-
-	static readonly object NoArg = new object();
-
-	static void Invoke(MonoBehaviour mb, string method, object arg)
-	{
-		MethodInfo m = Find(mb.GetType(), method, arg);
-		if (m == null) return;
-		object[] args = m.GetParameters().Length == 0 ? null : new[] { arg };
-		try
-		{
-			m.Invoke(mb, args);
-		}
-		catch (TargetInvocationException e) when (e.InnerException != null)
-		{
-			System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+			if (mb == null) continue;
+			MethodInfo m = Find(mb.GetType(), method, arg);
+			if (m == null) continue;
+			object[] args = m.GetParameters().Length == 0 ? null : new[] { arg };
+			try
+			{
+				m.Invoke(mb, args);
+			}
+			catch (TargetInvocationException e)
+			{
+				Exception inner = e.InnerException ?? e;
+				Debug.LogException(inner);
+				EngineHost.Exceptions.Add(inner);
+			}
 		}
 	}
 
 	static MethodInfo Find(Type type, string name, object arg)
 	{
 		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		bool noArg = ReferenceEquals(arg, NoArg);
+		MethodInfo fallback = null;
 		for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 		{
 			foreach (MethodInfo m in t.GetMethods(flags))
 			{
-				if (m.Name != name) continue;
+				if (m.Name != name || m.IsGenericMethodDefinition) continue;
 				ParameterInfo[] ps = m.GetParameters();
-				if (ReferenceEquals(arg, NoArg) ? ps.Length == 0
-					: ps.Length == 0 || (ps.Length == 1 && arg != null && ps[0].ParameterType.IsInstanceOfType(arg)))
+				if (ps.Length == 0)
+				{
+					if (noArg) return m;
+					if (fallback == null) fallback = m;
+				}
+				else if (!noArg && ps.Length == 1 && arg != null && ps[0].ParameterType.IsInstanceOfType(arg))
 					return m;
 			}
 		}
-		return null;
+		return fallback;
 	}
 }

@@ -12,6 +12,7 @@
 //                          key), else one of whose labels reads key (case-insensitive), else one whose label
 //                          contains it; null when none.
 //   Press(button)          the click; nothing happens (a warning is logged) when the button is inactive or disabled.
+//                          A handler's exception is logged and kept in EngineHost.Exceptions, as the engine does.
 //   Press(key)             FindButton + Press; false when no button matched or it could not be pressed.
 //   FindInput(key)         an active UIInput by path / path suffix (set its value, then Submit()).
 //   PathOf(go)             "Root/Child/Grandchild".
