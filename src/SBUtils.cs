@@ -198,11 +198,12 @@ public static class SBUtils
         return exponent >= 5 ? digits * Quad.Pow(10, exponent - 5) : digits / Quad.Pow(10, 5 - exponent);
     }
 
-    // The first six digits of value, when its decimal exponent is exponent.
+    // The first six digits of value, when its decimal exponent is exponent. The nudge keeps a
+    // power of ten that is a hair off (1e400 read as 99999.99999...) from losing its last digit.
     private static long LeaderboardDigits(Quad value, long exponent)
     {
         Quad scaled = exponent >= 5 ? value / Quad.Pow(10, exponent - 5) : value * Quad.Pow(10, 5 - exponent);
-        return (long)Quad.Floor(scaled);
+        return (long)Quad.Floor(scaled * (1 + 1e-12));
     }
 
     /// <summary>
