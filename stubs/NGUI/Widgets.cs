@@ -165,7 +165,7 @@ public abstract class UIRect : MonoBehaviour
 		Transform t = a.explicitTarget;
 		if (t == null || t == transform) return null;
 		UIWidget w = t.GetComponent<UIWidget>();
-		if (w == null) return null;
+		if (w == null) return t == transform.parent ? PanelRect(t) : null;
 		Vector3 pos = Vector3.zero;
 		// The target's position in the space of this rect's parent: the target is the parent, a
 		// sibling, or else it is left where it is (local positions compared as they are).
@@ -174,6 +174,24 @@ public abstract class UIRect : MonoBehaviour
 		float l = pos.x - off.x * w.width;
 		float b = pos.y - off.y * w.height;
 		return new Vector4(l, b, l + w.width, b + w.height);
+	}
+
+	/// <summary>A panel's rectangle in its own space: its clip region when it clips, else the UI root's screen
+	/// (manualHeight high, as wide as the screen's aspect gives), centred.</summary>
+	static Vector4? PanelRect(Transform t)
+	{
+		UIPanel p = t.GetComponent<UIPanel>();
+		if (p == null) return null;
+		if (p.clipping != UIPanel.Clipping.None)
+		{
+			Vector4 c = p.finalClipRegion;
+			return new Vector4(c.x - c.z * 0.5f, c.y - c.w * 0.5f, c.x + c.z * 0.5f, c.y + c.w * 0.5f);
+		}
+		UIRoot root = NGUITools.FindInParents<UIRoot>(t.gameObject);
+		if (root == null) return null;
+		float h = root.manualHeight;
+		float w = Screen.height > 0 ? h * Screen.width / Screen.height : root.manualWidth;
+		return new Vector4(-w * 0.5f, -h * 0.5f, w * 0.5f, h * 0.5f);
 	}
 
 	public virtual void MarkAsChanged() { }
@@ -290,10 +308,12 @@ public class UIWidget : UIRect
 		Vector4? tr = TargetRect(topAnchor);
 		Vector3 pos = transform.localPosition;
 		Vector2 off = pivotOffset;
+		// Two sides anchored to the same point keep the size and centre the widget on that point.
 		if (lr.HasValue && rr.HasValue)
 		{
 			float l = Mathf.Lerp(lr.Value.x, lr.Value.z, leftAnchor.relative) + leftAnchor.absolute;
 			float r = Mathf.Lerp(rr.Value.x, rr.Value.z, rightAnchor.relative) + rightAnchor.absolute;
+			if (r == l) { l -= mWidth * 0.5f; r = l + mWidth; }
 			width = Mathf.RoundToInt(r - l);
 			pos.x = l + off.x * mWidth;
 		}
@@ -301,6 +321,7 @@ public class UIWidget : UIRect
 		{
 			float b = Mathf.Lerp(br.Value.y, br.Value.w, bottomAnchor.relative) + bottomAnchor.absolute;
 			float t = Mathf.Lerp(tr.Value.y, tr.Value.w, topAnchor.relative) + topAnchor.absolute;
+			if (t == b) { b -= mHeight * 0.5f; t = b + mHeight; }
 			height = Mathf.RoundToInt(t - b);
 			pos.y = b + off.y * mHeight;
 		}
