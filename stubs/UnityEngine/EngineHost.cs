@@ -10,6 +10,7 @@
 //   EngineHost.TypeText("1e10");            // into the open TouchScreenKeyboard; done after the next frame
 //   EngineHost.Log = line => ...;           // where Debug.* and Application.OpenURL write (default Console.WriteLine)
 //   EngineHost.Exceptions                   // exceptions thrown by scripts (logged and swallowed, as the engine)
+//   EngineHost.NoPlaceholder.Add("TutorialController.DialogController");   // leave that null reference null
 //   EngineHost.Reset();                     // destroy everything, clear scenes/clocks/timers/input: a fresh process
 using System;
 using System.Collections.Generic;
@@ -25,6 +26,9 @@ namespace UnityEngine
         public static Action<string> Log = Console.WriteLine;
         public static readonly List<Exception> Exceptions = new List<Exception>();
         public static bool QuitRequested { get; set; }
+        // "ClassName.FieldName" entries whose null references get no placeholder (runtime state a scene leaves empty,
+        // e.g. a field the game sets from a prefab later and tests for null until then).
+        public static readonly HashSet<string> NoPlaceholder = new HashSet<string>();
         public static bool Paused { get; private set; }
         public static string ActiveScene { get; private set; } = "";
         public static bool InFrame { get; private set; }

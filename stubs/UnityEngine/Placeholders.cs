@@ -40,6 +40,7 @@ namespace UnityEngine
                 var ft = f.FieldType;
                 if (ft != typeof(GameObject) && !typeof(Component).IsAssignableFrom(ft)) continue;
                 if (f.GetValue(c) != null) continue;
+                if (EngineHost.NoPlaceholder.Contains(f.DeclaringType.Name + "." + f.Name) || EngineHost.NoPlaceholder.Contains(c.GetType().Name + "." + f.Name)) continue;
                 Object value = SerializedFields.IsGameType(ft) ? FindExisting(ft, ctx) : null;
                 if (value == null)
                 {
@@ -70,30 +71,25 @@ namespace UnityEngine
             return comp;
         }
 
-        // The context's object of exactly that class (any class of it when the field's type is abstract).
+        // The context's object of exactly that class (an abstract field type matches nothing and stays null).
         static Object FindExisting(Type type, Context ctx)
         {
-            Component assignable = null;
             foreach (var r in ctx.roots)
             {
-                var found = Search(r, type, ref assignable);
+                var found = Search(r, type);
                 if (found != null) return found;
             }
-            return type.IsAbstract ? assignable : null;
+            return null;
         }
 
-        static Component Search(GameObject go, Type type, ref Component assignable)
+        static Component Search(GameObject go, Type type)
         {
             if (go.destroyed) return null;
             foreach (var c in go.components)
-            {
-                if (c.destroyed) continue;
-                if (c.GetType() == type) return c;
-                if (assignable == null && type.IsInstanceOfType(c)) assignable = c;
-            }
+                if (!c.destroyed && c.GetType() == type) return c;
             foreach (var t in go.transformCore.children)
             {
-                var found = Search(t.gameObjectCore, type, ref assignable);
+                var found = Search(t.gameObjectCore, type);
                 if (found != null) return found;
             }
             return null;
