@@ -45,8 +45,8 @@ public class AchievementsController : Singleton<AchievementsController> {
                 Singleton<GlobalUIController>.Instance.UpdateUI();
                 Singleton<NotificationsController>.Instance.AddAchievementGrantedNotification(ai);
 
-                // Crystals equal to the granted points are added only once the COLLECTM dialog is
-                // finished.
+                // Crystals equal to the granted points are added only once the first-nexus dialog,
+                // which introduces crystals, is finished.
                 if(GS.DialogsFinished.Contains((int)DIALOG_SEQUENCE.FIRST_NEXUS_BOUGHT)) {
                     GS.Crystal.AdjustCountAndPlayerStat((Quadruple.Quad)(long)ai.AD.AchievementPointsGranted, false);
                 }

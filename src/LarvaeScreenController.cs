@@ -296,9 +296,8 @@ public class LarvaeScreenController : ScreenController {
     }
 
     public override void UpdateShardsUI() {
-        // The shards panel appears only for larvae, and only after at least one common extract
-        // elixir has been recorded.
-        if (selectedUnitItem.UnitType == LARVAE_UNIT_TYPE.LARVA && GS.PlayerStats[(int)PLAYER_STAT_TYPE.ELIXIR_QTY_COMMON_EXTRACT] > 0) {
+        // The shards panel appears only for larvae, and only after a first shard was earned.
+        if (selectedUnitItem.UnitType == LARVAE_UNIT_TYPE.LARVA && GS.PlayerStats[(int)PLAYER_STAT_TYPE.SHARDS_EARNED] > 0) {
             Singleton<GlobalUIController>.Instance.ShardsUI.SetActive(true);
             Singleton<GlobalUIController>.Instance.ShardsCountLabel.text = NumberFormatting.MegaFormat(selectedUnitItem.Shards, true);
         }
