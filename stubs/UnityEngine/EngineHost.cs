@@ -194,6 +194,7 @@ namespace UnityEngine
             Input.Reset();
             TouchScreenKeyboard.Reset();
             Resources.ClearCache();
+            PlayerPrefs.Forget();
             SceneManagement.SceneManager.ClearEvents();
         }
     }

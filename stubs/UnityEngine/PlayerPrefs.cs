@@ -20,6 +20,9 @@ namespace UnityEngine
             set { folder = Path.GetFullPath(value); values = null; Load(); }
         }
 
+        // A fresh process reads the file again (EngineHost.Reset).
+        internal static void Forget() { values = null; }
+
         public static string FilePath { get { return Path.Combine(Folder, "playerprefs.json"); } }
 
         static Dictionary<string, object> Values { get { if (values == null) Load(); return values; } }
