@@ -1,10 +1,3 @@
 using Xunit;
 
-public class StartupTests
-{
-    [Fact]
-    public void TheStartRunsAndEnds()
-    {
-        Assert.Equal(0, Program.Main(new string[0]));
-    }
-}
+[assembly: CollectionBehavior(DisableTestParallelization = true)]

@@ -78,15 +78,22 @@ namespace UnityEngine
         public static void EndScene()
         {
             if (Engine.building <= 0) return;
+            if (Engine.building == 1) FillPlaceholders();
             if (--Engine.building > 0) return;
-            var roots = new List<GameObject>();
-            foreach (var go in Engine.LiveObjects())
-                if (!go.destroyed && go.transformCore.parentCore == null) roots.Add(go);
-            Placeholders.Fill(roots);
             var order = new List<Component>(Engine.buildOrder);
             Engine.buildOrder.Clear();
             foreach (var c in order)
                 if (!c.destroyed && c.gameObjectCore.activeInHierarchy) Engine.Activate(c);
+        }
+
+        // Gives the scene's empty references their placeholders now, so that a scene can set inspector values on
+        // them before EndScene wakes it (EndScene fills what is still empty).
+        public static void FillPlaceholders()
+        {
+            var roots = new List<GameObject>();
+            foreach (var go in Engine.LiveObjects())
+                if (!go.destroyed && go.transformCore.parentCore == null) roots.Add(go);
+            Placeholders.Fill(roots);
         }
 
         // ---- frames ----

@@ -1,7 +1,10 @@
 // Stands in for what a scene or prefab file would have wired in the inspector: each serialized reference field
 // (GameObject, Transform or a component type) of a game script left null gets the scene's object of that exact
-// game class if there is one, else a blank placeholder: an inactive child named after the field, carrying that
-// component, its own references filled the same way (to a depth of MaxDepth). Lists and arrays are left alone.
+// game class if there is one, else a blank placeholder: a child named after the field, carrying that component, its
+// own references filled the same way (to a depth of MaxDepth). Lists and arrays are left alone. A placeholder for a
+// prefab (a field named "...Prefab...", or of a pooled type) is inactive, as an asset outside the scene would be;
+// any other is active, as the scene's object would be, so that its labels show, its buttons take presses and its
+// tweens run.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -54,7 +57,7 @@ namespace UnityEngine
         static Object MakePlaceholder(GameObject owner, string name, Type type, int depth, Context ctx)
         {
             var go = new GameObject(name);
-            go.activeSelfCore = false;
+            go.activeSelfCore = !IsPrefab(name, type);
             go.transformCore.parentCore = owner.transformCore;
             owner.transformCore.children.Add(go.transformCore);
             go.layer = owner.layer;
@@ -69,6 +72,14 @@ namespace UnityEngine
             }
             FillComponent(comp, depth + 1, ctx);
             return comp;
+        }
+
+        static bool IsPrefab(string field, Type type)
+        {
+            if (field.Contains("Prefab")) return true;
+            for (Type t = type; t != null; t = t.BaseType)
+                if (t.Name == "PooledObject") return true;
+            return false;
         }
 
         // The context's object of exactly that class (an abstract field type matches nothing and stays null).
