@@ -27,7 +27,14 @@ public static class GameScenes
     {
         Root<GameController>();
         Root<DataController>().GameVersion = GAME_VERSION;
-        Root<GlobalUIController>();
+        GlobalUIController gui = Root<GlobalUIController>();
+        // The unit list: a grid in a scroll view that centres on the selected unit.
+        GameObject scrollView = Child(gui.gameObject, "ScrollView");
+        scrollView.AddComponent<UIPanel>();
+        scrollView.AddComponent<UIScrollView>();
+        GameObject grid = Child(scrollView, "ScreenItemsGrid");
+        gui.ScreenItemsGrid = grid.AddComponent<UIGrid>();
+        grid.AddComponent<UICenterOnChild>();
         AudioController audio = Root<AudioController>();
         // Blank clips stand in for the sound effects' art.
         audio.ErrorSFX = Clip("Error");
@@ -56,26 +63,21 @@ public static class GameScenes
         Root<InvasionScreenController>().ScreenResourceType = RESOURCE_TYPE.INVASION;
 
         IntroPanelController intro = Root<IntroPanelController>();
-        GameObject fade = new GameObject("TweenAlpha");
-        fade.transform.parent = intro.transform;
+        GameObject fade = Child(intro.gameObject, "TweenAlpha");
         fade.AddComponent<UIPanel>();
         intro.TweenAlpha = fade.AddComponent<TweenAlpha>();
-        intro.TweenAlpha.enabled = false;
-        intro.TweenAlpha.onFinished.Add(new EventDelegate(intro, "TweenAlphaCompleted"));
 
         GameObject lowerMenu = new GameObject("LowerMenuController");
         lowerMenu.AddComponent<LowerMenuController>();
         foreach (RESOURCE_TYPE type in Enum.GetValues(typeof(RESOURCE_TYPE)))
         {
-            GameObject button = new GameObject(type.ToString());
-            button.transform.parent = lowerMenu.transform;
-            button.AddComponent<LowerMenuButtonController>().ScreenResourceType = type;
+            Child(lowerMenu, type.ToString()).AddComponent<LowerMenuButtonController>().ScreenResourceType = type;
         }
 
         new GameObject("UI Object Pools");
 
         EngineHost.FillPlaceholders();
-        SetInspectorValues();
+        Wiring.Apply();
     }
 
     // References that the scene leaves empty: the game sets them while it runs.
@@ -84,41 +86,11 @@ public static class GameScenes
         "GoldBugConfirmPanel.GoldBugController",
     };
 
-    // The values that the scene's and prefabs' inspectors would hold, where a job needs them.
-    static void SetInspectorValues()
+    static GameObject Child(GameObject parent, string name)
     {
-        GlobalUIController gui = UnityEngine.Object.FindObjectOfType<GlobalUIController>();
-        Ensure<UIWidget>(gui.IdleUI);
-        Ensure<TweenAlpha>(gui.IdleUI);
-
-        foreach (GameObject root in Roots())
-        {
-            foreach (TweenAlpha tween in root.GetComponentsInChildren<TweenAlpha>(true))
-            {
-                // A tween sits on the widget or panel it fades, and waits until the game plays it.
-                if (tween.GetComponent<UIRect>() == null) tween.gameObject.AddComponent<UIWidget>();
-                tween.enabled = false;
-            }
-            foreach (CloseablePanel panel in root.GetComponentsInChildren<CloseablePanel>(true))
-            {
-                panel.PanelTweenAlpha.from = 0f;
-                panel.PanelTweenAlpha.to = 1f;
-            }
-        }
-    }
-
-    static T Ensure<T>(GameObject go) where T : Component
-    {
-        T c = go.GetComponent<T>();
-        return c != null ? c : go.AddComponent<T>();
-    }
-
-    static List<GameObject> Roots()
-    {
-        List<GameObject> roots = new List<GameObject>();
-        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
-            if (t.parent == null) roots.Add(t.gameObject);
-        return roots;
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        return go;
     }
 
     static AudioClip Clip(string name)

@@ -97,6 +97,9 @@ public class Session
         case "notifications":
             foreach (var n in UTNotifications.Manager.Instance.ScheduledNotifications) output(n.ToString());
             return;
+        case "tree":  // DEBUG-ONLY
+            foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>()) if (t.parent == null) Tree(t, "");
+            return;
         case "quit":
             Quit();
             return;
@@ -106,6 +109,12 @@ public class Session
         }
         EngineHost.Run(SETTLE, FRAME);
         if (EngineHost.QuitRequested) Quit();
+    }
+
+    void Tree(Transform t, string indent)  // DEBUG-ONLY
+    {
+        output(indent + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + " [" + string.Join(",", t.GetComponents<Component>().Select(c => c.GetType().Name)) + "]");
+        for (int i = 0; i < t.childCount; i++) Tree(t.GetChild(i), indent + "  ");
     }
 
     public void Wait(float seconds)

@@ -1,3 +1,38 @@
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class StartupTests
+{
+    [Fact]
+    public void ANewGameReachesPlayAfterConsentAndTheLarvaeGrow()
+    {
+        Play play = new Play();
+        Assert.Contains(play.Screen(), l => l.EndsWith("/AgreeButton"));
+        Assert.Null(play.Label("ScreenTitleLabel"));
+
+        play.Do("press AgreeButton");
+        play.Do("wait 12");
+
+        Assert.DoesNotContain(play.Screen(), l => l.EndsWith("/AgreeButton"));
+        Assert.Equal("Larva", play.Label("ScreenTitleLabel"));
+        double before = double.Parse(play.Label("UnitCountLabel"));
+        play.Do("wait 5");
+        Assert.Equal(before + 5, double.Parse(play.Label("UnitCountLabel")));
+    }
+
+    [Fact]
+    public void QuittingAndStartingAgainLoadsTheAutosave()
+    {
+        Play play = Play.NewGame();
+        play.Do("wait 20");
+        double larvae = (double)play.GS.Larvae.Count;
+
+        Play again = play.Restart();
+        again.Do("wait 12");
+
+        Assert.DoesNotContain(again.Screen(), l => l.EndsWith("/AgreeButton"));
+        Assert.True((double)again.GS.Larvae.Count >= larvae);
+        Assert.Contains("loaded game from player prefs", again.Log);
+    }
+}

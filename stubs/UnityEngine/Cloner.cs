@@ -54,6 +54,7 @@ namespace UnityEngine
         {
             var go = new GameObject(src.name);
             go.activeSelfCore = src.activeSelfCore;
+            go.isPlaceholder = src.isPlaceholder;
             go.layer = src.layer;
             go.tag = src.tag;
             go.isStatic = src.isStatic;

@@ -10,6 +10,7 @@ namespace UnityEngine
         internal Transform transformCore;
         internal bool activeSelfCore = true;
         internal bool isTemplate;          // a loaded prefab: lives outside the scene, never comes to life
+        internal bool isPlaceholder;       // stands in for an object of the scene: carries whatever component is asked of it
         internal bool dontDestroyOnLoad;
         internal int sceneHandle;
 
@@ -80,6 +81,9 @@ namespace UnityEngine
         {
             foreach (var c in components)
                 if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+            // The scene's object would have carried it: a placeholder gets a blank one.
+            if (isPlaceholder && !destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+                return AddComponent(type);
             return null;
         }
 

@@ -4,7 +4,8 @@
 // own references filled the same way (to a depth of MaxDepth). Lists and arrays are left alone. A placeholder for a
 // prefab (a field named "...Prefab...", or of a pooled type) is inactive, as an asset outside the scene would be;
 // any other is active, as the scene's object would be, so that its labels show, its buttons take presses and its
-// tweens run.
+// tweens run. A placeholder, and its clones, answer GetComponent with a blank component of the type asked for, as
+// the scene's object would have carried it.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -58,6 +59,7 @@ namespace UnityEngine
         {
             var go = new GameObject(name);
             go.activeSelfCore = !IsPrefab(name, type);
+            go.isPlaceholder = true;
             go.transformCore.parentCore = owner.transformCore;
             owner.transformCore.children.Add(go.transformCore);
             go.layer = owner.layer;
