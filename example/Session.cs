@@ -184,7 +184,7 @@ public class Session
     }
 
     // The engine starts each run in a fresh process; in one process (tests), the game's static state is reset instead.
-    static void ResetGameStatics()
+    public static void ResetGameStatics()
     {
         foreach (Type t in typeof(GameController).Assembly.GetTypes())
         {

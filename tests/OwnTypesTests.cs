@@ -154,6 +154,7 @@ public class OwnTypesTests
     public void OnlyALaterVersionIsNewerThanTheGames()
     {
         EngineHost.Reset();
+        Session.ResetGameStatics();
         try
         {
             // The scene is left unfinished so DataController is found without waking up.
