@@ -211,13 +211,13 @@ public class GameState
     /// </summary>
     public GameState()
     {
-        MeatUnits = NewMeatUnits();
+        MeatUnits = NewItems<MEAT_UNIT_TYPE, MeatUnitItem>(NewMeatUnit);
         LarvaeUnits = NewLarvaeUnits();
-        TerritoryUnits = NewTerritoryUnits();
-        EnergyUnits = NewEnergyUnits();
-        MutationUnits = NewMutationUnits();
+        TerritoryUnits = NewItems<TERRITORY_UNIT_TYPE, TerritoryUnitItem>(NewTerritoryUnit);
+        EnergyUnits = NewItems<ENERGY_UNIT_TYPE, EnergyUnitItem>(NewEnergyUnit);
+        MutationUnits = NewItems<MUTATION_UNIT_TYPE, MutationUnitItem>(NewMutationUnit);
         InvasionUnits = NewInvasionUnits();
-        ElixirItems = NewElixirItems();
+        ElixirItems = NewItems<ELIXIR_TYPE, ElixirItem>(t => new ElixirItem(t));
         AchievementItems = NewAchievementItems();
 
         PlayerStats = new PlayerStatList();
@@ -247,16 +247,6 @@ public class GameState
         UpdateDerivedValues();
     }
 
-    static List<MeatUnitItem> NewMeatUnits()
-    {
-        List<MeatUnitItem> list = new List<MeatUnitItem>();
-        foreach (MEAT_UNIT_TYPE t in SortedValues<MEAT_UNIT_TYPE>())
-        {
-            list.Add(NewMeatUnit(t));
-        }
-        return list;
-    }
-
     static MeatUnitItem NewMeatUnit(MEAT_UNIT_TYPE t)
     {
         // MEAT is the resource itself and has no upgrades; every tier above it has Twins and Faster.
@@ -283,16 +273,6 @@ public class GameState
         return new LarvaeUnitItem(t);
     }
 
-    static List<TerritoryUnitItem> NewTerritoryUnits()
-    {
-        List<TerritoryUnitItem> list = new List<TerritoryUnitItem>();
-        foreach (TERRITORY_UNIT_TYPE t in SortedValues<TERRITORY_UNIT_TYPE>())
-        {
-            list.Add(NewTerritoryUnit(t));
-        }
-        return list;
-    }
-
     static TerritoryUnitItem NewTerritoryUnit(TERRITORY_UNIT_TYPE t)
     {
         // TERRITORY is the resource itself and has no upgrades; the units have Twins and Empower.
@@ -301,16 +281,6 @@ public class GameState
             return new TerritoryUnitItem(t, null, null, Constants.STARTING_TERRITORY);
         }
         return new TerritoryUnitItem(t, new UpgradeItem(UPGRADE_TYPE.TWINS), new UpgradeItem(UPGRADE_TYPE.EMPOWER));
-    }
-
-    static List<EnergyUnitItem> NewEnergyUnits()
-    {
-        List<EnergyUnitItem> list = new List<EnergyUnitItem>();
-        foreach (ENERGY_UNIT_TYPE t in SortedValues<ENERGY_UNIT_TYPE>())
-        {
-            list.Add(NewEnergyUnit(t));
-        }
-        return list;
     }
 
     static EnergyUnitItem NewEnergyUnit(ENERGY_UNIT_TYPE t)
@@ -324,16 +294,6 @@ public class GameState
             default:
                 return new EnergyUnitItem(t);
         }
-    }
-
-    static List<MutationUnitItem> NewMutationUnits()
-    {
-        List<MutationUnitItem> list = new List<MutationUnitItem>();
-        foreach (MUTATION_UNIT_TYPE t in SortedValues<MUTATION_UNIT_TYPE>())
-        {
-            list.Add(NewMutationUnit(t));
-        }
-        return list;
     }
 
     static MutationUnitItem NewMutationUnit(MUTATION_UNIT_TYPE t)
@@ -356,16 +316,6 @@ public class GameState
         return list;
     }
 
-    static List<ElixirItem> NewElixirItems()
-    {
-        List<ElixirItem> list = new List<ElixirItem>();
-        foreach (ELIXIR_TYPE t in SortedValues<ELIXIR_TYPE>())
-        {
-            list.Add(new ElixirItem(t));
-        }
-        return list;
-    }
-
     static List<AchievementItem> NewAchievementItems()
     {
         List<AchievementItem> list = new List<AchievementItem>();
@@ -382,6 +332,12 @@ public class GameState
     /// <summary>
     /// The distinct values of an enum in ascending order (aliases appear once).
     /// </summary>
+    // One new item per value of the enum, in the order of its numbers.
+    static List<I> NewItems<E, I>(Func<E, I> make) where E : struct, Enum
+    {
+        return SortedValues<E>().Select(make).ToList();
+    }
+
     static List<T> SortedValues<T>() where T : struct, Enum
     {
         return Enum.GetValues(typeof(T)).Cast<T>().Distinct().OrderBy(v => Convert.ToInt64(v)).ToList();
@@ -960,16 +916,16 @@ public class GameState
         // stay.
         Quad crystals = Crystal.Count;
 
-        List<MeatUnitItem> meat = NewMeatUnits();
+        List<MeatUnitItem> meat = NewItems<MEAT_UNIT_TYPE, MeatUnitItem>(NewMeatUnit);
         foreach (MeatUnitItem m in meat) KeepLooks(m, MeatUnits.Find(i => i.UnitType == m.UnitType));
 
         List<LarvaeUnitItem> larvae = NewLarvaeUnits();
         foreach (LarvaeUnitItem l in larvae) KeepLooks(l, LarvaeUnits.Find(i => i.UnitType == l.UnitType));
 
-        List<TerritoryUnitItem> territory = NewTerritoryUnits();
+        List<TerritoryUnitItem> territory = NewItems<TERRITORY_UNIT_TYPE, TerritoryUnitItem>(NewTerritoryUnit);
         foreach (TerritoryUnitItem t in territory) KeepLooks(t, TerritoryUnits.Find(i => i.UnitType == t.UnitType));
 
-        List<EnergyUnitItem> energy = NewEnergyUnits();
+        List<EnergyUnitItem> energy = NewItems<ENERGY_UNIT_TYPE, EnergyUnitItem>(NewEnergyUnit);
         foreach (EnergyUnitItem e in energy) KeepLooks(e, EnergyUnits.Find(i => i.UnitType == e.UnitType));
 
         MeatUnits = meat;
