@@ -144,6 +144,9 @@ namespace UnityEngine
         public Component GetComponentInParent(Type type) { return GetComponentInParent(type, true); }
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
+            // A component that is there comes first; a placeholder makes a blank one only when no parent has one.
+            foreach (var c in GetComponentsInParent<Component>(includeInactive))
+                if (type.IsInstanceOfType(c)) return c;
             for (Transform t = transformCore; t != null; t = t.parentCore)
             {
                 if (!includeInactive && !t.gameObjectCore.activeInHierarchy) continue;
