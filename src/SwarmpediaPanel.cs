@@ -59,9 +59,12 @@ public class SwarmpediaPanel : CloseablePanel
             
             var swarmpediaData = GameData.SwarmpediaItems.FindAll(i => i.Section == section);
             var itemIndex = 0;
+            var collapsed = PlayerPrefs.GetInt(CollapsePrefKeyForSection(section), 0) == 1;
             
             foreach (var sd in swarmpediaData)
             {
+                if (collapsed && !sd.Header)
+                    continue;
                 if (sd.Header)
                 {
                     var header = SwarmpediaHeaderItemControllerPrefab.GetPooledInstance<SwarmpediaHeaderItemController>(ItemsTable.transform);
@@ -69,7 +72,7 @@ public class SwarmpediaPanel : CloseablePanel
                     // 2 item 7 gives "20007", so a name-sorted table keeps data order within a
                     // section.
                     header.name = ((int) section) + itemIndex.ToString("d4");
-                    header.InitWithSwarmpediaItem(sd, this);
+                    header.InitWithSwarmpediaItem(sd, this, collapsed);
                 }
                 else
                 {

@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+public class MenusTests
+{
+    // Opens the game menu's radial and picks its entry (a radial button reads as its icon's name).
+    static void Menu(Play play, string entry)
+    {
+        play.Do("press Menu");
+        play.Do("press " + entry);
+    }
+
+    static bool Shows(Play play, string text) { return play.Screen().Any(l => l.Contains(text)); }
+
+    [Fact]
+    public void TheGameMenuRadialOpensEachPanelAndCloses()
+    {
+        Play play = Play.NewGame();
+        play.Do("press Menu");
+        List<string> radial = play.Screen();
+        foreach (string icon in new[] { "settings", "achievements", "leaderboard", "stats" })
+            Assert.Contains(radial, l => l.StartsWith("button ") && l.EndsWith("[" + icon + "]"));
+
+        play.Do("press settings");
+        Assert.NotNull(play.Label("SelectedNumberFormatLabel"));
+        Assert.DoesNotContain(play.Screen(), l => l.EndsWith("[stats]"));
+    }
+
+    [Fact]
+    public void StatisticsListTheStatsPlayedSoFar()
+    {
+        Play play = Play.NewGame();
+        Menu(play, "stats");
+        Assert.Equal("Statistics", play.Label("PanelTitle"));
+        string text = play.Label("ContentsLabel");
+        Assert.Matches(@"Larvae Spawned: \d+ ", text);
+        Assert.Contains("Total Game Time: ", text);
+        Assert.DoesNotContain("Gold Bugs Captured", text);
+    }
+
+    [Fact]
+    public void AchievementsListShowsProgressAndTheToastOpensIt()
+    {
+        Play play = Play.NewGame();
+        Menu(play, "achievements");
+        Assert.StartsWith("Earned: 0 Total: ", play.Label("AchievementsPanelPrefab(Clone)/ProgressBarLabel"));
+        Assert.Contains(play.Screen(), l => l.EndsWith("TitleLabel: Spawner I"));
+    }
+
+    [Fact]
+    public void LeaderboardsShowThePlayersPostedValueAroundThePlayer()
+    {
+        Play play = Play.NewGame();
+        play.Do("wait 61");
+        Menu(play, "leaderboard");
+        Assert.Equal("Larvae Spawned", play.Label("LeaderboardTitleLabel"));
+        Assert.Equal("Local Player", play.Label("NameLabel"));
+        Assert.True(double.Parse(play.Label("ScoreLabel")) > 0);
+        play.Do("press GoldBugsLeaderboardButton");
+        Assert.Equal("Gold Bugs Captured", play.Label("LeaderboardTitleLabel"));
+    }
+
+    [Fact]
+    public void SettingsChangeTheNotationLanguageAndGraphicsAndAreKeptInTheSave()
+    {
+        Play play = Play.NewGame();
+        play.GS.Meat.Count = 1234567.0;
+        Menu(play, "settings");
+        play.Do("press NumberFormatButton");
+        Assert.Equal("Scientific", play.Label("SelectedNumberFormatLabel"));
+        Assert.Contains("e", play.Label("MEAT/MainLabel"));
+        play.Do("press LanguageButton");
+        Assert.Equal("German", play.Label("SelectedLanguageLabel"));
+        bool tooltips = Shows(play, "TooltipsCheckmark/Caption");
+        play.Do("press TooltipsButton");
+        Assert.NotEqual(tooltips, Shows(play, "TooltipsCheckmark/Caption"));
+        play.Do("call " + "GlobalUIController/GlobalOverlayUI/SettingsPanelPrefab(Clone)/MusicSlider set_value 0.2");
+        play.Do("wait 4");
+
+        Play again = play.Restart();
+        again.Do("wait 12");
+        Assert.Equal((int)NUMBER_FORMAT_NOTATION.SCIENTIFIC, again.GS.GetIntPlayerPref(PLAYER_PREFERENCE.NUMBER_NOTATION));
+        Assert.Equal((int)LANGUAGE.GERMAN, again.GS.GetIntPlayerPref(PLAYER_PREFERENCE.LANGUAGE));
+        Assert.Equal(0.2f, again.GS.GetFloatPlayerPref(PLAYER_PREFERENCE.MUSIC_VOLUME, 0.5f), 3);
+    }
+
+    [Fact]
+    public void ExportThenImportRestoresTheSaveAndAMalformedStringIsRefused()
+    {
+        Play play = Play.NewGame();
+        play.GS.Meat.Count = 5000.0;
+        Menu(play, "settings");
+        play.Do("press Import/Export");
+        play.Do("press Export");
+        string exported = play.Do("clipboard").Single();
+        play.GS.Meat.Count = 1.0;
+
+        play.Do("clipboard not-a-save");
+        List<string> refused = play.Do("press Import");
+        Assert.Contains(refused, l => l.Contains("exception in importing game state"));
+        Assert.Equal(1.0, (double)play.GS.Meat.Count, 1);
+
+        play.Do("clipboard " + exported);
+        play.Do("press Import");
+        Assert.True((double)play.GS.Meat.Count >= 5000.0);
+    }
+
+    [Fact]
+    public void HardResetStartsOverAndKeepsPurchases()
+    {
+        Play play = Play.NewGame();
+        play.GS.Meat.Count = 5000.0;
+        play.GS.PurchaseItems.Add(new PurchaseItem("noads", 1));
+        Menu(play, "settings");
+        play.Do("press Reset Game");
+        play.Do("press RESET");
+        Assert.Equal(100.0, (double)play.GS.Meat.Count, 1);
+        Assert.True(play.GS.PurchaseItemOwned("noads"));
+    }
+
+    [Fact]
+    public void SwarmpediaHeadersCollapseAndTheChoiceIsKept()
+    {
+        Play play = Play.NewGame();
+        play.Do("press Swarmpedia");
+        Assert.True(Shows(play, "ItemTitleLabel: Hatcheries"));
+        play.Do("press Larvae");
+        Assert.False(Shows(play, "ItemTitleLabel: Hatcheries"));
+        play.Do("press CloseButton");
+        play.Do("press Swarmpedia");
+        Assert.False(Shows(play, "ItemTitleLabel: Hatcheries"));
+        play.Do("press Larvae");
+        Assert.True(Shows(play, "ItemTitleLabel: Hatcheries"));
+    }
+
+    [Fact]
+    public void UpdateNotesAndLinksOpen()
+    {
+        Play play = Play.NewGame();
+        Menu(play, "settings");
+        Assert.Contains(play.Do("press Reddit"), l => l.StartsWith("OpenURL: https://www.reddit.com/"));
+        play.Do("press Update Notes");
+        Assert.Contains(play.Screen(), l => l.Contains("ScrollingTextPanelPrefab(Clone)/PanelTitle"));
+    }
+
+    [Fact]
+    public void TheIntroWaitsForConsentAndOffersTheUpdateWhenTheServerIsNewer()
+    {
+        Play play = new Play();
+        Assert.Contains(play.Do("press EULA"), l => l.StartsWith("OpenURL: "));
+        GameServerStandIn.LatestVersion = "99.0.0";
+        play.Do("press AgreeButton");
+        play.Do("wait 8");
+        Assert.Contains(play.Screen(), l => l.EndsWith("/UpdateButton"));
+        Assert.DoesNotContain("returning to game", play.Log);
+        Assert.Contains(play.Do("press UpdateButton"), l => l.StartsWith("OpenURL: market://"));
+    }
+
+    [Fact]
+    public void TheTutorialDialogPagesOn()
+    {
+        Play play = Play.NewGame();
+        string first = play.Label("DialogLabel");
+        play.Do("press PageButton");
+        play.Do("wait 3");
+        Assert.NotEqual(first, play.Label("DialogLabel"));
+    }
+}
