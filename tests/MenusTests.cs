@@ -2,8 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
-public class MenusTests
+public class MenusTests : System.IDisposable
 {
+    // A session's engine and game statics are reset, so tests that run next without a session find none of this one's.
+    public void Dispose() { new Session(System.IO.Path.GetTempPath(), null, _ => { }); }
+
     // Opens the game menu's radial and picks its entry (a radial button reads as its icon's name).
     static void Menu(Play play, string entry)
     {
@@ -149,9 +152,14 @@ public class MenusTests
     {
         Play play = new Play();
         Assert.Contains(play.Do("press EULA"), l => l.StartsWith("OpenURL: "));
+        string latest = GameServerStandIn.LatestVersion;
         GameServerStandIn.LatestVersion = "99.0.0";
-        play.Do("press AgreeButton");
-        play.Do("wait 8");
+        try
+        {
+            play.Do("press AgreeButton");
+            play.Do("wait 8");
+        }
+        finally { GameServerStandIn.LatestVersion = latest; }
         Assert.Contains(play.Screen(), l => l.EndsWith("/UpdateButton"));
         Assert.DoesNotContain("returning to game", play.Log);
         Assert.Contains(play.Do("press UpdateButton"), l => l.StartsWith("OpenURL: market://"));
@@ -165,5 +173,32 @@ public class MenusTests
         play.Do("press PageButton");
         play.Do("wait 3");
         Assert.NotEqual(first, play.Label("DialogLabel"));
+    }
+
+    [Fact]
+    public void ACloudSaveWithMoreProgressCanBeKeptOrLoaded()
+    {
+        Play play = Play.NewGame();
+        play.GS.Crystal.Count = 50.0;
+        Menu(play, "settings");
+        play.Do("press Sync");
+        play.Do("wait 2");
+        Menu(play, "settings");
+        play.Do("press Reset Game");
+        play.Do("press RESET");
+        play.Do("wait 8");
+        Assert.StartsWith("Hello! It looks like you might have a cloud save with more progress", play.Label("ContentsLabel"));
+        play.Do("press Load Cloud");
+        Assert.Equal(50.0, (double)play.GS.Crystal.Count, 1);
+    }
+
+    [Fact]
+    public void TheRatingPromptOpensTheStoreOrContact()
+    {
+        Play play = Play.NewGame();
+        play.Do("call ReviewController TryToShowReviewPrompt");
+        Assert.Contains(play.Do("press Contact Us"), l => l.StartsWith("OpenURL: mailto:"));
+        play.Do("call ReviewController TryToShowReviewPrompt");
+        Assert.Contains(play.Do("press RateButton"), l => l.StartsWith("OpenURL: market://"));
     }
 }
