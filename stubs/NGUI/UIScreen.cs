@@ -95,6 +95,7 @@ public static class UIScreen
 			Debug.LogWarning("UIScreen.Press: " + PathOf(go) + " is " + (go.activeInHierarchy ? "disabled" : "inactive") + "; nothing happens");
 			return;
 		}
+		EngineHost.Tap();
 		GameObject prevPressed = UICamera.pressedObject, prevHovered = UICamera.hoveredObject;
 		UICamera.pressedObject = go;
 		UICamera.hoveredObject = go;

@@ -181,6 +181,7 @@ namespace UnityEngine
         // ---- input ----
 
         public static void PressKey(KeyCode key) { Input.pending.Add(key); }
+        public static void Tap() { Input.pendingTap = true; }
         public static void TypeText(string text) { TouchScreenKeyboard.Type(text); }
 
         // ---- reset ----

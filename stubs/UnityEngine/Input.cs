@@ -1,4 +1,5 @@
-// Stands in for the engine's Input: key presses fed by EngineHost.PressKey (down for one frame); no mouse or touch.
+// Stands in for the engine's Input: key presses fed by EngineHost.PressKey (down for one frame); a tap on the screen
+// (EngineHost.Tap, made by every UIScreen.Press) is mouse button 0 down for one frame, as touches are on a phone.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,6 +8,7 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> pending = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+        internal static bool pendingTap, tapped;
 
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return false; }
@@ -15,7 +17,7 @@ namespace UnityEngine
         public static bool anyKey { get { return down.Count > 0; } }
         public static Vector3 mousePosition { get; set; }
         public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && tapped; }
         public static bool GetMouseButtonUp(int button) { return false; }
         public static int touchCount { get { return 0; } }
         public static bool touchSupported { get { return false; } }
@@ -29,9 +31,11 @@ namespace UnityEngine
             down.Clear();
             foreach (var k in pending) down.Add(k);
             pending.Clear();
+            tapped = pendingTap;
+            pendingTap = false;
         }
 
-        internal static void Reset() { pending.Clear(); down.Clear(); mousePosition = Vector3.zero; }
+        internal static void Reset() { pending.Clear(); down.Clear(); pendingTap = tapped = false; mousePosition = Vector3.zero; }
     }
 
     public enum KeyCode
