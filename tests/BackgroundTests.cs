@@ -227,4 +227,27 @@ public class BackgroundTests
         play.Do("resume");
         Assert.Contains(play.Do("wait 4"), l => l.StartsWith("TapjoyManager.HandleGetCurrencyBalanceResponse"));
     }
+
+    [Fact]
+    public void Rules_TimeAwayIsSplitAtElixirEndsAndPaidOnlyAfterTheIntro()
+    {
+        // An hour away with 100 s of Woohoo (2x larvae) left: 100 s at 2x, the rest at 1x.
+        Play play = RestartWithElixir(Veteran(), ELIXIR_TYPE.WOOHOO, 100);
+        play.Do("pause");
+        double before = Larvae(play);
+        float left = Elixir(play, ELIXIR_TYPE.WOOHOO).Duration;
+        play.Do("clock 1");
+        play.Do("resume");
+        Assert.Equal(0, Elixir(play, ELIXIR_TYPE.WOOHOO).Duration);
+        Assert.InRange(Larvae(play) - before, 3600 + left - 60, 3600 + left + 10);
+
+        // Before the intro dialog is done, time away is not paid.
+        Play fresh = Play.NewGame();
+        fresh.Do("pause");
+        before = Larvae(fresh);
+        fresh.Do("clock 1");
+        fresh.Do("resume");
+        Assert.InRange(Larvae(fresh) - before, 0, 5);
+        Assert.Null(fresh.Label("PanelTitle"));
+    }
 }
