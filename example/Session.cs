@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -28,6 +29,7 @@ public class Session
     };
 
     readonly Action<string> output;
+    readonly string serverClockFile;
     public bool Ended { get; private set; }
 
     public Session(string prefsFolder, string serverUrl, Action<string> output)
@@ -40,6 +42,9 @@ public class Session
         PlayerPrefs.Folder = prefsFolder;
         if (serverUrl == null)
         {
+            serverClockFile = Path.Combine(prefsFolder, "server clock.txt");
+            GameServerStandIn.Offset = File.Exists(serverClockFile)
+                ? new TimeSpan(long.Parse(File.ReadAllText(serverClockFile), CultureInfo.InvariantCulture)) : TimeSpan.Zero;
             GameServerStandIn.LatestVersion = GameScenes.GAME_VERSION;
             serverUrl = GameServerStandIn.BaseUrl ?? GameServerStandIn.Start();
         }
@@ -51,8 +56,8 @@ public class Session
     public void Start()
     {
         EngineHost.LoadScene(GameScenes.SPLASH);
-        for (int i = 0; i < 100 && EngineHost.ActiveScene != GameScenes.GAME; i++) EngineHost.Frame(FRAME);
-        EngineHost.Run(SETTLE, FRAME);
+        for (int i = 0; i < 100 && EngineHost.ActiveScene != GameScenes.GAME; i++) Run(FRAME, FRAME);
+        Run(SETTLE, FRAME);
     }
 
     public void Execute(string line)
@@ -87,7 +92,7 @@ public class Session
             EngineHost.ApplicationPause(false);
             break;
         case "clock":
-            GameServerStandIn.Offset += TimeSpan.FromHours(double.Parse(rest, CultureInfo.InvariantCulture));
+            MoveServerClock(TimeSpan.FromHours(double.Parse(rest, CultureInfo.InvariantCulture)));
             output("server time: " + GameServerStandIn.Now.ToString("u"));
             return;
         case "clipboard":
@@ -107,7 +112,7 @@ public class Session
             foreach (string h in Help) output(h);
             return;
         }
-        EngineHost.Run(SETTLE, FRAME);
+        Run(SETTLE, FRAME);
         if (EngineHost.QuitRequested) Quit();
     }
 
@@ -121,7 +126,25 @@ public class Session
     {
         // Long waits go in longer frames: the game splits long deltas itself.
         float step = seconds > 600 ? 1f : FRAME;
+        Run(seconds, step);
+    }
+
+    // The engine's frames run faster than the machine's clock; the server stand-in's clock moves on with the game's
+    // time, so that it never runs behind what the game has seen (the start keeps it beside the PlayerPrefs, for the
+    // next run).
+    void Run(float seconds, float step)
+    {
+        System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
         EngineHost.Run(seconds, step);
+        if (serverClockFile != null) MoveServerClock(TimeSpan.FromSeconds(seconds) - watch.Elapsed);
+    }
+
+    void MoveServerClock(TimeSpan by)
+    {
+        GameServerStandIn.Offset += by;
+        if (serverClockFile == null) return;
+        Directory.CreateDirectory(Path.GetDirectoryName(serverClockFile));
+        File.WriteAllText(serverClockFile, GameServerStandIn.Offset.Ticks.ToString(CultureInfo.InvariantCulture));
     }
 
     public void Quit()

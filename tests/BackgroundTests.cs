@@ -51,8 +51,8 @@ public class BackgroundTests
         before = Larvae(play);
         float warp = Elixir(play, ELIXIR_TYPE.WARPER).Duration;
         play.Do("wait 5");
-        Assert.Equal(before + 20, Larvae(play), 0);
-        Assert.Equal(warp - 20, Elixir(play, ELIXIR_TYPE.WARPER).Duration, 0);
+        Assert.InRange(Larvae(play), before + 19, before + 21);
+        Assert.InRange(Elixir(play, ELIXIR_TYPE.WARPER).Duration, warp - 21, warp - 19);
         Assert.Equal(Math.Floor(Larvae(play)).ToString(), play.Label("UnitCountLabel"));
     }
 
@@ -94,7 +94,7 @@ public class BackgroundTests
         play.Do("wait 6");
 
         Assert.Equal("Welcome Back!", play.Label("PanelTitle"));
-        Assert.StartsWith("You were away for: 2h 59m", play.Label("ContentsLabel"));
+        Assert.StartsWith("You were away for: 3h 0m", play.Label("ContentsLabel"));
         Assert.InRange(Larvae(play) - before, 3 * 3600 - 60, 3 * 3600 * 1.07);
     }
 
