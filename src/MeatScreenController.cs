@@ -104,8 +104,9 @@ public class MeatScreenController : ScreenController
 
         switch (selectedUnitItem.UnitType)
         {
-            // Endless units cannot be hatched or upgraded. Returning here also skips
+            // Meat and endless units cannot be hatched or upgraded. Returning here also skips
             // ShowHideFasterButton and the hatch button text below.
+            case MEAT_UNIT_TYPE.MEAT:
             case MEAT_UNIT_TYPE.ENDLESS:
                 RemoveActionButtonController(ref MidActionButtonController);
                 RemoveActionButtonController(ref LeftActionButtonController);
@@ -181,7 +182,7 @@ public class MeatScreenController : ScreenController
         {
             sb.Length = 0;
 
-            if (selectedUnitItem.UnitType == MEAT_UNIT_TYPE.ENDLESS)
+            if (selectedUnitItem.UnitType == MEAT_UNIT_TYPE.MEAT)
             {
                 sb.Append("Earning ");
                 sb.Append("[22FF22]");
