@@ -41,10 +41,12 @@ public static partial class Wiring
         {
             Ensure<UISprite>(fade.gameObject);
             Fade(fade, 0f, 1f);
+            fade.duration = 0.2f;
         }
         menu.ShadowTweenScale = MoveTo(menu.ShadowTweenScale, menu.ShadowTweenAlpha.gameObject);
         menu.ShadowTweenScale.from = Vector3.zero;
         menu.ShadowTweenScale.to = Vector3.one;
+        menu.ShadowTweenScale.duration = 0.2f;
         menu.ShadowTweenScale.enabled = false;
         Finished(menu.ShadowTweenAlpha, menu, "ShadowTweenAlphaFinished");
     }
@@ -56,6 +58,7 @@ public static partial class Wiring
         button.TweenPosition = MoveTo(button.TweenPosition, button.gameObject);
         button.TweenScale.from = Vector3.zero;
         button.TweenScale.to = Vector3.one;
+        button.TweenScale.duration = button.TweenPosition.duration = 0.2f;
         button.TweenScale.enabled = false;
         button.TweenPosition.enabled = false;
         button.Button = MoveTo(button.Button, button.gameObject);

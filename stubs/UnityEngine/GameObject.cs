@@ -144,6 +144,13 @@ namespace UnityEngine
         public Component GetComponentInParent(Type type) { return GetComponentInParent(type, true); }
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
+            // One that an object up the chain carries is found before a placeholder is given a blank one.
+            for (Transform t = transformCore; t != null; t = t.parentCore)
+            {
+                if (!includeInactive && !t.gameObjectCore.activeInHierarchy) continue;
+                foreach (var c in t.gameObjectCore.components)
+                    if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+            }
             for (Transform t = transformCore; t != null; t = t.parentCore)
             {
                 if (!includeInactive && !t.gameObjectCore.activeInHierarchy) continue;
