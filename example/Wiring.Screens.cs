@@ -19,6 +19,9 @@ public static partial class Wiring
             Click(Ensure<UIButton>(Child(gui.gameObject, "InfoButton")), gui, "ScreenInfoToggled");
             Click(Ensure<UIButton>(Child(gui.SkinSelectorUI, "SkinButton")), gui, "ToggleUnitSkin");
         }
+        // A screen button's title is on it ("HATCHERIES", "hatch", "TWINS 2", ...).
+        foreach (UnitScreenUIController button in All<UnitScreenUIController>())
+            if (button.TitleLabel != null && button.Button != null) button.TitleLabel.transform.parent = button.Button.transform;
         foreach (BuyQtyController qty in All<BuyQtyController>())
         {
             // The selector is a button whose widget the radial menu takes over and grows while it is open.

@@ -74,7 +74,7 @@ public class ActionButtonController : UnitScreenUIController
     public void ResetCachedCosts()
     {
         cachedBuyQty = new AffordableQty(-1, false);
-        cachedCosts = new AffordableQty[3];
+        cachedCosts = new[] { new AffordableQty(-1, false), new AffordableQty(-1, false), new AffordableQty(-1, false) };
     }
 
     public void UpdateBuyQtyUI(AffordableQty buyQty)
