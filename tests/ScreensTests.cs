@@ -240,4 +240,89 @@ public class ScreensTests
         play.Do("press TERRITORY/Button");
         Assert.Null(play.Label("LockScreenMessage"));
     }
+
+    [Fact]
+    public void J12_TwinsArePaidInTheParentTierAndHalveTheHatchCost()
+    {
+        Play play = NoTutorial();
+        MeatUnitItem drones = Meat(play, MEAT_UNIT_TYPE.DRONE);
+        Meat(play, MEAT_UNIT_TYPE.QUEEN).Count = 1;
+        play.Do("press MEAT/Button");
+        play.Do("press 001/Button");
+        play.Do("press TWINS");
+        Assert.Equal(1, drones.TwinsUpgrade.Count);
+        Assert.Equal(0, (double)Meat(play, MEAT_UNIT_TYPE.QUEEN).Count, 6);
+        Assert.Equal(2, (double)drones.TwinsMultiplier);
+        Assert.True(Shows(play, "[TWINS 1]"));
+
+        play.GS.Larvae.Count = 5;
+        play.GS.Meat.Count = 50;
+        // The queen made a few drones before it was spent; 5 larvae and 50 meat now hatch 10 more.
+        double before = (double)drones.Count;
+        play.Do("press hatch");
+        Assert.Equal(before + 10, (double)drones.Count, 3);
+    }
+
+    [Fact]
+    public void J13_FasterIsPaidWithTheUnitsOwnCountAndDoublesItsProduction()
+    {
+        Play play = NoTutorial();
+        play.Do("press MEAT/Button");
+        MeatUnitItem drones = Meat(play, MEAT_UNIT_TYPE.DRONE);
+        drones.Count = 1000;
+        play.Do("press 001/Button");
+        Assert.True(Shows(play, "[FASTER]"));
+        play.Do("press FASTER");
+        int levels = drones.FasterUpgrade.Count;
+        Assert.True(levels >= 1);
+        Assert.True((double)drones.Count < 1000);
+        Assert.Equal(Math.Pow(2, levels), (double)drones.FasterMultiplier);
+        Assert.True(Shows(play, "[FASTER " + levels + "]"));
+    }
+
+    [Fact]
+    public void CustomQuantitiesReadNumbersPercentagesExponentsSuffixesAndUpTo_AndRefuseMalformedOnes()
+    {
+        Play play = NoTutorial();
+        play.Do("press MEAT/Button");
+        play.Do("press 001/Button");
+        play.GS.Larvae.Count = 1000;
+        play.GS.Meat.Count = 1e6;
+
+        TypeQty(play, "500");
+        Assert.Equal("500", play.Label("BuyQtyLabel"));
+        Assert.Equal("+500", play.Label("BuyQuantityLabel"));
+        TypeQty(play, "5%");
+        Assert.Equal("5%", play.Label("BuyQtyLabel"));
+        Assert.Equal("+50", play.Label("BuyQuantityLabel"));
+        TypeQty(play, "3k");
+        Assert.Equal("3K", play.Label("BuyQtyLabel"));
+        TypeQty(play, "1e30");
+        Assert.Equal(BUY_QTY_PREFERENCE.CUSTOM_INTEGER, play.GS.ScreenButtonsBuyQtyInfo[22].SelectedBuyQtyPreference);
+        Assert.Equal(1e30, (double)play.GS.ScreenButtonsBuyQtyInfo[22].SelectedQty, 6);
+        TypeQty(play, "@100");
+        Assert.Equal("@100", play.Label("BuyQtyLabel"));
+        Assert.Equal("+100", play.Label("BuyQuantityLabel"));
+
+        // A malformed entry falls back to 100%.
+        TypeQty(play, "1,5x");
+        Assert.Equal("100%", play.Label("BuyQtyLabel"));
+        Assert.Equal(BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, play.GS.ScreenButtonsBuyQtyInfo[22].SelectedBuyQtyPreference);
+
+        // The radial menu's last entry offers the last custom quantity.
+        play.Do("press BuyQtyController");
+        Assert.True(Shows(play, "[100% | Custom: /  /]"));
+    }
+
+    [Fact]
+    public void TradeQuantityIsDisabledWhileATutorialDialogRuns()
+    {
+        Play play = Play.NewGame();
+        play.Do("press PageButton");
+        play.Do("press MEAT/Button");
+        play.Do("press 001/Button");
+        play.Do("press BuyQtyController");
+        Assert.True(Shows(play, "Trade Quantity Disabled"));
+        Assert.False(Shows(play, "Set / Custom / Qty"));
+    }
 }
