@@ -266,13 +266,13 @@ public class EnergyUnitItem : UnitItem, ISerializable
     {
         switch (UnitType)
         {
-                case ENERGY_UNIT_TYPE.ENERGY:
+                case ENERGY_UNIT_TYPE.NEXUS:
                     // While the conduit elixir's Duration is above zero, the rate is multiplied by
                     // its ElixirBenefit.
                     SingleProductionPerSecond = 0.05f; // 5% Energy
                     if (ElixirItem.Duration > 0) SingleProductionPerSecond *= ElixirItem.ElixirData.ElixirBenefit;
                     break;
-                case ENERGY_UNIT_TYPE.NEXUS:
+                case ENERGY_UNIT_TYPE.ENERGY:
                     SingleProductionPerSecond = 0;
                     break;
                 case ENERGY_UNIT_TYPE.CRYSTAL:
@@ -302,7 +302,6 @@ public class EnergyUnitItem : UnitItem, ISerializable
                     TotalProductionPerSecond *= (1f - GS.HFLDrain);
                     break;
                 case ENERGY_UNIT_TYPE.NEXUS:
-                    // Nexus single production is always 0, so this total is also 0.
                     TotalProductionPerSecond = SingleProductionPerSecond * Count;
                     break;
                 case ENERGY_UNIT_TYPE.CRYSTAL:

@@ -140,10 +140,8 @@ public class TerritoryUnitItem : UnitItem, ISerializable
         {
             if (_elixirItem == null)
             {
-                // Only the territory unit has an elixir; others stay null and are looked up again
-                // on every access.
-                if (UnitType == TERRITORY_UNIT_TYPE.TERRITORY)
-                    _elixirItem = GS.ElixirItems.Find(i => i.ElixirType == ELIXIR_TYPE.RAGE);
+                // Every territory unit has the rage elixir, which multiplies territory production.
+                _elixirItem = GS.ElixirItems.Find(i => i.ElixirType == ELIXIR_TYPE.RAGE);
             }
 
             return _elixirItem;

@@ -144,6 +144,11 @@ namespace UnityEngine
         public Component GetComponentInParent(Type type) { return GetComponentInParent(type, true); }
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
+            // A component the chain carries comes first; only then does a placeholder make a blank one.
+            for (Transform t = transformCore; t != null; t = t.parentCore)
+                if (includeInactive || t.gameObjectCore.activeInHierarchy)
+                    foreach (var c in t.gameObjectCore.components)
+                        if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             for (Transform t = transformCore; t != null; t = t.parentCore)
             {
                 if (!includeInactive && !t.gameObjectCore.activeInHierarchy) continue;
