@@ -38,6 +38,8 @@ public static partial class Wiring
     static void WireTerritoryEnergy()
     {
         // A screen's action buttons are taken from the pool as it shows its items: none is there in the scene.
+        foreach (string field in new[] { "Left", "Mid", "Right" })
+            EngineHost.NoPlaceholder.Add("ScreenController." + field + "ActionButtonController");
         foreach (ScreenController screen in All<ScreenController>())
             screen.LeftActionButtonController = screen.MidActionButtonController = screen.RightActionButtonController = null;
         foreach (ConfirmActionPanel panel in All<ConfirmActionPanel>())

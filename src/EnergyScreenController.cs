@@ -1098,7 +1098,7 @@ public class EnergyScreenController : ScreenController {
                     }
                     // Swarmwarp benefit is a number of seconds, handed to the game clock as a
                     // float.
-                    Singleton<GameController>.Instance.AddGameTime((float)(double)gained);
+                    Singleton<GameController>.Instance.AddGameTime((float)(double)gained, true);
                     break;
                 }
                 case ENERGY_UNIT_TYPE.MEAT_RUSH: {
