@@ -1,0 +1,261 @@
+using System.Linq;
+using Quadruple;
+using Xunit;
+
+public class MutationInvasionTests
+{
+    // A new game whose tutorial is behind it, as in a run far along.
+    static Play Far()
+    {
+        Play play = new Play();
+        foreach (DIALOG_SEQUENCE d in System.Enum.GetValues(typeof(DIALOG_SEQUENCE)))
+        {
+            if (!play.GS.DialogsStarted.Contains((int)d)) play.GS.DialogsStarted.Add((int)d);
+            if (!play.GS.DialogsFinished.Contains((int)d)) play.GS.DialogsFinished.Add((int)d);
+        }
+        play.Do("press AgreeButton");
+        play.Do("wait 12");
+        return play;
+    }
+
+    static MutationUnitItem Mutation(Play play, MUTATION_UNIT_TYPE t) { return play.GS.MutationUnits.Find(i => i.UnitType == t); }
+
+    // A run after one ascension, with that much active mutagen, on the mutation screen.
+    static Play Ascended(double mutagen)
+    {
+        Play play = Far();
+        play.GS.Mutagen.AscensionUpgrade.Count = 1;
+        play.GS.Mutagen.Count = mutagen;
+        play.GS.CheckScreenUnlockStates();
+        play.GS.UpdateAscensionCost();
+        play.Do("press MUTAGEN/Button");
+        return play;
+    }
+
+    // A run after two ascensions, with crystals, on the invasion screen.
+    static Play Invasions(double crystals = 100)
+    {
+        Play play = Far();
+        play.GS.Mutagen.AscensionUpgrade.Count = 2;
+        play.GS.CheckScreenUnlockStates();
+        play.GS.Crystal.Count = crystals;
+        play.Do("press INVASION/Button");
+        return play;
+    }
+
+    static Play Challenged()
+    {
+        Play play = Invasions();
+        play.Do("press 001/Button");
+        play.Do("press CHALLENGE!");
+        play.Do("press ConfirmButton");
+        return play;
+    }
+
+    [Fact]
+    public void J24_ActivatingAMutationTakesItsMutagen()
+    {
+        Play play = Ascended(1500);
+        play.Do("press 003/Button");
+        Assert.Equal("Drone Mutation", play.Label("ScreenTitleLabel"));
+        play.Do("press Activate");
+
+        Assert.True(Mutation(play, MUTATION_UNIT_TYPE.MUTATION_DRONE).Active);
+        Assert.Equal(500, (double)play.GS.Mutagen.Count);
+        Assert.Contains("Upgrade", play.Screen().Single(l => l.Contains("/Button [")));
+    }
+
+    [Fact]
+    public void J25_UpgradingAMutationInvestsMutagen()
+    {
+        Play play = Ascended(2000);
+        play.Do("press 003/Button");
+        play.Do("press Activate");
+        play.Do("press Upgrade");
+
+        double invested = (double)Mutation(play, MUTATION_UNIT_TYPE.MUTATION_DRONE).Count;
+        Assert.True(invested > 0);
+        Assert.Equal(1000 - invested, (double)play.GS.Mutagen.Count);
+        Assert.Contains("mutagen invested in Drone Mutation", play.Label("ScreenInfoLabel"));
+    }
+
+    [Fact]
+    public void J26_RespecRefundsTheMutagenForTenCrystalsAfterTheConfirm()
+    {
+        Play play = Ascended(2000);
+        play.Do("press 003/Button");
+        play.Do("press Activate");
+        play.Do("press Upgrade");
+        play.Do("press 000/Button");
+        play.GS.Crystal.Count = 15;
+        play.Do("press Respec");
+        Assert.Equal("Respec Mutagen", play.Label("PanelTitle"));
+        play.Do("press ConfirmButton");
+
+        Assert.False(Mutation(play, MUTATION_UNIT_TYPE.MUTATION_DRONE).Active);
+        Assert.Equal(2000, (double)play.GS.Mutagen.Count);
+        Assert.Equal(5, (double)play.GS.Crystal.Count);
+        Assert.Equal(0, (double)play.GS.CachedTotalMutagenSpent);
+
+        // Without ten crystals a respec changes nothing.
+        play.Do("press 003/Button");
+        play.Do("press Activate");
+        play.Do("press 000/Button");
+        play.GS.Crystal.Count = 5;
+        play.Do("press Respec");
+        play.Do("press ConfirmButton");
+        Assert.True(Mutation(play, MUTATION_UNIT_TYPE.MUTATION_DRONE).Active);
+        Assert.Equal(5, (double)play.GS.Crystal.Count);
+    }
+
+    [Fact]
+    public void J27_AscendingActivatesTheDormantMutagenAndRestartsTheRun()
+    {
+        Play play = Far();
+        Mutation(play, MUTATION_UNIT_TYPE.MUTAGEN_INACTIVE).Count = 1000;
+        play.GS.CheckScreenUnlockStates();
+        play.Do("press MUTAGEN/Button");
+        play.Do("press Ascension");
+        Assert.Null(play.Label("PanelTitle"));  // not enough rocket fuel: nothing opens
+
+        play.GS.AdjustRocketFuel((double)play.GS.AscensionCost);
+        play.GS.Crystal.Count = 7;
+        play.GS.Meat.Count = 5000;
+        play.Do("press Ascension");
+        Assert.Equal("Ascension", play.Label("PanelTitle"));
+        play.Do("press Ascend");
+        play.Do("wait 3");
+
+        Assert.Equal(1000, (double)play.GS.Mutagen.Count);
+        Assert.Equal(0, (double)Mutation(play, MUTATION_UNIT_TYPE.MUTAGEN_INACTIVE).Count);
+        Assert.Equal(1, play.GS.Mutagen.AscensionUpgrade.Count);
+        Assert.Equal(0, (double)play.GS.RocketFuel);
+        Assert.True(play.GS.Crystal.Count >= 7);
+        Assert.True(play.GS.Meat.Count < 5000);
+        Assert.Contains(play.Screen(), l => l.EndsWith("/UnitNameLabel: Drone Mutation"));
+        Assert.Equal("Ascension II", play.Label("TitleLabel"));
+        Assert.False(play.GS.InvasionScreenUnlocked);
+    }
+
+    [Fact]
+    public void TheSecondAscensionUnlocksTheInvasionScreenAndCostsMoreFuel()
+    {
+        Play play = Ascended(0);
+        Quad first = GameState.AscensionCostForAscensions(0);
+        Assert.True(play.GS.AscensionCost > first);
+        play.GS.AdjustRocketFuel((double)play.GS.AscensionCost);
+        play.Do("press Ascension");
+        play.Do("press Ascend");
+        play.Do("wait 2");
+
+        Assert.True(play.GS.InvasionScreenUnlocked);
+        play.Do("press INVASION/Button");
+        Assert.Equal("HFL: OFFLINE", play.Label("ScreenUnitCountLabel"));
+        Assert.Contains(play.Screen(), l => l.EndsWith("/UnitNameLabel: Larvos"));
+    }
+
+    [Fact]
+    public void J28_J29_AChallengeStartsTheTimerAndArmyAndARetreatClearsThem()
+    {
+        Play play = Challenged();
+
+        Assert.Equal(INVASION_UNIT_TYPE.LARVA, play.GS.ActiveInvasionUnitType);
+        Assert.Equal(20, (double)play.GS.ActiveInvasionUnit.Count);
+        Assert.True(play.GS.InvasionTimeRemaining > 172000f);
+        Assert.Equal("20/20 invaders remaining", play.Label("ScreenUnitCountLabel"));
+        play.Do("wait 5");
+        Assert.Contains(play.Screen(), l => l.EndsWith("/BugButton"));
+
+        play.Do("press RETREAT");
+        play.Do("press ConfirmButton");
+        Assert.Equal(INVASION_UNIT_TYPE.NONE, play.GS.ActiveInvasionUnitType);
+        Assert.Equal(0f, (float)play.GS.InvasionTimeRemaining);
+        Assert.Contains(play.Screen(), l => l.Contains("[CHALLENGE!]"));
+    }
+
+    [Fact]
+    public void J30_J32_AWarCryAdBringsInvadersAndTappingTheLastDefeatsTheSwarmLord()
+    {
+        Play play = Challenged();
+        play.GS.ActiveInvasionUnit.Count = 1;
+        play.Do("press WarCryButtonControllerPrefab(Clone)/Button");
+        play.Do("press Watch Ad");
+        play.Do("wait 3");
+        Assert.True(play.GS.WarCryTimeRemaining > 28000f);
+        play.Do("press BugButton");
+
+        InvasionUnitItem larvos = play.GS.InvasionUnits.Find(i => i.UnitType == INVASION_UNIT_TYPE.LARVA);
+        Assert.Equal(0, (double)larvos.Count);
+        Assert.Equal(1, larvos.DefeatedOrUpgradedCount);
+        Assert.Contains(play.Screen(), l => l.Contains("[LOOT!]"));
+        Assert.Contains("2x Larvae production: Earned", play.Label("ScreenInfoLabel"));
+    }
+
+    [Fact]
+    public void J31_EnergyShortensTheWarCryCooldown()
+    {
+        Play play = Challenged();
+        play.GS.WarCryTimeRemaining = 1000f;
+        play.GS.Energy.Count = 400;
+        play.Do("wait 1");
+        play.Do("press WarCryButtonControllerPrefab(Clone)/Button");
+        Assert.Equal("SPEED UP!", play.Label("PanelTitle"));
+        play.Do("press ConfirmButton");
+
+        Assert.True(play.GS.Energy.Count < 400);
+        double spent = 400 - (double)play.GS.Energy.Count;
+        Assert.InRange((float)play.GS.WarCryTimeRemaining, 990f - spent / 2 - 5, 1000f - spent / 2);
+    }
+
+    [Fact]
+    public void J33_LootingADefeatedSwarmLordGivesShardsAndEndsTheChallenge()
+    {
+        Play play = Challenged();
+        play.GS.ActiveInvasionUnit.Count = 1;
+        play.Do("press WarCryButtonControllerPrefab(Clone)/Button");
+        play.Do("press Watch Ad");
+        play.Do("wait 3");
+        play.Do("press BugButton");
+        double shards = play.GS.Larvae.Shards;
+        play.Do("press LOOT!");
+
+        Assert.Equal(INVASION_UNIT_TYPE.NONE, play.GS.ActiveInvasionUnitType);
+        Assert.True(play.GS.Larvae.Shards > shards);
+        Assert.Contains(play.Screen(), l => l.Contains("[CHALLENGE!]"));
+    }
+
+    [Fact]
+    public void J34_J36_TheHFLIsActivatedWithCrystalsThenFusedAndThawed()
+    {
+        Play play = Invasions(300);
+        int cost = play.GS.CostToUpgradeHFL;
+        play.Do("press HFL");
+        play.Do("press ConfirmButton");
+        play.Do("wait 1");
+
+        Assert.Equal(1, play.GS.HFLLevel);
+        Assert.Equal(300 - cost, (double)play.GS.Crystal.Count);
+        Assert.Equal("HFL: ONLINE", play.Label("ScreenUnitCountLabel"));
+
+        Quad cap = play.GS.HFL.CachedUnitCap;
+        double crystals = (double)play.GS.Crystal.Count;
+        play.GS.ScreenButtonsBuyQtyInfo[GameState.BuyQtyKey(RESOURCE_TYPE.INVASION, SCREEN_BUTTON_POSITION.LEFT)].SelectedQty = 25;
+        // (The fuse and thaw buttons show once the HFL is selected again: the upgrade's delayed rebuild doesn't add them.)
+        play.Do("press 001/Button");
+        play.Do("press 0/Button");
+        play.Do("press Fuse");
+        play.Do("press ConfirmButton");
+        double fused = crystals - (double)play.GS.Crystal.Count;
+        Assert.True(fused > 0);
+        Assert.Equal((double)cap + 20 * fused, (double)play.GS.HFL.CachedUnitCap);
+
+        crystals = (double)play.GS.Crystal.Count;
+        Quad charge = play.GS.HFL.Count;
+        play.GS.ScreenButtonsBuyQtyInfo[GameState.BuyQtyKey(RESOURCE_TYPE.INVASION, SCREEN_BUTTON_POSITION.RIGHT)].SelectedQty = 100;
+        play.Do("press Thaw");
+        play.Do("press ConfirmButton");
+        double thawed = crystals - (double)play.GS.Crystal.Count;
+        Assert.True(thawed > 0);
+        Assert.True(play.GS.HFL.Count >= charge + 500 * thawed);
+    }
+}
