@@ -27,7 +27,8 @@ public static partial class Wiring
             {
                 NewButton(gui.CrystalUI, "CrystalShopButton", iap, "OpenCrystalShop");
                 NewButton(gui.ShardsUI, "ShardShopButton", iap, "OpenShardShop");
-                Click(gui.ShopButton, iap, "OpenShop");
+                // The shop button opens the shop at its default area (the inspector passes the argument).
+                if (gui.ShopButton != null) gui.ShopButton.onClick.Add(new EventDelegate(() => iap.OpenShop()));
             }
         }
         foreach (GoldBugController bug in All<GoldBugController>())
@@ -70,8 +71,10 @@ public static partial class Wiring
         }
         foreach (ElixirRadialMenuButtonController button in All<ElixirRadialMenuButtonController>())
         {
-            // The radial buttons' press runs their callback (once, if the shared radial wiring has not done it).
-            if (button.Button != null && !button.Button.onClick.Any(d => d.methodName == "ExecuteCallback"))
+            // A radial button is the button itself (the elixir's callback looks for it from the pressed button);
+            // its press runs the callback (once, if the shared radial wiring has not wired it already).
+            button.Button = MoveTo(button.Button, button.gameObject);
+            if (!button.Button.onClick.Any(d => d.methodName == "ExecuteCallback"))
                 Click(button.Button, button, "ExecuteCallback");
         }
     }
