@@ -34,6 +34,9 @@ public class ShopTests
         ForgetStore();
         Play play = new Play(copy);
         play.Do("wait 12");
+        // Time has passed since the save was made: the welcome-back panel may greet the player.
+        if (play.Screen().Any(l => l.EndsWith("OfflineEarningsPanelPrefab(Clone)/CloseButton")))
+            play.Do("press OfflineEarningsPanelPrefab(Clone)/CloseButton");
         return play;
     }
 
@@ -78,6 +81,8 @@ public class ShopTests
     {
         return line.Substring(7).Split(new[] { " [" }, StringSplitOptions.None)[0].Replace(" (disabled)", "");
     }
+
+    static double PerSecond(string label) { return double.Parse(label.Replace("/s", ""), System.Globalization.CultureInfo.InvariantCulture); }
 
     static bool Shows(Play play, string text) { return play.Screen().Any(l => l.Contains(text)); }
 
@@ -163,6 +168,7 @@ public class ShopTests
         Play play = FarAlong();
         ElixirItem woohoo = play.GS.ElixirItems.Find(e => e.ElixirType == ELIXIR_TYPE.WOOHOO);
         Assert.Equal("1", play.Label("ElixirCountLabel"));
+        double rate = PerSecond(play.Label("SubLabel"));              // the larvae's, in the lower menu
 
         play.Do("press ElixirsMenuButton");
         play.Do("press " + RadialButton(play));                                   // the first is Woohoo
@@ -174,7 +180,7 @@ public class ShopTests
         float before = woohoo.Duration;
         play.Do("wait 5");
         Assert.InRange(before - woohoo.Duration, 4.5f, 6.5f);
-        Assert.Contains("2 Larvae per second", play.Label("ScreenInfoLabel"));
+        Assert.InRange(PerSecond(play.Label("SubLabel")) / rate, 1.95, 2.05);
 
         play.Do("press ElixirsMenuButton");
         play.Do("press " + RadialButton(play));
@@ -252,6 +258,7 @@ public class ShopTests
         Assert.Equal(300, (int)(double)play.GS.Crystal.Count);
         Assert.Equal(elixirs.Select(c => c + 5), play.GS.ElixirItems.Select(e => e.Count));
         Assert.True(play.GS.PurchaseItemOwned(NO_ADS));
+        play.Do("wait 1");
         Assert.False(Shows(play, "No Video Ads/BuyButton"));          // single use: gone from the shop
 
         Buy(play, "1. 0003Crystalline King", "com.britelix.swarmsimulator.packcrystallineking2");
@@ -270,11 +277,15 @@ public class ShopTests
         Assert.Contains("Tapjoy: purchase tracked: Bag of Crystals 0.99 USD", play.Log);
 
         // The no-ads pack's effects: a gold bug pays three rolls at once, without an ad.
+        play.Do("press ShopPanelPrefab(Clone)/CloseButton");
         CatchGoldBug(play);
+        int loot = Loot(play.GS);
         CatchGoldBug(play);
         Assert.DoesNotContain(play.Screen(), l => l.Contains("GoldBugConfirmPanel"));
         Assert.Equal(0, AdsStandIn.AdsShown);
+        Assert.InRange(Loot(play.GS) - loot, 3, 9);
         // The shard doubler's: a shard bought counts twice.
+        play.Do("press ShopButton");
         play.Do("press ShardsButton");
         play.Do("wait 1");
         int shards = Shards(play.GS);
@@ -328,5 +339,58 @@ public class ShopTests
         Assert.InRange((double)play.GS.Larvae.Count - larvae, offline * 0.95, offline);
         Assert.True(Shows(play, "All offline earnings doubled."));
         Assert.DoesNotContain(play.Screen(), l => l.Contains("OfflineEarningsPanelPrefab(Clone)/ContentsLabel"));
+    }
+
+    // The rules under the jobs.
+
+    [Fact]
+    public void AGoldBugsLootRollsAreMostlyOneToThreeCrystalsElseAnElixirOrAShardAndAnAdTriplesThem()
+    {
+        Play play = FarAlong();
+        GameState gs = play.GS;
+        UnityEngine.Random.InitState(37);
+        int crystalRolls = 0, elixirRolls = 0, shardRolls = 0;
+        for (int i = 0; i < 400; i++)
+        {
+            int c = (int)(double)gs.Crystal.Count, e = gs.ElixirItems.Sum(x => x.Count), sh = Shards(gs);
+            GameController.Instance.GrantGoldBugReward(false);
+            int dc = (int)(double)gs.Crystal.Count - c, de = gs.ElixirItems.Sum(x => x.Count) - e, ds = Shards(gs) - sh;
+            Assert.Equal(1, (dc > 0 ? 1 : 0) + (de > 0 ? 1 : 0) + (ds > 0 ? 1 : 0));   // one roll, one kind
+            Assert.InRange(dc, 0, 3);
+            Assert.InRange(de + ds, 0, 1);
+            if (dc > 0) crystalRolls++;
+            if (de > 0) elixirRolls++;
+            if (ds > 0) shardRolls++;
+        }
+        Assert.InRange(crystalRolls, 330, 390);                       // 90%
+        Assert.InRange(elixirRolls, 5, 40);                           // 5%
+        Assert.InRange(shardRolls, 5, 40);                            // 5%
+
+        int loot = Loot(gs);
+        GameController.Instance.GrantGoldBugReward(true);
+        Assert.InRange(Loot(gs) - loot, 3, 9);
+    }
+
+    [Fact]
+    public void GoldBugsSpawnOnlyWithinTheDailyCapWhichResetsEachServerDayAndGrowsWithTheScarabKing()
+    {
+        Play play = FarAlong();
+        DateTime now = GameController.Instance.CurrentServerTime();
+        for (int i = 0; i < 10; i++) play.GS.AdsWatched.Add(now);
+        play.GS.TimeToNextGoldBug = 0.5f;
+        play.Do("wait 2");
+        Assert.DoesNotContain(play.Screen(), l => l.EndsWith("/BugButton"));   // 10 caught today: none more
+        Assert.InRange(play.GS.TimeToNextGoldBug, 40, 135);          // a new delay is rolled
+
+        play.GS.GoldBugUpgrades[(int)GOLD_BUG_UPGRADE.SCARAB_KING] = 1;
+        CatchGoldBug(play);                                           // the 11th
+        Assert.Equal(11, play.GS.AdsWatched.Count);
+        play.GS.TimeToNextGoldBug = 0.5f;
+        play.Do("wait 2");
+        Assert.DoesNotContain(play.Screen(), l => l.EndsWith("/BugButton"));
+
+        for (int i = 0; i < play.GS.AdsWatched.Count; i++) play.GS.AdsWatched[i] = now.AddDays(-1);
+        CatchGoldBug(play);                                           // yesterday's are forgotten
+        Assert.Single(play.GS.AdsWatched);
     }
 }
