@@ -84,6 +84,10 @@ public static class GameScenes
     public static readonly string[] EMPTY_IN_SCENE = {
         "TutorialController.DialogController",
         "GoldBugConfirmPanel.GoldBugController",
+        // A screen's action buttons are taken from the pool as it shows its items.
+        "ScreenController.LeftActionButtonController",
+        "ScreenController.MidActionButtonController",
+        "ScreenController.RightActionButtonController",
     };
 
     static GameObject Child(GameObject parent, string name)

@@ -8,25 +8,17 @@ using UnityEngine;
 
 public static partial class Wiring
 {
-    // A button on a new child object of that parent, pressing the target's method.
-    static UIButton NewButton(GameObject parent, string name, MonoBehaviour target, string method)
-    {
-        UIButton button = Ensure<UIButton>(Child(parent, name));
-        Click(button, target, method);
-        return button;
-    }
-
     static void WireShopGoldBugs()
     {
         foreach (GlobalUIController gui in All<GlobalUIController>())
         {
             // The gold bug HUD opens the upgrades; the crystal and shard HUDs and the shop button open the shop.
-            NewButton(gui.GoldBugUI, "GoldBugUpgradesButton", gui, "OpenGoldBugUpgradesUI");
+            NewButton(gui.GoldBugUI, "GoldBugUpgradesButton", null, gui, "OpenGoldBugUpgradesUI");
             IAPController iap = All<IAPController>().FirstOrDefault();
             if (iap != null)
             {
-                NewButton(gui.CrystalUI, "CrystalShopButton", iap, "OpenCrystalShop");
-                NewButton(gui.ShardsUI, "ShardShopButton", iap, "OpenShardShop");
+                NewButton(gui.CrystalUI, "CrystalShopButton", null, iap, "OpenCrystalShop");
+                NewButton(gui.ShardsUI, "ShardShopButton", null, iap, "OpenShardShop");
                 // The shop button opens the shop at its default area (the inspector passes the argument).
                 if (gui.ShopButton != null) gui.ShopButton.onClick.Add(new EventDelegate(() => iap.OpenShop()));
             }
@@ -39,9 +31,9 @@ public static partial class Wiring
         }
         foreach (GoldBugConfirmPanel panel in All<GoldBugConfirmPanel>())
         {
-            NewButton(panel.gameObject, "WatchAdButton", panel, "WatchAdButtonPressed");
-            NewButton(panel.gameObject, "GrabLootButton", panel, "GrabLoot");
-            NewButton(panel.gameObject, "OpenShopButton", panel, "OpenShopButtonPressed");
+            NewButton(panel.gameObject, "WatchAdButton", null, panel, "WatchAdButtonPressed");
+            NewButton(panel.gameObject, "GrabLootButton", null, panel, "GrabLoot");
+            NewButton(panel.gameObject, "OpenShopButton", null, panel, "OpenShopButtonPressed");
         }
         foreach (GoldBugUpgradesPanel panel in All<GoldBugUpgradesPanel>())
         {
@@ -68,14 +60,6 @@ public static partial class Wiring
             // The HUD button is a widget in the HUD; the radial menu opens around it.
             Ensure<UIWidget>(menu.ElixirsMenuButton);
             Click(Ensure<UIButton>(menu.ElixirsMenuButton), menu, "OpenRadialMenu");
-        }
-        foreach (ElixirRadialMenuButtonController button in All<ElixirRadialMenuButtonController>())
-        {
-            // A radial button is the button itself (the elixir's callback looks for it from the pressed button);
-            // its press runs the callback (once, if the shared radial wiring has not wired it already).
-            button.Button = MoveTo(button.Button, button.gameObject);
-            if (!button.Button.onClick.Any(d => d.methodName == "ExecuteCallback"))
-                Click(button.Button, button, "ExecuteCallback");
         }
     }
 

@@ -30,6 +30,31 @@ public static partial class Wiring
         if (button != null) button.onClick.Add(new EventDelegate(target, method));
     }
 
+    // A click added once, even if another part of the wiring added the same one.
+    static void ClickOnce(UIButton button, MonoBehaviour target, string method)
+    {
+        if (button != null && !button.onClick.Any(d => d.target == target && d.methodName == method)) Click(button, target, method);
+    }
+
+    // A new button on a child of that parent, with its caption as a child label, pressing the target's method.
+    static UIButton NewButton(GameObject parent, string name, string caption, MonoBehaviour target, string method)
+    {
+        UIButton button = Ensure<UIButton>(Child(parent, name));
+        Ensure<UIWidget>(button.gameObject);
+        if (caption != null) Ensure<UILabel>(Child(button.gameObject, "Label")).text = caption;
+        Click(button, target, method);
+        return button;
+    }
+
+    // An icon's caption: the text a player reads off its sprites (their names), after a prefix.
+    static void Caption(GameObject icon, string prefix, params UIWidget[] parts)
+    {
+        IconCaption caption = Ensure<IconCaption>(Child(icon, "Caption"));
+        caption.Label = Ensure<UILabel>(caption.gameObject);
+        caption.Prefix = prefix;
+        caption.Parts = parts;
+    }
+
     static void Finished(UITweener tween, MonoBehaviour target, string method)
     {
         if (tween != null) tween.onFinished.Add(new EventDelegate(target, method));
@@ -85,9 +110,9 @@ public static partial class Wiring
                 go.transform.parent = fade.transform;
             Fade(intro.TweenAlpha, 1f, 0f);
             Finished(intro.TweenAlpha, intro, "TweenAlphaCompleted");
-            Click(Ensure<UIButton>(Child(intro.AgreementUI, "AgreeButton")), intro, "AgreeToTracking");
-            Click(Ensure<UIButton>(Child(intro.UpdateButtonUI, "UpdateButton")), intro, "UpdateButtonPressed");
-            Click(Ensure<UIButton>(Child(intro.ReportIssueButtonUI, "ReportIssueButton")), intro, "ReportIssueButtonPressed");
+            NewButton(intro.AgreementUI, "AgreeButton", null, intro, "AgreeToTracking");
+            NewButton(intro.UpdateButtonUI, "UpdateButton", null, intro, "UpdateButtonPressed");
+            NewButton(intro.ReportIssueButtonUI, "ReportIssueButton", null, intro, "ReportIssueButtonPressed");
             intro.AgreementUI.SetActive(false);
             intro.UpdateButtonUI.SetActive(false);
             intro.ReportIssueButtonUI.SetActive(false);
@@ -102,9 +127,73 @@ public static partial class Wiring
             dialog.TypewriterEffect.onFinished.Add(new EventDelegate(dialog, "TypeWriterCompleted"));
             Click(dialog.PageButton, dialog, "PageButtonPressed");
         }
+        foreach (ConfirmActionPanel panel in All<ConfirmActionPanel>())
+        {
+            // The confirm button carries its label.
+            UIButton confirm = Ensure<UIButton>(Child(panel.gameObject, "ConfirmButton"));
+            panel.ConfirmButtonLabel.transform.parent = confirm.transform;
+            Click(confirm, panel, "ConfirmButtonPressed");
+        }
+        foreach (ScrollingTextPanel panel in All<ScrollingTextPanel>())
+        {
+            panel.ConfirmButtonLabel.transform.parent = panel.ConfirmButton.transform;
+            Click(panel.ConfirmButton, panel, "ConfirmActionButtonPressed");
+        }
+        // A screen button's title is on it ("HATCHERIES", "hatch", "Fuse", "RETREAT", ...).
+        foreach (UnitScreenUIController button in All<UnitScreenUIController>())
+            if (button.TitleLabel != null && button.Button != null) button.TitleLabel.transform.parent = button.Button.transform;
+        foreach (RadialMenuController menu in All<RadialMenuController>())
+            WireRadialMenu(menu);
+        foreach (RadialMenuButtonController button in All<RadialMenuButtonController>())
+            WireRadialMenuButton(button);
         foreach (ScreenItemController item in All<ScreenItemController>())
             Click(item.Button, item, "ButtonPressed");
         foreach (LowerMenuButtonController button in All<LowerMenuButtonController>())
             Click(button.Button, button, "ButtonPressed");
+    }
+
+    // The base radial menu: the shadow and backdrop fade in and out, the shadow grows, and the shadow's fade-out closes it.
+    static void WireRadialMenu(RadialMenuController menu)
+    {
+        foreach (TweenAlpha fade in new[] { menu.ShadowTweenAlpha, menu.BackgroundTweenAlpha })
+        {
+            Ensure<UISprite>(fade.gameObject);
+            Fade(fade, 0f, 1f);
+            fade.duration = 0.2f;
+        }
+        menu.ShadowTweenScale = MoveTo(menu.ShadowTweenScale, menu.ShadowTweenAlpha.gameObject);
+        menu.ShadowTweenScale.from = Vector3.zero;
+        menu.ShadowTweenScale.to = Vector3.one;
+        menu.ShadowTweenScale.duration = 0.2f;
+        menu.ShadowTweenScale.enabled = false;
+        Finished(menu.ShadowTweenAlpha, menu, "ShadowTweenAlphaFinished");
+    }
+
+    // The base radial button: it grows from nothing as it moves out, and its press runs its callback. Its labels sit on it.
+    static void WireRadialMenuButton(RadialMenuButtonController button)
+    {
+        button.TweenScale = MoveTo(button.TweenScale, button.gameObject);
+        button.TweenPosition = MoveTo(button.TweenPosition, button.gameObject);
+        button.TweenScale.from = Vector3.zero;
+        button.TweenScale.to = Vector3.one;
+        button.TweenScale.duration = button.TweenPosition.duration = 0.2f;
+        button.TweenScale.enabled = false;
+        button.TweenPosition.enabled = false;
+        button.Button = MoveTo(button.Button, button.gameObject);
+        Click(button.Button, button, "ExecuteCallback");
+    }
+}
+
+// The text a player reads off an icon: its sprites' names (or its labels' texts), after a prefix.
+public class IconCaption : MonoBehaviour
+{
+    public UILabel Label;
+    public string Prefix;
+    public UIWidget[] Parts;
+
+    void Update()
+    {
+        var texts = Parts.Select(w => w is UILabel l ? l.text : w is UISprite s ? s.spriteName : null);
+        Label.text = string.Join(" ", new[] { Prefix }.Concat(texts).Where(t => !string.IsNullOrEmpty(t)));
     }
 }
