@@ -109,6 +109,8 @@ public class TutorialTests : IDisposable
         string toast = play.Screen().First(l => l.Contains("AchievementNotificationControllerPrefab(Clone) ["));
         Assert.Contains("Drone Keeper I", toast);
         Assert.Equal(2, play.GS.AchievementPointsEarned);
+        // Points turn into crystals only once the crystals' dialog has been finished.
+        Assert.Equal(0.0, (double)play.GS.Crystal.Count, 3);
 
         play.Do("press Drone Keeper I");
         Assert.StartsWith("Earned: 2 Total: ", play.Label("AchievementsPanelPrefab(Clone)/ProgressBarLabel"));
@@ -134,5 +136,40 @@ public class TutorialTests : IDisposable
         // The save that can't be read is kept as it is for the report, not written over.
         play.Session.Quit();
         Assert.Equal(corrupt, UnityEngine.PlayerPrefs.GetString(SAVE_KEY, ""));
+    }
+
+    [Fact]
+    public void TriggersSpawnTheirDialogsOneAtATimeAndABuyLineResetsTheQuantityToOne()
+    {
+        Play play = new Play();
+        GameState gs = play.GS;
+        foreach (DIALOG_SEQUENCE s in Enum.GetValues(typeof(DIALOG_SEQUENCE)))
+            if (s != DIALOG_SEQUENCE.HATCHERY_UPGRADE_AVAILABLE && s != DIALOG_SEQUENCE.DRONE_FASTER_UPGRADE_AVAILABLE && s != DIALOG_SEQUENCE.NONE)
+                gs.DialogsFinished.Add((int)s);
+        play.Do("press AgreeButton");
+        play.Do("wait 12");
+        Assert.Null(Dialog(play));
+
+        gs.Meat.Count = 1e6;
+        play.Do("wait 5");
+        // The first line waits for the larvae screen, which is open, so it moves on by itself.
+        Assert.Equal("Buy a hatchery with meat.", Dialog(play));
+        Assert.Equal("Qty reset to allow the tutorial to continue!", play.Label("GenericNotificationControllerPrefab(Clone)/ContentsLabel"));
+        Assert.Equal("+1", play.Label("BuyQuantityLabel"));
+        // Another trigger met meanwhile waits in the queue.
+        gs.MeatUnits[(int)MEAT_UNIT_TYPE.DRONE].Count = 1000.0;
+        play.Do("wait 2");
+        Assert.Equal("Buy a hatchery with meat.", Dialog(play));
+
+        play.Do("press HATCHERIES");
+        play.Do("wait 2");
+        Assert.Equal(1, (int)gs.Larvae.HatcheryUpgrade.Count);
+        Assert.Equal("More larvae, more swarm.", Dialog(play));
+        Page(play);
+        Assert.Contains((int)DIALOG_SEQUENCE.HATCHERY_UPGRADE_AVAILABLE, gs.DialogsFinished);
+
+        play.Do("wait 2");
+        Assert.StartsWith("Your drones", Dialog(play));
+        Assert.Equal(1, (int)gs.Larvae.HatcheryUpgrade.Count);
     }
 }
