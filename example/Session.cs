@@ -48,7 +48,8 @@ public class Session
             GameServerStandIn.LatestVersion = GameScenes.GAME_VERSION;
             serverUrl = GameServerStandIn.BaseUrl ?? GameServerStandIn.Start();
         }
-        UnityEngine.Networking.UnityWebRequest.HostMap["norlafen.com"] = serverUrl;
+        // The game's only requests off this machine are for its own server.
+        UnityEngine.Networking.UnityWebRequest.HostMap["*"] = serverUrl;
         GameScenes.Register();
     }
 
@@ -102,9 +103,6 @@ public class Session
         case "notifications":
             foreach (var n in UTNotifications.Manager.Instance.ScheduledNotifications) output(n.ToString());
             return;
-        case "tree":  // DEBUG-ONLY
-            foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>()) if (t.parent == null) Tree(t, "");
-            return;
         case "quit":
             Quit();
             return;
@@ -114,12 +112,6 @@ public class Session
         }
         Run(SETTLE, FRAME);
         if (EngineHost.QuitRequested) Quit();
-    }
-
-    void Tree(Transform t, string indent)  // DEBUG-ONLY
-    {
-        output(indent + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + " [" + string.Join(",", t.GetComponents<Component>().Select(c => c.GetType().Name)) + "]");
-        for (int i = 0; i < t.childCount; i++) Tree(t.GetChild(i), indent + "  ");
     }
 
     public void Wait(float seconds)
@@ -218,5 +210,8 @@ public class Session
                 b.GetField("applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
             }
         }
+        // The store's connection.
+        foreach (string field in new[] { "controller", "extensions" })
+            typeof(IAPController).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     }
 }

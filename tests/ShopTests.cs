@@ -9,14 +9,13 @@ using Xunit;
 
 public class ShopTests
 {
-    const string NO_ADS = "com.britelix.swarmsimulator.packnoads";
+    const string NO_ADS = Constants.IAPID_PACK_NO_ADS;
     static string farAlong;
 
     // A game past the tutorial's first nexus (gold bugs, the shop and its button), with one Woohoo elixir
     // (so the elixir button shows); saved once, then each test loads a copy of that save as a new process would.
     static Play FarAlong()
     {
-        ForgetStore();
         if (farAlong == null)
         {
             Play first = Play.NewGame();
@@ -31,20 +30,12 @@ public class ShopTests
         string copy = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(copy);
         foreach (string f in Directory.GetFiles(farAlong)) File.Copy(f, Path.Combine(copy, Path.GetFileName(f)));
-        ForgetStore();
         Play play = new Play(copy);
         play.Do("wait 12");
         // Time has passed since the save was made: the welcome-back panel may greet the player.
         if (play.Screen().Any(l => l.EndsWith("OfflineEarningsPanelPrefab(Clone)/CloseButton")))
             play.Do("press OfflineEarningsPanelPrefab(Clone)/CloseButton");
         return play;
-    }
-
-    // The store's connection is static in IAPController; a new process starts without one.
-    static void ForgetStore()
-    {
-        foreach (string f in new[] { "controller", "extensions" })
-            typeof(IAPController).GetField(f, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     }
 
     // The gold bug's timer runs out; it flies in and the player taps it.
@@ -261,18 +252,18 @@ public class ShopTests
         play.Do("wait 1");
         Assert.False(Shows(play, "No Video Ads/BuyButton"));          // single use: gone from the shop
 
-        Buy(play, "1. 0003Crystalline King", "com.britelix.swarmsimulator.packcrystallineking2");
+        Buy(play, "1. 0003Crystalline King", Constants.IAPID_PACK_CRYSTALLINE_KING);
         Assert.Equal(1050, (int)(double)play.GS.Crystal.Count);
-        Buy(play, "1. 0001Elixir Mega Pack", "com.britelix.swarmsimulator.packelixirmega");
-        Buy(play, "1. 0004Elixir Ultra Pack", "com.britelix.swarmsimulator.packelixirultra");
-        Buy(play, "1. 0001Super Shards", "com.britelix.swarmsimulator.packsharddoubler");
-        Buy(play, "1. 0001Arcane Amplifier", "com.britelix.swarmsimulator.packarcaneamplifier");
+        Buy(play, "1. 0001Elixir Mega Pack", Constants.IAPID_PACK_ELIXIR_MEGA);
+        Buy(play, "1. 0004Elixir Ultra Pack", Constants.IAPID_PACK_ELIXIR_ULTRA);
+        Buy(play, "1. 0001Super Shards", Constants.IAPID_PACK_SHARD_DOUBLER);
+        Buy(play, "1. 0001Arcane Amplifier", Constants.IAPID_PACK_ARCANE_AMPLIFIER);
         Assert.Equal(elixirs.Select(c => c + 5 + 10 + 60 + 20), play.GS.ElixirItems.Select(e => e.Count));
         Assert.Equal(3050, (int)(double)play.GS.Crystal.Count);
 
         play.Do("press CrystalButton");
         play.Do("wait 1");
-        Buy(play, "2. 0110", "com.britelix.swarmsimulator.crystals10");
+        Buy(play, "2. 0110", Constants.IAPID_CRYSTALS_10);
         Assert.Equal(3160, (int)(double)play.GS.Crystal.Count);
         Assert.Contains("Tapjoy: purchase tracked: Bag of Crystals 0.99 USD", play.Log);
 

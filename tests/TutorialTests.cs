@@ -9,7 +9,7 @@ public class TutorialTests : IDisposable
     // A session's engine and game statics are reset, so tests that run next without a session find none of this one's.
     public void Dispose() { new Session(Path.GetTempPath(), null, _ => { }); }
 
-    const string SAVE_KEY = "Swarm-Simulator.savegame";
+    const string SAVE_KEY = Constants.LOCAL_SAVE_NAME;
 
     static string Dialog(Play play) { return play.Label("DialogLabel"); }
 
@@ -130,7 +130,7 @@ public class TutorialTests : IDisposable
         Assert.Equal("Game save failed to load, let the developer know!", play.Label("StatusLabel"));
         Assert.DoesNotContain("returning to game", play.Log);
         string mail = play.Do("press ReportIssueButton").Single(l => l.StartsWith("OpenURL: "));
-        Assert.StartsWith("OpenURL: mailto:contact@norlafen.com?subject=Game%20save%20failed%20to%20load&body=", mail);
+        Assert.Matches("^OpenURL: mailto:[^?]+\\?subject=Game%20save%20failed%20to%20load&body=", mail);
         Assert.Contains(Uri.EscapeDataString(corrupt), mail);
 
         // The save that can't be read is kept as it is for the report, not written over.

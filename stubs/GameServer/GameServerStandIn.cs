@@ -1,7 +1,7 @@
 // Stands in for the game's own server (the host the game asks for the latest version and the time): a small HTTP
 // server on 127.0.0.1 at a free port. GET /api/time/now answers the Unix time in milliseconds from its own clock (the
 // system clock + Offset); GET /api/version/<game>/<store> answers LatestVersion; anything else is 404.
-// The start points the game's requests at it: UnityWebRequest.HostMap["norlafen.com"] = GameServerStandIn.Start().
+// The start points the game's requests at it: UnityWebRequest.HostMap["*"] = GameServerStandIn.Start().
 //
 // Settings / test hooks: Offset (TimeSpan, settable: move the server's clock forward to try time away);
 // LatestVersion (default "0.0.0"; the start sets the game's own version); Now (the server's clock, UTC);

@@ -1,5 +1,6 @@
 // Stands in for the engine's UnityWebRequest: real HTTP through HttpClient. A host listed in HostMap goes to the
-// mapped base URL (path and query kept); a host neither mapped nor loopback fails at once as with no network
+// mapped base URL (path and query kept), and any other outside host to the one mapped as "*", if any; a host neither
+// mapped nor loopback fails at once as with no network
 // ("Cannot resolve destination host"). SendWebRequest completes before it returns, so isDone is true on the
 // first poll.
 using System;
@@ -13,7 +14,7 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequest : IDisposable
     {
-        // host -> base URL, e.g. "norlafen.com" -> "http://127.0.0.1:5123"
+        // host (or "*": any host off this machine) -> base URL, e.g. "*" -> "http://127.0.0.1:5123"
         public static Dictionary<string, string> HostMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public const string kHttpVerbGET = "GET";
@@ -130,7 +131,7 @@ namespace UnityEngine.Networking
         {
             Uri target;
             if (!Uri.TryCreate(url, UriKind.Absolute, out target)) { Fail("Malformed URL"); return; }
-            if (HostMap.TryGetValue(target.Host, out var baseUrl))
+            if (HostMap.TryGetValue(target.Host, out var baseUrl) || (!target.IsLoopback && HostMap.TryGetValue("*", out baseUrl)))
             {
                 var b = new Uri(baseUrl.TrimEnd('/') + "/");
                 target = new Uri(b, target.PathAndQuery.TrimStart('/'));
