@@ -240,9 +240,6 @@ public class MutationInvasionTests
         Quad cap = play.GS.HFL.CachedUnitCap;
         double crystals = (double)play.GS.Crystal.Count;
         play.GS.ScreenButtonsBuyQtyInfo[GameState.BuyQtyKey(RESOURCE_TYPE.INVASION, SCREEN_BUTTON_POSITION.LEFT)].SelectedQty = 25;
-        // (The fuse and thaw buttons show once the HFL is selected again: the upgrade's delayed rebuild doesn't add them.)
-        play.Do("press 001/Button");
-        play.Do("press 0/Button");
         play.Do("press Fuse");
         play.Do("press ConfirmButton");
         double fused = crystals - (double)play.GS.Crystal.Count;
@@ -257,5 +254,41 @@ public class MutationInvasionTests
         double thawed = crystals - (double)play.GS.Crystal.Count;
         Assert.True(thawed > 0);
         Assert.True(play.GS.HFL.Count >= charge + 500 * thawed);
+    }
+
+    [Fact]
+    public void J35_TheHFLChargesAtTheChosenShareOfEnergyShootsInvadersAndStopsDrainingWhenFull()
+    {
+        Play play = Invasions(300);
+        EnergyUnitItem nexus = play.GS.EnergyUnits.Find(i => i.UnitType == ENERGY_UNIT_TYPE.NEXUS);
+        nexus.Count = 4000;  // 200 energy a second
+        nexus.UpdateUnitCalculations();
+        play.Do("press HFL");
+        play.Do("press ConfirmButton");
+        play.Do("press HFLButtonControllerPrefab(Clone)/BuyQtyController");
+        play.Do("press 25%");
+
+        Assert.Equal(0.25f, play.GS.HFLDrain);
+        Assert.Equal(50, (double)play.GS.HFL.TotalProductionPerSecond, 3);
+        Assert.Equal(150, (double)play.GS.Energy.TotalProductionPerSecond, 3);
+        Assert.Equal("25%", play.Label("HFLButtonControllerPrefab(Clone)/BuyQtyController/BuyQtyLabel"));
+        Assert.Contains("Recharging at 50/s", play.Label("ScreenInfoLabel"));
+
+        // Full, it gives the whole production back to energy.
+        play.GS.HFL.Count = play.GS.HFL.CachedUnitCap - 10;
+        play.Do("wait 1");
+        Assert.Equal(play.GS.HFL.CachedUnitCap, play.GS.HFL.Count);
+        Assert.Equal(0f, play.GS.HFLDrain);
+        Assert.Equal(200, (double)play.GS.Energy.TotalProductionPerSecond, 3);
+
+        // Invaders come; each shot takes its energy and an invader, and the drain resumes.
+        play.Do("press 001/Button");
+        play.Do("press CHALLENGE!");
+        play.Do("press ConfirmButton");
+        play.Do("wait 10");
+        double shots = (double)play.GS.PlayerStats[(int)PLAYER_STAT_TYPE.HFL_SHOTS_FIRED];
+        Assert.True(shots > 0);
+        Assert.Equal(20 - shots, (double)play.GS.ActiveInvasionUnit.Count);
+        Assert.Equal(0.25f, play.GS.HFLDrain);
     }
 }
