@@ -140,7 +140,10 @@ public class MutationInvasionTests
     [Fact]
     public void TheSecondAscensionUnlocksTheInvasionScreenAndCostsMoreFuel()
     {
-        Play play = Ascended(0);
+        Play play = Ascended(1000);
+        play.Do("press 003/Button");
+        play.Do("press Activate");
+        play.Do("press 000/Button");
         Quad first = GameState.AscensionCostForAscensions(0);
         Assert.True(play.GS.AscensionCost > first);
         play.GS.AdjustRocketFuel((double)play.GS.AscensionCost);
@@ -149,6 +152,7 @@ public class MutationInvasionTests
         play.Do("wait 2");
 
         Assert.True(play.GS.InvasionScreenUnlocked);
+        Assert.Contains(play.Screen(), l => l.EndsWith("[Respec]"));  // the mutation kept its place, so respec is offered
         play.Do("press INVASION/Button");
         Assert.Equal("HFL: OFFLINE", play.Label("ScreenUnitCountLabel"));
         Assert.Contains(play.Screen(), l => l.EndsWith("/UnitNameLabel: Larvos"));
@@ -290,5 +294,23 @@ public class MutationInvasionTests
         Assert.True(shots > 0);
         Assert.Equal(20 - shots, (double)play.GS.ActiveInvasionUnit.Count);
         Assert.Equal(0.25f, play.GS.HFLDrain);
+    }
+
+    [Fact]
+    public void J30_TheWarCryPanelCanOpenTheShopAndTheNoAdsPackCriesWithoutThePanel()
+    {
+        Play play = Challenged();
+        play.Do("press WarCryButtonControllerPrefab(Clone)/Button");
+        play.Do("press Shop");
+        Assert.Equal("Special Offer Packs", play.Label("PanelTitle"));
+        Assert.Equal(0f, (float)play.GS.WarCryTimeRemaining);
+        play.Do("press ShopPanelPrefab(Clone)/CloseButton");
+
+        play.GS.PurchaseItems.Add(new PurchaseItem("com.britelix.swarmsimulator.packnoads", 0));  // as the store grants it
+        play.Do("press WarCryButtonControllerPrefab(Clone)/Button");
+        Assert.DoesNotContain(play.Screen(), l => l.Contains("WarCryConfirmPanel"));
+        Assert.True(play.GS.WarCryTimeRemaining > 28000f);
+        play.Do("wait 2");
+        Assert.Contains(play.Screen(), l => l.EndsWith("/BugButton"));
     }
 }
