@@ -140,7 +140,10 @@ public class MutationInvasionTests
     [Fact]
     public void TheSecondAscensionUnlocksTheInvasionScreenAndCostsMoreFuel()
     {
-        Play play = Ascended(0);
+        Play play = Ascended(1000);
+        play.Do("press 003/Button");
+        play.Do("press Activate");
+        play.Do("press 000/Button");
         Quad first = GameState.AscensionCostForAscensions(0);
         Assert.True(play.GS.AscensionCost > first);
         play.GS.AdjustRocketFuel((double)play.GS.AscensionCost);
@@ -149,6 +152,7 @@ public class MutationInvasionTests
         play.Do("wait 2");
 
         Assert.True(play.GS.InvasionScreenUnlocked);
+        Assert.Contains(play.Screen(), l => l.EndsWith("[Respec]"));  // the mutation kept its place, so respec is offered
         play.Do("press INVASION/Button");
         Assert.Equal("HFL: OFFLINE", play.Label("ScreenUnitCountLabel"));
         Assert.Contains(play.Screen(), l => l.EndsWith("/UnitNameLabel: Larvos"));
@@ -240,9 +244,6 @@ public class MutationInvasionTests
         Quad cap = play.GS.HFL.CachedUnitCap;
         double crystals = (double)play.GS.Crystal.Count;
         play.GS.ScreenButtonsBuyQtyInfo[GameState.BuyQtyKey(RESOURCE_TYPE.INVASION, SCREEN_BUTTON_POSITION.LEFT)].SelectedQty = 25;
-        // (The fuse and thaw buttons show once the HFL is selected again: the upgrade's delayed rebuild doesn't add them.)
-        play.Do("press 001/Button");
-        play.Do("press 0/Button");
         play.Do("press Fuse");
         play.Do("press ConfirmButton");
         double fused = crystals - (double)play.GS.Crystal.Count;
@@ -257,5 +258,59 @@ public class MutationInvasionTests
         double thawed = crystals - (double)play.GS.Crystal.Count;
         Assert.True(thawed > 0);
         Assert.True(play.GS.HFL.Count >= charge + 500 * thawed);
+    }
+
+    [Fact]
+    public void J35_TheHFLChargesAtTheChosenShareOfEnergyShootsInvadersAndStopsDrainingWhenFull()
+    {
+        Play play = Invasions(300);
+        EnergyUnitItem nexus = play.GS.EnergyUnits.Find(i => i.UnitType == ENERGY_UNIT_TYPE.NEXUS);
+        nexus.Count = 4000;  // 200 energy a second
+        nexus.UpdateUnitCalculations();
+        play.Do("press HFL");
+        play.Do("press ConfirmButton");
+        play.Do("press HFLButtonControllerPrefab(Clone)/BuyQtyController");
+        play.Do("press 25%");
+
+        Assert.Equal(0.25f, play.GS.HFLDrain);
+        Assert.Equal(50, (double)play.GS.HFL.TotalProductionPerSecond, 3);
+        Assert.Equal(150, (double)play.GS.Energy.TotalProductionPerSecond, 3);
+        Assert.Equal("25%", play.Label("HFLButtonControllerPrefab(Clone)/BuyQtyController/BuyQtyLabel"));
+        Assert.Contains("Recharging at 50/s", play.Label("ScreenInfoLabel"));
+
+        // Full, it gives the whole production back to energy.
+        play.GS.HFL.Count = play.GS.HFL.CachedUnitCap - 10;
+        play.Do("wait 1");
+        Assert.Equal(play.GS.HFL.CachedUnitCap, play.GS.HFL.Count);
+        Assert.Equal(0f, play.GS.HFLDrain);
+        Assert.Equal(200, (double)play.GS.Energy.TotalProductionPerSecond, 3);
+
+        // Invaders come; each shot takes its energy and an invader, and the drain resumes.
+        play.Do("press 001/Button");
+        play.Do("press CHALLENGE!");
+        play.Do("press ConfirmButton");
+        play.Do("wait 10");
+        double shots = (double)play.GS.PlayerStats[(int)PLAYER_STAT_TYPE.HFL_SHOTS_FIRED];
+        Assert.True(shots > 0);
+        Assert.Equal(20 - shots, (double)play.GS.ActiveInvasionUnit.Count);
+        Assert.Equal(0.25f, play.GS.HFLDrain);
+    }
+
+    [Fact]
+    public void J30_TheWarCryPanelCanOpenTheShopAndTheNoAdsPackCriesWithoutThePanel()
+    {
+        Play play = Challenged();
+        play.Do("press WarCryButtonControllerPrefab(Clone)/Button");
+        play.Do("press Shop");
+        Assert.Equal("Special Offer Packs", play.Label("PanelTitle"));
+        Assert.Equal(0f, (float)play.GS.WarCryTimeRemaining);
+        play.Do("press ShopPanelPrefab(Clone)/CloseButton");
+
+        play.GS.PurchaseItems.Add(new PurchaseItem("com.britelix.swarmsimulator.packnoads", 0));  // as the store grants it
+        play.Do("press WarCryButtonControllerPrefab(Clone)/Button");
+        Assert.DoesNotContain(play.Screen(), l => l.Contains("WarCryConfirmPanel"));
+        Assert.True(play.GS.WarCryTimeRemaining > 28000f);
+        play.Do("wait 2");
+        Assert.Contains(play.Screen(), l => l.EndsWith("/BugButton"));
     }
 }
