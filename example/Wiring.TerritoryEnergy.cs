@@ -9,8 +9,7 @@ public static partial class Wiring
     {
         foreach (UnitScreenUIController button in All<UnitScreenUIController>())
         {
-            // (A button without an UpgradeController of its own never shows the icon.)
-            if (button.UpgradeAvailableButton == null || button.UpgradeController == null || !button.UpgradeController.transform.IsChildOf(button.transform)) continue;
+            if (button.UpgradeAvailableButton == null || button.UpgradeController == null) continue;
             // The upgrade icon is the UpgradeController's button; the icon's widget grows while its radial menu is open.
             GameObject icon = button.UpgradeAvailableButton.gameObject;
             UpgradeController upgrade = button.UpgradeController;

@@ -84,7 +84,8 @@ namespace UnityEngine
             return false;
         }
 
-        // The context's object of exactly that class (an abstract field type matches nothing and stays null).
+        // The context's object of exactly that class (an abstract field type matches nothing and stays null). What a
+        // prefab holds is its own, not the scene's: the search doesn't go into prefab placeholders.
         static Object FindExisting(Type type, Context ctx)
         {
             foreach (var r in ctx.roots)
@@ -97,7 +98,7 @@ namespace UnityEngine
 
         static Component Search(GameObject go, Type type)
         {
-            if (go.destroyed) return null;
+            if (go.destroyed || (go.isPlaceholder && !go.activeSelfCore)) return null;
             foreach (var c in go.components)
                 if (!c.destroyed && c.GetType() == type) return c;
             foreach (var t in go.transformCore.children)
