@@ -122,6 +122,21 @@ public class ShopTests
     }
 
     [Fact]
+    public void ASkippedGoldBugAdClosesTheRewardChoiceWithoutLoot()
+    {
+        Play play = FarAlong();
+        CatchGoldBug(play);                                           // the first is free
+        CatchGoldBug(play);
+        AdsStandIn.Result = UnityEngine.Advertisements.ShowResult.Skipped;
+        int loot = Loot(play.GS);
+        play.Do("press WatchAdButton");
+        play.Do("wait 2");
+
+        Assert.Equal(loot, Loot(play.GS));
+        Assert.DoesNotContain(play.Screen(), l => l.Contains("GoldBugConfirmPanel"));
+    }
+
+    [Fact]
     public void J39_J40_GoldBugUpgradesCostUnspentGoldBugsAndAResetCostsCrystals()
     {
         Play play = FarAlong();

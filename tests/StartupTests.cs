@@ -35,4 +35,23 @@ public class StartupTests
         Assert.True((double)again.GS.Larvae.Count >= larvae);
         Assert.Contains("loaded game from player prefs", again.Log);
     }
+
+    [Fact]
+    public void ARefusedSignInIsRecordedThePlayGoesOnWithoutTheCloudAndTheNextStartDoesNotAskAgain()
+    {
+        Play play = new Play();
+        SignInStandIn.Refuse = true;
+        play.Do("press AgreeButton");
+        play.Do("wait 12");
+
+        Assert.True(play.GS.FailedPlayerAuth);
+        Assert.Contains("player authentication failed", play.Log);
+        Assert.DoesNotContain("attempting PlayFab login", play.Log);
+        Assert.Equal("Larva", play.Label("ScreenTitleLabel"));
+
+        Play again = play.Restart();
+        again.Do("wait 12");
+        Assert.Contains("player failed social auth previously, don't bug them", again.Log);
+        Assert.DoesNotContain("authenticating player", again.Log);
+    }
 }
