@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -53,5 +56,25 @@ public class StartupTests
         again.Do("wait 12");
         Assert.Contains("player failed social auth previously, don't bug them", again.Log);
         Assert.DoesNotContain("authenticating player", again.Log);
+    }
+
+    [Fact]
+    public void WithNoServerTheIntroAsksForTheInternetAndRetriesUntilItAnswers()
+    {
+        List<string> log = new List<string>();
+        Session session = new Session(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")), "http://127.0.0.1:9", log.Add);
+        session.Start();
+        session.Execute("press AgreeButton");
+        session.Execute("wait 12");
+        // The request fails as with no network; the intro stays up and the game doesn't run.
+        Assert.Contains(log, l => l.StartsWith("time request error: "));
+        Assert.Contains(UIScreen.Read(), l => l.StartsWith("label  IntroPanelController/TweenAlpha/StatusLabel: "));
+        Assert.DoesNotContain("returning to game", log);
+
+        // The network comes back: the next retry passes the version check and play starts.
+        UnityEngine.Networking.UnityWebRequest.HostMap["*"] = GameServerStandIn.BaseUrl ?? GameServerStandIn.Start();
+        session.Execute("wait 20");
+        Assert.Contains("returning to game", log);
+        Assert.DoesNotContain(UIScreen.Read(), l => l.StartsWith("label  IntroPanelController/"));
     }
 }
