@@ -112,11 +112,11 @@ public class EnergyScreenController : ScreenController {
             }
             case ENERGY_UNIT_TYPE.CRYSTAL: {
                 RemoveActionButtonController(ref MidActionButtonController);
-                AddActionButtonController(ref RightActionButtonController, SCREEN_BUTTON_POSITION.RIGHT, ConfirmThawCrystal);
+                AddActionButtonController(ref RightActionButtonController, SCREEN_BUTTON_POSITION.RIGHT, ConfirmThawCrystal, false);
                 RightActionButtonController.InitWithDetails(GS.Energy.UnitData.BuyVerb, null, 
                     GS.Energy.UnitData.AssetName, "Thaw crystals to instantly regenerate Energy.", 
                     GS.Energy.UnitData.AssetName, selectedUnitData.AssetName);
-                AddActionButtonController(ref LeftActionButtonController, SCREEN_BUTTON_POSITION.LEFT, ConfirmFuseCrystal);
+                AddActionButtonController(ref LeftActionButtonController, SCREEN_BUTTON_POSITION.LEFT, ConfirmFuseCrystal, false);
                 LeftActionButtonController.InitWithDetails("Fuse", null, 
                     GS.Energy.UnitData.AssetName, "Fuse crystals to permanently raise the stored Energy capacity.", 
                     null, selectedUnitData.AssetName);

@@ -70,7 +70,7 @@ public class TerritoryScreenController : ScreenController
 			selectedUnitData.Name, selectedUnitData.BuyVerb, selectedUnitData.Plural), "twins", GS.Larvae.UnitData.AssetName, GS.Meat.UnitData.AssetName);
 
 		// middle button
-		AddActionButtonController(ref MidActionButtonController, SCREEN_BUTTON_POSITION.MID, HatchButtonPressed);
+		AddActionButtonController(ref MidActionButtonController, SCREEN_BUTTON_POSITION.MID, HatchButtonPressed, false);
 		MidActionButtonController.InitWithDetails(selectedUnitData.BuyVerb, null, selectedUnitData.AssetName, string.Format("Trade larvae and meat to {0} {1}.",
 			selectedUnitData.BuyVerb, selectedUnitData.Plural), selectedUnitData.AssetName, GS.Larvae.UnitData.AssetName, GS.Meat.UnitData.AssetName);
 
