@@ -34,19 +34,25 @@ public class UIGrid : UIWidgetContainer
 	/// <summary>The children that take part (active ones when hideInactive), in layout order.</summary>
 	public List<Transform> GetChildList()
 	{
-		Transform myTrans = transform;
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
-		}
+		List<Transform> list = Children(transform, hideInactive);
 		if (sorting != Sorting.None && arrangement != Arrangement.CellSnap)
 		{
 			if (sorting == Sorting.Alphabetic) Stable(list, SortByName);
 			else if (sorting == Sorting.Horizontal) Stable(list, SortHorizontal);
 			else if (sorting == Sorting.Vertical) Stable(list, SortVertical);
 			else if (onCustomSort != null) Stable(list, onCustomSort);
+		}
+		return list;
+	}
+
+	// The children that take part in a layout: all, or the active ones when inactive ones are hidden.
+	internal static List<Transform> Children(Transform parent, bool hideInactive)
+	{
+		List<Transform> list = new List<Transform>();
+		for (int i = 0; i < parent.childCount; ++i)
+		{
+			Transform t = parent.GetChild(i);
+			if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
 		}
 		return list;
 	}
@@ -136,13 +142,7 @@ public class UITable : UIWidgetContainer
 
 	public List<Transform> GetChildList()
 	{
-		Transform myTrans = transform;
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
-		}
+		List<Transform> list = UIGrid.Children(transform, hideInactive);
 		if (sorting == Sorting.Alphabetic) UIGrid.Stable(list, UIGrid.SortByName);
 		else if (sorting == Sorting.Horizontal) UIGrid.Stable(list, UIGrid.SortHorizontal);
 		else if (sorting == Sorting.Vertical) UIGrid.Stable(list, UIGrid.SortVertical);
