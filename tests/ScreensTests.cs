@@ -225,7 +225,7 @@ public class ScreensTests
         play.Do("press hatch");
         Assert.Equal(100, (double)Meat(play, MEAT_UNIT_TYPE.DRONE).Count);
         Assert.True((double)play.GS.Larvae.Count < 2);
-        Assert.Equal("FASTER", play.Label("TitleLabel") == null ? null : "FASTER");
+        Assert.NotNull(play.Label("TitleLabel"));
 
         play.GS.Larvae.HatcheryUpgrade.Count = 1;
         play.GS.Larvae.Count = 10;
