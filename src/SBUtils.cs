@@ -330,61 +330,10 @@ public static class SBUtils
     /// </summary>
     public static UnitData UnitDataForPlayerStatType(PLAYER_STAT_TYPE statType)
     {
-        // The hatched-unit statistics run in the order of their unit types.
-        if (statType >= PLAYER_STAT_TYPE.DRONES_HATCHED && statType <= PLAYER_STAT_TYPE.ENDLESS_HATCHED)
-        {
-            var meatType = MEAT_UNIT_TYPE.DRONE + (statType - PLAYER_STAT_TYPE.DRONES_HATCHED);
-            return GameData.MeatUnits.Find(u => u.UnitType == meatType);
-        }
-        if (statType >= PLAYER_STAT_TYPE.SWARMLINGS_HATCHED && statType <= PLAYER_STAT_TYPE.GOONS_HATCHED)
-        {
-            var territoryType = TERRITORY_UNIT_TYPE.SWARMLING + (statType - PLAYER_STAT_TYPE.SWARMLINGS_HATCHED);
-            return GameData.TerritoryUnits.Find(u => u.UnitType == territoryType);
-        }
-
-        switch (statType)
-        {
-            case PLAYER_STAT_TYPE.LARVAE_SPAWNED:
-                return GameData.LarvaeUnits.Find(u => u.UnitType == LARVAE_UNIT_TYPE.LARVA);
-            case PLAYER_STAT_TYPE.MEAT_GENERATED:
-            case PLAYER_STAT_TYPE.MEAT_GENERATED_THIS_ASCENSION:
-                return GameData.MeatUnits.Find(u => u.UnitType == MEAT_UNIT_TYPE.MEAT);
-            case PLAYER_STAT_TYPE.TERRITORY_CONQUERED:
-                return GameData.TerritoryUnits.Find(u => u.UnitType == TERRITORY_UNIT_TYPE.TERRITORY);
-            case PLAYER_STAT_TYPE.ENERGY_GENERATED:
-                return EnergyUnitData(ENERGY_UNIT_TYPE.ENERGY);
-            case PLAYER_STAT_TYPE.ACTIVE_NEXUS:
-                return EnergyUnitData(ENERGY_UNIT_TYPE.NEXUS);
-            case PLAYER_STAT_TYPE.CRYSTAL_EARNED:
-                return EnergyUnitData(ENERGY_UNIT_TYPE.CRYSTAL);
-            case PLAYER_STAT_TYPE.NIGHTBUGS:
-                return EnergyUnitData(ENERGY_UNIT_TYPE.NIGHTBUG);
-            case PLAYER_STAT_TYPE.LEPIDOPTERA:
-                return EnergyUnitData(ENERGY_UNIT_TYPE.LEPIDOPTERA);
-            case PLAYER_STAT_TYPE.BATS:
-                return EnergyUnitData(ENERGY_UNIT_TYPE.BAT);
-            case PLAYER_STAT_TYPE.ABILITY_LARVA_RUSH_CAST:
-                return EnergyUnitData(ENERGY_UNIT_TYPE.LARVA_RUSH);
-            case PLAYER_STAT_TYPE.ABILITY_SWARMWARP_CAST:
-                return EnergyUnitData(ENERGY_UNIT_TYPE.SWARMWARP);
-            case PLAYER_STAT_TYPE.ABILITY_MEAT_RUSH_CAST:
-                return EnergyUnitData(ENERGY_UNIT_TYPE.MEAT_RUSH);
-            case PLAYER_STAT_TYPE.ABILITY_TERRITORY_RUSH_CAST:
-                return EnergyUnitData(ENERGY_UNIT_TYPE.TERRITORY_RUSH);
-            case PLAYER_STAT_TYPE.ABILITY_CLONE_LARVAE_CAST:
-                return EnergyUnitData(ENERGY_UNIT_TYPE.CLONE_LARVAE);
-            case PLAYER_STAT_TYPE.ABILITY_HOUSE_OF_MIRRORS_CAST:
-                return EnergyUnitData(ENERGY_UNIT_TYPE.HOUSE_OF_MIRRORS);
-            case PLAYER_STAT_TYPE.MUTAGEN_ACTIVATED:
-                return GameData.MutationUnits.Find(u => u.UnitType == MUTATION_UNIT_TYPE.MUTAGEN_ACTIVE);
-            default:
-                return null;
-        }
-    }
-
-    private static UnitData EnergyUnitData(ENERGY_UNIT_TYPE unitType)
-    {
-        return GameData.EnergyUnits.Find(u => u.UnitType == unitType);
+        // Items of no statistic name NONE; an invasion unit names the stat of the unit it mirrors, which comes first.
+        if (statType == PLAYER_STAT_TYPE.NONE) return null;
+        UnitItem item = DataController.Instance.GS.AllUnitItems.Find(u => u.PlayerStatType == statType);
+        return item == null ? null : item.UnitData;
     }
 
     /// <summary>
