@@ -189,16 +189,26 @@ public class GameState
 
     // Shortcut caches: the item found and the list it was found in. A replaced list (a load, an
     // ascension, a repair) is searched again.
-    MeatUnitItem _meat; object _meatSource;
-    LarvaeUnitItem _larvae; object _larvaeSource;
-    LarvaeUnitItem _cocoons; object _cocoonsSource;
-    TerritoryUnitItem _territory; object _territorySource;
-    EnergyUnitItem _energy; object _energySource;
-    EnergyUnitItem _crystal; object _crystalSource;
-    InvasionUnitItem _hfl; object _hflSource;
-    MutationUnitItem _mutagen; object _mutagenSource;
-    MutationUnitItem _dormantMutagen; object _dormantMutagenSource;
-    InvasionUnitItem _activeInvasionUnit; object _activeInvasionUnitSource;
+    MeatUnitItem _meat;
+    object _meatSource;
+    LarvaeUnitItem _larvae;
+    object _larvaeSource;
+    LarvaeUnitItem _cocoons;
+    object _cocoonsSource;
+    TerritoryUnitItem _territory;
+    object _territorySource;
+    EnergyUnitItem _energy;
+    object _energySource;
+    EnergyUnitItem _crystal;
+    object _crystalSource;
+    InvasionUnitItem _hfl;
+    object _hflSource;
+    MutationUnitItem _mutagen;
+    object _mutagenSource;
+    MutationUnitItem _dormantMutagen;
+    object _dormantMutagenSource;
+    InvasionUnitItem _activeInvasionUnit;
+    object _activeInvasionUnitSource;
 
     #endregion
 
@@ -329,15 +339,15 @@ public class GameState
         return list;
     }
 
-    /// <summary>
-    /// The distinct values of an enum in ascending order (aliases appear once).
-    /// </summary>
     // One new item per value of the enum, in the order of its numbers.
     static List<I> NewItems<E, I>(Func<E, I> make) where E : struct, Enum
     {
         return SortedValues<E>().Select(make).ToList();
     }
 
+    /// <summary>
+    /// The distinct values of an enum in ascending order (aliases appear once).
+    /// </summary>
     static List<T> SortedValues<T>() where T : struct, Enum
     {
         return Enum.GetValues(typeof(T)).Cast<T>().Distinct().OrderBy(v => Convert.ToInt64(v)).ToList();
