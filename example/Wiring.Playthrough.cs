@@ -1,4 +1,4 @@
-// Inspector links found missing in a play-through: a floating amount label fades out and goes back to its pool,
+// Inspector links of the HUD's smaller pieces: a floating amount label fades out and goes back to its pool,
 // a screen button's progress label sits in its progress bar (hidden with it), and the crystal and gold-bug HUDs hold
 // their count labels and the tooltip the game writes their details into.
 using UnityEngine;

@@ -1,5 +1,5 @@
-// What the game does by itself while it runs (jobs.md §3, B01–B17): production on each tick, unlocks, idle and
-// offline earnings, autosave, server time and version, gold bugs, invaders, achievements, notices and services.
+// What the game does by itself while it runs: production on each tick, unlocks, idle and offline earnings,
+// autosave, server time and version, gold bugs, invaders, achievements, notices and services.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Xunit;
 
-// Faults a player met in a play-through from a new game.
+// The HUD's smaller pieces in play: a hatch button's progress bar, the floating amount, the crystal and gold-bug HUDs.
 public class PlaythroughTests
 {
     static bool ProgressShown(string title)

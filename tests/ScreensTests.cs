@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Xunit;
 
-// Moving between screens, choosing trade quantities, and the larvae and meat screens' jobs (J01-J13).
+// Moving between screens, choosing trade quantities, and what the larvae and meat screens do.
 public class ScreensTests
 {
     // A new game whose tutorial dialogs are all done, so nothing blocks the screens' buttons.

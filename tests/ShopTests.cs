@@ -1,4 +1,4 @@
-// Gold bugs, elixirs, the shop, the store, the offerwall and doubled offline earnings (jobs J37–J46), played from
+// Gold bugs, elixirs, the shop, the store, the offerwall and doubled offline earnings, played from
 // the start's scene with the player's commands on a game far along (loaded from a save made once).
 using System;
 using System.Collections.Generic;
@@ -347,7 +347,7 @@ public class ShopTests
         Assert.DoesNotContain(play.Screen(), l => l.Contains("OfflineEarningsPanelPrefab(Clone)/ContentsLabel"));
     }
 
-    // The rules under the jobs.
+    // The gold bugs' rules: the loot a bug rolls and how many bugs a day may come.
 
     [Fact]
     public void AGoldBugsLootRollsAreMostlyOneToThreeCrystalsElseAnElixirOrAShardAndAnAdTriplesThem()
