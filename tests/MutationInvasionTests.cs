@@ -306,7 +306,7 @@ public class MutationInvasionTests
         Assert.Equal(0f, (float)play.GS.WarCryTimeRemaining);
         play.Do("press ShopPanelPrefab(Clone)/CloseButton");
 
-        play.GS.PurchaseItems.Add(new PurchaseItem("com.britelix.swarmsimulator.packnoads", 0));  // as the store grants it
+        play.GS.PurchaseItems.Add(new PurchaseItem(Constants.IAPID_PACK_NO_ADS, 0));  // as the store grants it
         play.Do("press WarCryButtonControllerPrefab(Clone)/Button");
         Assert.DoesNotContain(play.Screen(), l => l.Contains("WarCryConfirmPanel"));
         Assert.True(play.GS.WarCryTimeRemaining > 28000f);
