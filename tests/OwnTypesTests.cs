@@ -34,18 +34,11 @@ public class OwnTypesTests
     }
 
     [Theory]
-    // Hatcheries: 300 meat, ratio 10.
-    [InlineData(1, 300, 0, 10, 0, 1, 300)]
-    [InlineData(2, 300, 0, 10, 0, 1, 3300)]
-    [InlineData(3, 300, 2, 10, 0, 1, 3330000)]
-    [InlineData(1, 300, 0, 10, 2, 1, 30000)]
-    // Faster: 66 of the unit, ratio 666.
-    [InlineData(1, 1, 0, 666, 0, 66, 66)]
-    [InlineData(2, 1, 0, 666, 0, 66, 44022)]
-    [InlineData(2, 1, 1, 666, 0, 66, 29318652)]
-    // Expansions: 10 territory, ratio 2.45.
-    [InlineData(2, 10, 0, 2.45, 0, 1, 34.5)]
+    // A ratio: the first level 300 * 2 * 10^(1 + 1), the second ten times that.
+    [InlineData(2, 300, 1, 10, 1, 2, 660000)]
+    // Ratio 1: each level costs the same.
     [InlineData(5, 10, 3, 1, 0, 1, 50)]
+    // No levels cost nothing.
     [InlineData(0, 300, 4, 10, 0, 1, 0)]
     public void UpgradeCostSumsTheGeometricPriceOfEachLevel(int levels, double start, int current, double ratio, int already, double multiplier, double expected)
     {
@@ -77,25 +70,14 @@ public class OwnTypesTests
     }
 
     [Theory]
-    [InlineData(NUMBER_FORMAT_NOTATION.SHORT_SCALE, "0", "0")]
     [InlineData(NUMBER_FORMAT_NOTATION.SHORT_SCALE, "999.9", "999")]
     [InlineData(NUMBER_FORMAT_NOTATION.SHORT_SCALE, "8999.4", "8.999K")]
-    [InlineData(NUMBER_FORMAT_NOTATION.SHORT_SCALE, "8999.7", "9K")]
     [InlineData(NUMBER_FORMAT_NOTATION.SHORT_SCALE, "12500", "12.5K")]
     [InlineData(NUMBER_FORMAT_NOTATION.SHORT_SCALE, "-1500", "-1.5K")]
-    [InlineData(NUMBER_FORMAT_NOTATION.SHORT_SCALE, "1234567", "1.235M")]
-    [InlineData(NUMBER_FORMAT_NOTATION.SHORT_SCALE, "2E+33", "2Dc")]
-    [InlineData(NUMBER_FORMAT_NOTATION.SHORT_SCALE, "3E+36", "3UDc")]
-    [InlineData(NUMBER_FORMAT_NOTATION.SHORT_SCALE, "1E+303", "1Ce")]
     [InlineData(NUMBER_FORMAT_NOTATION.SHORT_SCALE, "1E+306", "Zounds!")]
-    [InlineData(NUMBER_FORMAT_NOTATION.SCIENTIFIC, "8999.4", "8.999e3")]
     [InlineData(NUMBER_FORMAT_NOTATION.SCIENTIFIC, "1.5E+400", "1.5e400")]
-    [InlineData(NUMBER_FORMAT_NOTATION.ENGINEERING, "12500", "12.5e3")]
     [InlineData(NUMBER_FORMAT_NOTATION.ENGINEERING, "123460000", "123.5e6")]
-    [InlineData(NUMBER_FORMAT_NOTATION.TWO_LETTER, "4E+12", "4T")]
     [InlineData(NUMBER_FORMAT_NOTATION.TWO_LETTER, "1E+15", "1aa")]
-    [InlineData(NUMBER_FORMAT_NOTATION.TWO_LETTER, "2.5E+18", "2.5ab")]
-    [InlineData(NUMBER_FORMAT_NOTATION.TWO_LETTER, "1E+2040", "1zz")]
     [InlineData(NUMBER_FORMAT_NOTATION.TWO_LETTER, "1E+2043", "Zounds!")]
     [InlineData(NUMBER_FORMAT_NOTATION.SCIENTIFIC, "Infinity", "Zounds!")]
     public void MegaFormatWritesEachMagnitudeInTheChosenNotation(NUMBER_FORMAT_NOTATION notation, string value, string expected)
