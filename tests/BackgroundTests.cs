@@ -102,6 +102,9 @@ public class BackgroundTests
     public void B05_TheAutosaveIsLoadedByTheNextStart()
     {
         Play play = Veteran();
+        play.GS.AdjustPlayerStat(PLAYER_STAT_TYPE.CRYSTAL_EARNED, 1);  // the crystal and gold-bug HUDs show
+        play.GS.AdjustPlayerStat(PLAYER_STAT_TYPE.GOLD_BUGS_CAPTURED, 1);
+        play.GS.Crystal.Count = 7;
         play.Do("wait 10");
         double saved = Larvae(play);
         play.Do("clock 1");

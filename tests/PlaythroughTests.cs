@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Xunit;
 
-// The HUD's smaller pieces in play: a hatch button's progress bar, the floating amount, the crystal and gold-bug HUDs.
+// The HUD's smaller pieces in play: a hatch button's progress bar and the floating amount.
 public class PlaythroughTests
 {
     static bool ProgressShown(string title)
@@ -33,22 +33,5 @@ public class PlaythroughTests
         play.Do("press ScreenItemsGrid/001/Button");
         Assert.True(ProgressShown("TWINS"));
         Assert.False(ProgressShown("hatch"));
-    }
-
-    [Fact]
-    public void AGameWithCrystalsAndGoldBugsOnTheHudLoadsAfterARestart()
-    {
-        Play play = Play.NewGame();
-        play.GS.AdjustPlayerStat(PLAYER_STAT_TYPE.CRYSTAL_EARNED, 1);
-        play.GS.AdjustPlayerStat(PLAYER_STAT_TYPE.GOLD_BUGS_CAPTURED, 1);
-        play.GS.Crystal.Count = 7;
-        play.Do("wait 1");
-
-        Play again = play.Restart();
-        again.Do("wait 12");
-
-        Assert.DoesNotContain(again.Log, l => l.StartsWith("Exception:"));
-        Assert.Equal("Larva", again.Label("ScreenTitleLabel"));
-        Assert.Equal("7", again.Label("CrystalCountLabel"));
     }
 }

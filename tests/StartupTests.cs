@@ -25,21 +25,6 @@ public class StartupTests
     }
 
     [Fact]
-    public void QuittingAndStartingAgainLoadsTheAutosave()
-    {
-        Play play = Play.NewGame();
-        play.Do("wait 20");
-        double larvae = (double)play.GS.Larvae.Count;
-
-        Play again = play.Restart();
-        again.Do("wait 12");
-
-        Assert.DoesNotContain(again.Screen(), l => l.EndsWith("/AgreeButton"));
-        Assert.True((double)again.GS.Larvae.Count >= larvae);
-        Assert.Contains("loaded game from player prefs", again.Log);
-    }
-
-    [Fact]
     public void ARefusedSignInIsRecordedThePlayGoesOnWithoutTheCloudAndTheNextStartDoesNotAskAgain()
     {
         Play play = new Play();
