@@ -8,17 +8,6 @@ using Xunit;
 
 public class BackgroundTests
 {
-    // A player past the tutorial: every dialog seen before the first start, so no dialog holds the screen.
-    static Play Veteran()
-    {
-        Play play = new Play();
-        foreach (DIALOG_SEQUENCE d in Enum.GetValues(typeof(DIALOG_SEQUENCE)))
-            if (d != DIALOG_SEQUENCE.NONE && !play.GS.DialogsFinished.Contains((int)d)) play.GS.DialogsFinished.Add((int)d);
-        play.Do("press AgreeButton");
-        play.Do("wait 12");
-        return play;
-    }
-
     static double Larvae(Play play) { return (double)play.GS.Larvae.Count; }
     static GameController Game { get { return GameController.Instance; } }
     static ElixirItem Elixir(Play play, ELIXIR_TYPE type) { return play.GS.ElixirItems.Find(i => i.ElixirType == type); }
@@ -42,7 +31,7 @@ public class BackgroundTests
     [Fact]
     public void B01_EachTickProducesAndTheWarperMakesTimeRunFaster()
     {
-        Play play = Veteran();
+        Play play = Play.PastTutorial();
         double before = Larvae(play);
         play.Do("wait 5");
         Assert.Equal(before + 5, Larvae(play), 0);
@@ -59,7 +48,7 @@ public class BackgroundTests
     [Fact]
     public void B02_AUnitUnlocksWithANewUnitNotice()
     {
-        Play play = Veteran();
+        Play play = Play.PastTutorial();
         play.GS.Larvae.HatcheryUpgrade.Count = 1;
         play.Do("wait 2");
         Assert.Contains("Queen", Toast(play, "UnitUnlockedLabel"));
@@ -71,7 +60,7 @@ public class BackgroundTests
     [Fact]
     public void B03_AMinuteUntouchedGoesIdleAndATapEndsIt()
     {
-        Play play = Veteran();
+        Play play = Play.PastTutorial();
         play.Do("wait " + (int)(62 - Game.SecondsIdle));
         Assert.True(Game.Idle);
         Assert.Equal("Idle mode: Active", Toast(play, "TitleLabel"));
@@ -86,7 +75,7 @@ public class BackgroundTests
     [Fact]
     public void B04_TimeAwayIsPaidOnTheWelcomeBackPanel()
     {
-        Play play = Veteran();
+        Play play = Play.PastTutorial();
         play.Do("pause");
         double before = Larvae(play);
         play.Do("clock 3");
@@ -101,7 +90,7 @@ public class BackgroundTests
     [Fact]
     public void B05_TheAutosaveIsLoadedByTheNextStart()
     {
-        Play play = Veteran();
+        Play play = Play.PastTutorial();
         play.GS.AdjustPlayerStat(PLAYER_STAT_TYPE.CRYSTAL_EARNED, 1);  // the crystal and gold-bug HUDs show
         play.GS.AdjustPlayerStat(PLAYER_STAT_TYPE.GOLD_BUGS_CAPTURED, 1);
         play.GS.Crystal.Count = 7;
@@ -133,7 +122,7 @@ public class BackgroundTests
     [Fact]
     public void B08_AGoldBugSpawnsWhenItsTimeComes()
     {
-        Play play = Veteran();
+        Play play = Play.PastTutorial();
         play.GS.TimeToNextGoldBug = 1;
         play.Do("wait 2");
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<GoldBugController>());
@@ -143,7 +132,7 @@ public class BackgroundTests
     [Fact]
     public void B09_InvadersOfAChallengeStealAndTheHFLShootsThem()
     {
-        Play play = Veteran();
+        Play play = Play.PastTutorial();
         GameState gs = play.GS;
         gs.UpdateActiveInvasionUnitAndType(INVASION_UNIT_TYPE.LARVA);
         gs.ActiveInvasionUnit.Count = 10;
@@ -164,7 +153,7 @@ public class BackgroundTests
     [Fact]
     public void B10_AnAchievementCompletesWithAToastPointsAndCrystals()
     {
-        Play play = Veteran();
+        Play play = Play.PastTutorial();
         double crystals = (double)play.GS.Crystal.Count;
         play.Do("pause");
         play.Do("clock 3");
@@ -183,7 +172,7 @@ public class BackgroundTests
     [Fact]
     public void B12_UpdateNotesShowAfterAVersionChange()
     {
-        Play play = Veteran();
+        Play play = Play.PastTutorial();
         play.GS.SetStringPlayerPref(PLAYER_PREFERENCE.LAST_APP_RELEASE_NOTES_VERSION_SEEN, "0.9.0");
         Play again = play.Restart();
         again.Do("wait 12");
@@ -197,7 +186,7 @@ public class BackgroundTests
     [Fact]
     public void B13_PausingSchedulesTheLocalNotifications()
     {
-        Play play = Veteran();
+        Play play = Play.PastTutorial();
         play.GS.InvasionTimeRemaining = 3600;
         play.Do("pause");
         List<string> scheduled = play.Do("notifications");
@@ -207,7 +196,7 @@ public class BackgroundTests
     [Fact]
     public void B16_ClosingALongWelcomeBackOffersTheRatingPrompt()
     {
-        Play play = Veteran();
+        Play play = Play.PastTutorial();
         play.Do("pause");
         play.Do("clock 50");
         play.Do("resume");
@@ -220,7 +209,7 @@ public class BackgroundTests
     [Fact]
     public void B14to17_ServicesRunByThemselves()
     {
-        Play play = Veteran();
+        Play play = Play.PastTutorial();
         Assert.Contains("updated cloud save", play.Log);
         Assert.Contains("checking inventory", play.Log);
         Assert.Contains("UA rewarded video ad available", play.Log);
@@ -235,7 +224,7 @@ public class BackgroundTests
     public void Rules_TimeAwayIsSplitAtElixirEndsAndPaidOnlyAfterTheIntro()
     {
         // An hour away with 100 s of Woohoo (2x larvae) left: 100 s at 2x, the rest at 1x.
-        Play play = RestartWithElixir(Veteran(), ELIXIR_TYPE.WOOHOO, 100);
+        Play play = RestartWithElixir(Play.PastTutorial(), ELIXIR_TYPE.WOOHOO, 100);
         play.Do("pause");
         double before = Larvae(play);
         float left = Elixir(play, ELIXIR_TYPE.WOOHOO).Duration;

@@ -4,26 +4,12 @@ using Xunit;
 
 public class MutationInvasionTests
 {
-    // A new game whose tutorial is behind it, as in a run far along.
-    static Play Far()
-    {
-        Play play = new Play();
-        foreach (DIALOG_SEQUENCE d in System.Enum.GetValues(typeof(DIALOG_SEQUENCE)))
-        {
-            if (!play.GS.DialogsStarted.Contains((int)d)) play.GS.DialogsStarted.Add((int)d);
-            if (!play.GS.DialogsFinished.Contains((int)d)) play.GS.DialogsFinished.Add((int)d);
-        }
-        play.Do("press AgreeButton");
-        play.Do("wait 12");
-        return play;
-    }
-
     static MutationUnitItem Mutation(Play play, MUTATION_UNIT_TYPE t) { return play.GS.MutationUnits.Find(i => i.UnitType == t); }
 
     // A run after one ascension, with that much active mutagen, on the mutation screen.
     static Play Ascended(double mutagen)
     {
-        Play play = Far();
+        Play play = Play.PastTutorial();
         play.GS.Mutagen.AscensionUpgrade.Count = 1;
         play.GS.Mutagen.Count = mutagen;
         play.GS.CheckScreenUnlockStates();
@@ -35,7 +21,7 @@ public class MutationInvasionTests
     // A run after two ascensions, with crystals, on the invasion screen.
     static Play Invasions(double crystals = 100)
     {
-        Play play = Far();
+        Play play = Play.PastTutorial();
         play.GS.Mutagen.AscensionUpgrade.Count = 2;
         play.GS.CheckScreenUnlockStates();
         play.GS.Crystal.Count = crystals;
@@ -111,7 +97,7 @@ public class MutationInvasionTests
     [Fact]
     public void J27_AscendingActivatesTheDormantMutagenAndRestartsTheRun()
     {
-        Play play = Far();
+        Play play = Play.PastTutorial();
         Mutation(play, MUTATION_UNIT_TYPE.MUTAGEN_INACTIVE).Count = 1000;
         play.GS.CheckScreenUnlockStates();
         play.Do("press MUTAGEN/Button");

@@ -26,6 +26,17 @@ public class Play
         return play;
     }
 
+    // A new game whose tutorial is done, every dialog finished but those named, played until the intro is gone.
+    public static Play PastTutorial(params DIALOG_SEQUENCE[] ahead)
+    {
+        Play play = new Play();
+        foreach (DIALOG_SEQUENCE d in Enum.GetValues<DIALOG_SEQUENCE>().Distinct())
+            if (d != DIALOG_SEQUENCE.NONE && Array.IndexOf(ahead, d) < 0) play.GS.DialogsFinished.Add((int)d);
+        play.Do("press AgreeButton");
+        play.Do("wait 12");
+        return play;
+    }
+
     // The lines printed by one command.
     public List<string> Do(string command)
     {

@@ -14,10 +14,7 @@ public class PlaythroughTests
     [Fact]
     public void AHatchButtonShowsNoLeftOverProgressAndTheFloatingAmountFades()
     {
-        Play play = new Play();
-        foreach (DIALOG_SEQUENCE d in Enum.GetValues(typeof(DIALOG_SEQUENCE))) play.GS.DialogsFinished.Add((int)d);
-        play.Do("press AgreeButton");
-        play.Do("wait 12");
+        Play play = Play.PastTutorial();
         play.GS.MeatUnits.Find(u => u.UnitType == MEAT_UNIT_TYPE.QUEEN).Count = 10;
         play.GS.CheckTerritoryScreenUnlock();
         play.GS.Meat.Count = 1e6;

@@ -5,16 +5,6 @@ using Xunit;
 // Moving between screens, choosing trade quantities, and what the larvae and meat screens do.
 public class ScreensTests
 {
-    // A new game whose tutorial dialogs are all done, so nothing blocks the screens' buttons.
-    static Play NoTutorial()
-    {
-        Play play = new Play();
-        foreach (DIALOG_SEQUENCE d in Enum.GetValues(typeof(DIALOG_SEQUENCE))) play.GS.DialogsFinished.Add((int)d);
-        play.Do("press AgreeButton");
-        play.Do("wait 12");
-        return play;
-    }
-
     static bool Shows(Play play, string text) { return play.Screen().Any(l => l.Contains(text)); }
 
     static MeatUnitItem Meat(Play play, MEAT_UNIT_TYPE t) { return play.GS.MeatUnits[(int)t]; }
@@ -30,7 +20,7 @@ public class ScreensTests
     [Fact]
     public void J01_TheLowerMenuSwitchesScreensAndALockedOneShowsItsLockMessage()
     {
-        Play play = NoTutorial();
+        Play play = Play.PastTutorial();
         play.Do("press MEAT/Button");
         Assert.Equal("Meat", play.Label("ScreenTitleLabel"));
         Assert.Equal("Earning 0 Meat per second.", play.Label("ScreenInfoLabel"));
@@ -48,7 +38,7 @@ public class ScreensTests
     [Fact]
     public void J02_SelectingAUnitShowsItsTitleInfoAndButtons()
     {
-        Play play = NoTutorial();
+        Play play = Play.PastTutorial();
         play.Do("press MEAT/Button");
         Assert.DoesNotContain(play.Screen(), l => l.Contains("BuyQtyController"));
 
@@ -67,7 +57,7 @@ public class ScreensTests
     [Fact]
     public void J03_TheRadialMenuAndACustomQuantitySetWhatTheButtonBuys()
     {
-        Play play = NoTutorial();
+        Play play = Play.PastTutorial();
         play.Do("press MEAT/Button");
         play.Do("press 001/Button");
         play.GS.Larvae.Count = 200;
@@ -96,7 +86,7 @@ public class ScreensTests
     [Fact]
     public void J04_TheSkinButtonStepsToTheGoldSkinOnceTenShardsAreEarned()
     {
-        Play play = NoTutorial();
+        Play play = Play.PastTutorial();
         play.Do("press MEAT/Button");
         Meat(play, MEAT_UNIT_TYPE.DRONE).Shards = 10;
         play.Do("press 001/Button");
@@ -114,7 +104,7 @@ public class ScreensTests
     [Fact]
     public void J05_TheInfoButtonCyclesTheInfoModeAndSaysSo()
     {
-        Play play = NoTutorial();
+        Play play = Play.PastTutorial();
         SCREEN_INFO_MODE before = UnityEngine.Object.FindObjectOfType<GlobalUIController>().ScreenInfoMode;
         play.Do("press InfoButton");
         SCREEN_INFO_MODE after = UnityEngine.Object.FindObjectOfType<GlobalUIController>().ScreenInfoMode;
@@ -126,7 +116,7 @@ public class ScreensTests
     [Fact]
     public void J06_PanelsCloseWithTheirCloseButtonAndWithEscape()
     {
-        Play play = NoTutorial();
+        Play play = Play.PastTutorial();
         play.Do("press MEAT/Button");
         play.Do("press 001/Button");
         play.Do("press BuyQtyController");
@@ -145,7 +135,7 @@ public class ScreensTests
     [Fact]
     public void J07_HatcheriesAreBoughtWithMeat()
     {
-        Play play = NoTutorial();
+        Play play = Play.PastTutorial();
         play.GS.Meat.Count = 3000;
         play.Do("wait 1");
         Assert.Equal("-300#meat", play.Label("CostsLabel"));
@@ -164,7 +154,7 @@ public class ScreensTests
     [Fact]
     public void J07_TheFortiethHatcheryGrantsMutagenAndUnlocksTheMutationScreen()
     {
-        Play play = NoTutorial();
+        Play play = Play.PastTutorial();
         play.GS.Larvae.HatcheryUpgrade.Count = 39;
         play.GS.Meat.Count = SBUtils.UpgradeCost(1, 300, 39, 10);
         play.Do("wait 1");
@@ -178,7 +168,7 @@ public class ScreensTests
     [Fact]
     public void J08_ExpansionsAreBoughtWithTerritory()
     {
-        Play play = NoTutorial();
+        Play play = Play.PastTutorial();
         play.GS.Territory.Count = 30;
         play.Do("press LARVAE/Button");
         play.Do("press EXPANSIONS");
@@ -191,7 +181,7 @@ public class ScreensTests
     [Fact]
     public void J09_J10_CocooningUnlocksWithFourNexusAndMovesLarvaeIntoCocoonsAndBack()
     {
-        Play play = NoTutorial();
+        Play play = Play.PastTutorial();
         play.GS.EnergyUnits.Find(i => i.UnitType == ENERGY_UNIT_TYPE.NEXUS).Count = 4;
         play.GS.Meat.Count = 1e21;
         play.Do("press MEAT/Button");
@@ -217,7 +207,7 @@ public class ScreensTests
     [Fact]
     public void J11_J13_DronesThenQueensHatchAndTenQueensUnlockTerritory()
     {
-        Play play = NoTutorial();
+        Play play = Play.PastTutorial();
         play.Do("press MEAT/Button");
         play.Do("press 001/Button");
         play.GS.Larvae.Count = 100;
@@ -244,7 +234,7 @@ public class ScreensTests
     [Fact]
     public void J12_TwinsArePaidInTheParentTierAndHalveTheHatchCost()
     {
-        Play play = NoTutorial();
+        Play play = Play.PastTutorial();
         MeatUnitItem drones = Meat(play, MEAT_UNIT_TYPE.DRONE);
         Meat(play, MEAT_UNIT_TYPE.QUEEN).Count = 1;
         play.Do("press MEAT/Button");
@@ -266,7 +256,7 @@ public class ScreensTests
     [Fact]
     public void J13_FasterIsPaidWithTheUnitsOwnCountAndDoublesItsProduction()
     {
-        Play play = NoTutorial();
+        Play play = Play.PastTutorial();
         play.Do("press MEAT/Button");
         MeatUnitItem drones = Meat(play, MEAT_UNIT_TYPE.DRONE);
         drones.Count = 1000;
@@ -283,7 +273,7 @@ public class ScreensTests
     [Fact]
     public void CustomQuantitiesReadNumbersPercentagesExponentsSuffixesAndUpTo_AndRefuseMalformedOnes()
     {
-        Play play = NoTutorial();
+        Play play = Play.PastTutorial();
         play.Do("press MEAT/Button");
         play.Do("press 001/Button");
         play.GS.Larvae.Count = 1000;

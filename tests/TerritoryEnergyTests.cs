@@ -8,10 +8,7 @@ public class TerritoryEnergyTests
     // A new game whose tutorial is done and that has reached the territory screen (10 queens), on the swarmling.
     static Play OnTerritory(double meat, double larvae, double meatGained = 0)
     {
-        Play play = new Play();
-        foreach (DIALOG_SEQUENCE d in Enum.GetValues(typeof(DIALOG_SEQUENCE))) play.GS.DialogsFinished.Add((int)d);
-        play.Do("press AgreeButton");
-        play.Do("wait 12");
+        Play play = Play.PastTutorial();
         play.GS.MeatUnits.Find(u => u.UnitType == MEAT_UNIT_TYPE.QUEEN).Count = 10;
         play.GS.CheckTerritoryScreenUnlock();
         play.GS.AdjustPlayerStat(PLAYER_STAT_TYPE.MEAT_GAINED, meatGained);

@@ -71,15 +71,12 @@ public class TutorialTests : IDisposable
     [Fact]
     public void TheFirstNexusDialogSpawnsAndSelectingTheCrystalsPaysTheAchievementPointsAsCrystals()
     {
-        Play play = new Play();
+        Play play = Play.PastTutorial(DIALOG_SEQUENCE.FIRST_NEXUS_BOUGHT);
         GameState gs = play.GS;
-        foreach (DIALOG_SEQUENCE s in Enum.GetValues(typeof(DIALOG_SEQUENCE)))
-            if (s != DIALOG_SEQUENCE.FIRST_NEXUS_BOUGHT && s != DIALOG_SEQUENCE.NONE) gs.DialogsFinished.Add((int)s);
         gs.AchievementPointsEarned = 7;
         gs.TerritoryUnits[(int)TERRITORY_UNIT_TYPE.SWARMLING].Count = 100.0;
         gs.EnergyUnits[(int)ENERGY_UNIT_TYPE.NEXUS].Count = 1.0;
-        play.Do("press AgreeButton");
-        play.Do("wait 12");
+        play.Do("wait 6");  // the dialog comes on the next trigger check and types its first line out
         Assert.StartsWith("Your first nexus hums", Dialog(play));
         Assert.DoesNotContain((int)DIALOG_SEQUENCE.FIRST_NEXUS_BOUGHT, gs.DialogsFinished);
 
@@ -141,13 +138,8 @@ public class TutorialTests : IDisposable
     [Fact]
     public void TriggersSpawnTheirDialogsOneAtATimeAndABuyLineResetsTheQuantityToOne()
     {
-        Play play = new Play();
+        Play play = Play.PastTutorial(DIALOG_SEQUENCE.HATCHERY_UPGRADE_AVAILABLE, DIALOG_SEQUENCE.DRONE_FASTER_UPGRADE_AVAILABLE);
         GameState gs = play.GS;
-        foreach (DIALOG_SEQUENCE s in Enum.GetValues(typeof(DIALOG_SEQUENCE)))
-            if (s != DIALOG_SEQUENCE.HATCHERY_UPGRADE_AVAILABLE && s != DIALOG_SEQUENCE.DRONE_FASTER_UPGRADE_AVAILABLE && s != DIALOG_SEQUENCE.NONE)
-                gs.DialogsFinished.Add((int)s);
-        play.Do("press AgreeButton");
-        play.Do("wait 12");
         Assert.Null(Dialog(play));
 
         gs.Meat.Count = 1e6;
