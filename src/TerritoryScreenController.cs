@@ -355,6 +355,7 @@ public class TerritoryScreenController : ScreenController
 		GS.Meat.Count -= meatCost;
 		ui.UpdateEmpowerMultiplier();
 		ui.UpdateUnitCalculations();
+		GS.Territory.UpdateTotalProductionPerSecond();
 		if (selectedUnitItem == ui)
 		{
 			RightActionButtonController.ResetCachedCosts();

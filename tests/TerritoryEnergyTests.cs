@@ -72,9 +72,9 @@ public class TerritoryEnergyTests
     [Fact]
     public void J16_EmpowerPaysMeatAndEveryUnitAndRaisesProduction()
     {
-        Play play = OnTerritory(1e33, 0);
+        Play play = OnTerritory(1e33, 40);
         TerritoryUnitItem swarmling = Unit(play, TERRITORY_UNIT_TYPE.SWARMLING);
-        swarmling.Count = 40;
+        play.Do("press hatch");
         Quad before = swarmling.EmpoweredProductionPerSecond();
         Quad cost = swarmling.EmpowerUpgradeCost(0, swarmling.MaxPossibleEmpowerUpgrades());
         play.Do("wait 1");
@@ -83,6 +83,7 @@ public class TerritoryEnergyTests
 
         Assert.True(swarmling.EmpowerUpgrade.Count > 0);
         Assert.Equal(0, (double)swarmling.Count);
+        Assert.Equal(0, (double)play.GS.Territory.TotalProductionPerSecond);
         Assert.True(play.GS.Meat.Count < 1e33 - cost * 0.999);
         Assert.True(swarmling.EmpoweredProductionPerSecond() > before);
         Assert.Contains(play.Screen(), l => l.EndsWith("Button/TitleLabel: EMPOWER " + swarmling.EmpowerUpgrade.Count));
