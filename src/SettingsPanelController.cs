@@ -55,8 +55,7 @@ public class SettingsPanelController : CloseablePanel
     #region Panel management
 
     /// <summary>
-    /// Re-syncs every control with stored state on open. The tooltip checkmark is not refreshed
-    /// here, only when it is toggled.
+    /// Re-syncs every control with stored state on open.
     /// </summary>
     protected override void ResetState()
     {
@@ -67,6 +66,7 @@ public class SettingsPanelController : CloseablePanel
         SetRevealAllUnitsPreference();
         SetShadowsAndLightsPreference();
         SetBackgroundsPreference();
+        SetTooltipsPreference();
         SetRenderTexturePreference();
         SetCloudUIState();
         SetRestorePurchasesState();

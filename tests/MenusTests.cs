@@ -86,6 +86,8 @@ public class MenusTests : System.IDisposable
         Assert.Equal((int)NUMBER_FORMAT_NOTATION.SCIENTIFIC, again.GS.GetIntPlayerPref(PLAYER_PREFERENCE.NUMBER_NOTATION));
         Assert.Equal((int)LANGUAGE.GERMAN, again.GS.GetIntPlayerPref(PLAYER_PREFERENCE.LANGUAGE));
         Assert.Equal(0.2f, again.GS.GetFloatPlayerPref(PLAYER_PREFERENCE.MUSIC_VOLUME, 0.5f), 3);
+        Menu(again, "settings");
+        Assert.NotEqual(tooltips, Shows(again, "TooltipsCheckmark/Caption"));
     }
 
     [Fact]
