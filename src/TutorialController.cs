@@ -274,7 +274,7 @@ public class TutorialController : Singleton<TutorialController>
   private void DefaultBuyQtyPreference(RESOURCE_TYPE resourceType, SCREEN_BUTTON_POSITION position, Quadruple.Quad qty, BUY_QTY_PREFERENCE preference)
   {
     // ensure the purchase qty for this button is at a minimum for the tutorial
-    var screenResourceType = (int)GlobalUIController.Instance.CurrentScreenController.ScreenResourceType + 1;
+    var screenResourceType = (int)resourceType + 1;
     var actionButtonPosition = (int) position + 1;
     var key = int.Parse(screenResourceType + string.Empty + actionButtonPosition);
     var info = GS.ScreenButtonsBuyQtyInfo[key];
@@ -284,6 +284,10 @@ public class TutorialController : Singleton<TutorialController>
     {
       info.SelectedQty = qty;
       info.SelectedBuyQtyPreference = preference;
+      foreach (var buyQty in FindObjectsOfType<BuyQtyController>())
+      {
+        if (buyQty.BuyQtyInfo == info) buyQty.UpdateBuyQtyLabel();
+      }
       GlobalUIController.Instance.UpdateUI();
       NotificationsController.Instance.SpawnGenericNotification("Trade Qty Reset", "Qty reset to allow the tutorial to continue!", string.Empty, UI_ATLAS.ONE);
     }

@@ -156,6 +156,12 @@ public class TutorialTests : IDisposable
         Assert.Equal("Buy a hatchery with meat.", Dialog(play));
         Assert.Equal("Qty reset to allow the tutorial to continue!", play.Label("GenericNotificationControllerPrefab(Clone)/ContentsLabel"));
         Assert.Equal("+1", play.Label("BuyQuantityLabel"));
+        Assert.Equal("1", play.Label("BuyQtyLabel"));
+        // On another screen the line leaves that screen's quantities alone.
+        play.Do("press MEAT/Button");
+        play.Do("wait 1");
+        Assert.Equal(100, (double)gs.ScreenButtonsBuyQtyInfo[GameState.BuyQtyKey(RESOURCE_TYPE.MEAT, SCREEN_BUTTON_POSITION.LEFT)].SelectedQty);
+        play.Do("press LARVAE/Button");
         // Another trigger met meanwhile waits in the queue.
         gs.MeatUnits[(int)MEAT_UNIT_TYPE.DRONE].Count = 1000.0;
         play.Do("wait 2");
