@@ -9,7 +9,7 @@ public static class GameScenes
 {
     public const string SPLASH = "Splash";
     public const string GAME = "Game Portrait";
-    public const string GAME_VERSION = "1.0.0";
+    public const string GAME_VERSION = "1.6.5";
 
     public static void Register()
     {

@@ -119,6 +119,7 @@ public class MutationInvasionTests
         Assert.Null(play.Label("PanelTitle"));  // not enough rocket fuel: nothing opens
 
         play.GS.AdjustRocketFuel((double)play.GS.AscensionCost);
+        play.GS.SetPlayerStatToValue(PLAYER_STAT_TYPE.ENERGY_SPENT, 7500);  // the reload gives none of it back as fuel
         play.GS.Crystal.Count = 7;
         play.GS.Meat.Count = 5000;
         play.Do("press Ascension");
