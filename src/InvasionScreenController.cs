@@ -255,7 +255,7 @@ public class InvasionScreenController : ScreenController {
                         sb.Append("\n    [22FF22]+" + NumberFormatting.MegaFormat(GS.PlayerStats[(int) PLAYER_STAT_TYPE.HFL_CRYSTALS_FUSED] * 20, abbreviate:false) + "[-] from fusing crystals");
                     }
                     sb.Append("\n");
-                    sb.Append("Recharging at " + "[22FF22]" + NumberFormatting.MegaFormat(selectedUnitItem.TotalProductionPerSecond) + "/s[-].");
+                    sb.Append("Recharging at " + "[22FF22]" + NumberFormatting.MegaFormat(selectedUnitItem.TotalProductionPerSecond, shouldFormatAmountUnder1000: false) + "/s[-].");
 
                     sb.Append("\n");
                     // Shots are floored because a partial shot cannot be fired; 2600 energy at 500

@@ -295,6 +295,13 @@ public class MutationInvasionTests
         Assert.True(shots > 0);
         Assert.Equal(20 - shots, (double)play.GS.ActiveInvasionUnit.Count);
         Assert.Equal(0.25f, play.GS.HFLDrain);
+
+        // A rate under 1/s shows its fraction.
+        nexus.Count = 2;
+        nexus.UpdateUnitCalculations();
+        play.GS.UpdateHFLDrain();
+        play.Do("press ScreenItemsGrid/0/Button");
+        Assert.Contains("Recharging at 0.025/s", play.Label("ScreenInfoLabel"));
     }
 
     [Fact]
