@@ -105,6 +105,7 @@ public class MutationInvasionTests
         Assert.Null(play.Label("PanelTitle"));  // not enough rocket fuel: nothing opens
 
         play.GS.AdjustRocketFuel((double)play.GS.AscensionCost);
+        play.GS.SetPlayerStatToValue(PLAYER_STAT_TYPE.ENERGY_SPENT, 7500);  // the reload gives none of it back as fuel
         play.GS.Crystal.Count = 7;
         play.GS.Meat.Count = 5000;
         play.Do("press Ascension");
@@ -280,6 +281,13 @@ public class MutationInvasionTests
         Assert.True(shots > 0);
         Assert.Equal(20 - shots, (double)play.GS.ActiveInvasionUnit.Count);
         Assert.Equal(0.25f, play.GS.HFLDrain);
+
+        // A rate under 1/s shows its fraction.
+        nexus.Count = 2;
+        nexus.UpdateUnitCalculations();
+        play.GS.UpdateHFLDrain();
+        play.Do("press ScreenItemsGrid/0/Button");
+        Assert.Contains("Recharging at 0.025/s", play.Label("ScreenInfoLabel"));
     }
 
     [Fact]
