@@ -4,8 +4,8 @@
 // other ad is ready. Show when no ad is ready calls back Failed on a later frame.
 //
 // Test hooks (AdsStandIn): Result (default Finished; Skipped or Failed make the ads end so); Ready (default true;
-// false = no ad ready); AdSeconds (default 1); AdsShown (count of ads played); Playing; Reset() restores the defaults
-// and un-initializes.
+// false = no ad ready); AdSeconds (default 1); AdsShown (count of ads played); Reset() restores the defaults and
+// un-initializes.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,7 +17,6 @@ public static class AdsStandIn
     public static bool Ready = true;
     public static float AdSeconds = 1f;
     public static int AdsShown;
-    public static bool Playing { get { return Advertisement.playing; } }
 
     public static void Reset()
     {
@@ -43,7 +42,6 @@ namespace UnityEngine.Advertisements
     public class ShowOptions
     {
         public Action<ShowResult> resultCallback { get; set; }
-        public string gamerSid { get; set; }
     }
 
     public class MetaData
@@ -62,12 +60,6 @@ namespace UnityEngine.Advertisements
             values[key] = value;
         }
 
-        public object Get(string key)
-        {
-            object v;
-            return values.TryGetValue(key, out v) ? v : null;
-        }
-
         internal IDictionary<string, object> Values { get { return values; } }
     }
 
@@ -78,7 +70,6 @@ namespace UnityEngine.Advertisements
 
         public static bool isSupported { get { return true; } }
         public static bool isInitialized { get; internal set; }
-        public static bool isShowing { get { return playing; } }
 
         public static void Initialize(string gameId, bool testMode)
         {
@@ -89,11 +80,6 @@ namespace UnityEngine.Advertisements
         public static void SetMetaData(MetaData metaData)
         {
             foreach (var kv in metaData.Values) Advertisement.metaData[metaData.category + "." + kv.Key] = kv.Value;
-        }
-
-        public static bool IsReady()
-        {
-            return IsReady(null);
         }
 
         public static bool IsReady(string placementId)
