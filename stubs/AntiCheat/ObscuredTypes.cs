@@ -21,13 +21,11 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator int(ObscuredInt value) => value._value;
 
         public static ObscuredInt operator ++(ObscuredInt v) => new ObscuredInt(v._value + 1);
-        public static ObscuredInt operator --(ObscuredInt v) => new ObscuredInt(v._value - 1);
 
         public bool Equals(ObscuredInt other) => _value == other._value;
         public override bool Equals(object obj) => obj is ObscuredInt o && Equals(o);
         public override int GetHashCode() => _value.GetHashCode();
         public override string ToString() => _value.ToString();
-        public string ToString(string format) => _value.ToString(format);
     }
 
     [JsonConverter(typeof(ObscuredJsonConverter))]
