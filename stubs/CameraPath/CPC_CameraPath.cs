@@ -33,12 +33,6 @@ public class CPC_CameraPath : MonoBehaviour
         if (time <= 0f) Arrive();
     }
 
-    /// <summary>True while a PathToWaypoint move is under way.</summary>
-    public bool IsMoving()
-    {
-        return moving;
-    }
-
     void Update()
     {
         if (!moving) return;
