@@ -5,8 +5,7 @@
 //
 // Settings / test hooks: Offset (TimeSpan, settable: move the server's clock forward to try time away);
 // LatestVersion (default "0.0.0"; the start sets the game's own version); Now (the server's clock, UTC);
-// Requests (how many requests it has answered); BaseUrl (null when stopped); Start() (returns the base URL, starting
-// once); Stop().
+// BaseUrl (null until started); Start() (returns the base URL, starting once).
 using System;
 using System.Globalization;
 using System.IO;
@@ -38,8 +37,6 @@ public static class GameServerStandIn
 
     public static DateTime Now { get { return DateTime.UtcNow + Offset; } }
 
-    public static int Requests { get { return Volatile.Read(ref requests); } }
-
     public static string BaseUrl { get; private set; }
 
     /// <summary>Starts listening (once) and returns the base URL, e.g. "http://127.0.0.1:40123".</summary>
@@ -53,16 +50,6 @@ public static class GameServerStandIn
             var l = listener;
             Task.Run(() => AcceptLoop(l));
             return BaseUrl;
-        }
-    }
-
-    public static void Stop()
-    {
-        lock (gate) {
-            if (listener == null) return;
-            listener.Stop();
-            listener = null;
-            BaseUrl = null;
         }
     }
 
