@@ -9,9 +9,7 @@
 // name on registration -> {"USERNAME":"TAKEN"}; a request other than authentication/registration without a session
 // -> {"authentication":"NOTAUTHORIZED"}.
 //
-// Test hooks (GameSparksStandIn): PostScore(displayName, shortCode, value) puts another player's value on a board;
-// Score(userName, shortCode) reads a player's value (null if none); SessionUserId (null when not authenticated);
-// FilePath; Reset() ends the session.
+// Test hook (GameSparksStandIn): Reset() ends the session.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,27 +21,6 @@ using Newtonsoft.Json;
 
 public static class GameSparksStandIn
 {
-    public static string FilePath { get { return GameSparks.Core.GSBackend.FilePath; } }
-    public static string SessionUserId { get { return GameSparks.Core.GSBackend.SessionUserId; } }
-
-    public static void PostScore(string displayName, string shortCode, long value)
-    {
-        GSBackend.Edit(file => {
-            var account = GSBackend.FindOrCreate(file, "player:" + displayName, displayName);
-            GSBackend.Post(file, account.UserId, shortCode, new Dictionary<string, long> { { shortCode, value } });
-            return 0;
-        });
-    }
-
-    public static long? Score(string userName, string shortCode)
-    {
-        return GSBackend.Edit(file => {
-            GSBackend.Account account;
-            if (!file.Accounts.TryGetValue(userName, out account)) return (long?)null;
-            return GSBackend.Value(file, shortCode, account.UserId);
-        });
-    }
-
     public static void Reset()
     {
         GSBackend.SessionUserId = null;
@@ -68,13 +45,6 @@ namespace GameSparks.Core
         {
             object v;
             return values.TryGetValue(name, out v) && v != null ? v.ToString() : null;
-        }
-
-        public long? GetNumber(string name)
-        {
-            object v;
-            if (!values.TryGetValue(name, out v) || v == null) return null;
-            try { return Convert.ToInt64(v); } catch (Exception) { return null; }
         }
     }
 
@@ -149,14 +119,6 @@ namespace GameSparks.Core
             if (post.Attributes.TryGetValue(shortCode, out v)) return v;
             if (post.Attributes.Count > 0) return post.Attributes.Values.First();
             return null;
-        }
-
-        public static long? Value(BackendFile file, string shortCode, string userId)
-        {
-            Dictionary<string, PostRecord> posts;
-            PostRecord post;
-            if (!file.Events.TryGetValue(shortCode, out posts) || !posts.TryGetValue(userId, out post)) return null;
-            return BoardValue(post, shortCode);
         }
 
         /// <summary>The board of a short code, highest value first; ties: the earlier post first.</summary>
