@@ -1,5 +1,5 @@
 // Stands in for NGUI's value controls and text effects: UIProgressBar and UISlider (value and
-// onChange), UIInput (value, onChange, onSubmit, selection), TypewriterEffect (its label's text
+// onChange), UIInput (value, onChange, onSubmit), TypewriterEffect (its label's text
 // shown a character at a time on the engine's frames) and UITooltip (the tooltip window, shown and
 // hidden through static calls, its fade run on the frames).
 using System;
@@ -9,26 +9,14 @@ using UnityEngine;
 /// <summary>A bar with a value from 0 to 1; changing the value runs onChange with UIProgressBar.current set.</summary>
 public class UIProgressBar : UIWidgetContainer
 {
-	public enum FillDirection { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
-
-	public delegate void OnDragFinished();
-
 	/// <summary>The bar whose onChange list is running.</summary>
 	public static UIProgressBar current;
 
-	public Transform thumb;
 	public int numberOfSteps = 0;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	public OnDragFinished onDragFinished;
 
-	[SerializeField] protected UIWidget mBG;
 	[SerializeField] protected UIWidget mFG;
 	[SerializeField] protected float mValue = 1f;
-	[SerializeField] protected FillDirection mFill = FillDirection.LeftToRight;
-
-	public UIWidget foregroundWidget { get { return mFG; } set { mFG = value; ForceUpdate(); } }
-	public UIWidget backgroundWidget { get { return mBG; } set { mBG = value; } }
-	public FillDirection fillDirection { get { return mFill; } set { mFill = value; ForceUpdate(); } }
 
 	public float value
 	{
@@ -84,54 +72,25 @@ public class UISlider : UIProgressBar
 /// <summary>A text field: its value shows on its label; onChange runs on each change, onSubmit on Submit.</summary>
 public class UIInput : MonoBehaviour
 {
-	public enum InputType { Standard, AutoCorrect, Password }
-	public enum Validation { None, Integer, Float, Alphanumeric, Username, Name, Filename }
-	public enum KeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
-	public enum OnReturnKey { Default, Submit, NewLine }
-
-	public delegate char OnValidate(string text, int charIndex, char addedChar);
+	public enum InputType { Standard, Password }
 
 	/// <summary>The input whose onChange / onSubmit is running; the one that has the focus.</summary>
 	public static UIInput current;
-	public static UIInput selection;
 
 	public UILabel label;
 	public InputType inputType = InputType.Standard;
-	public OnReturnKey onReturnKey = OnReturnKey.Default;
-	public KeyboardType keyboardType = KeyboardType.Default;
-	public Validation validation = Validation.None;
 	public int characterLimit = 0;
-	public bool hideInput = false;
-	public string savedAs;
-	public Color activeTextColor = Color.white;
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	public OnValidate onValidate;
 
 	[SerializeField] protected string mValue;
 	[NonSerialized] protected string mDefaultText = "";
 	[NonSerialized] protected bool mInitDone = false;
 
-	public string defaultText
-	{
-		get { Init(); return mDefaultText; }
-		set { Init(); mDefaultText = value ?? ""; UpdateLabel(); }
-	}
-
 	public string value
 	{
 		get { return mValue ?? ""; }
 		set { Set(value, true); }
-	}
-
-	public bool isSelected
-	{
-		get { return selection == this; }
-		set
-		{
-			if (!value) { if (isSelected) RemoveFocus(); }
-			else selection = this;
-		}
 	}
 
 	/// <summary>Sets the text (cut to characterLimit); when it changes, shows it on the label and, if notify, runs onChange.</summary>
@@ -173,11 +132,6 @@ public class UIInput : MonoBehaviour
 		}
 	}
 
-	public void RemoveFocus()
-	{
-		if (selection == this) selection = null;
-	}
-
 	/// <summary>Shows the value (or the default text when empty) on the label.</summary>
 	public void UpdateLabel()
 	{
@@ -208,10 +162,8 @@ public class TypewriterEffect : MonoBehaviour
 	public static TypewriterEffect current;
 
 	public int charsPerSecond = 20;
-	public float fadeInTime = 0f;
 	public float delayOnPeriod = 0f;
 	public float delayOnNewLine = 0f;
-	public bool keepFullDimensions = false;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	[NonSerialized] UILabel mLabel;

@@ -42,17 +42,6 @@ public class EventDelegate
 		get { return mCachedCallback != null || ((object)mTarget != null && !string.IsNullOrEmpty(mMethodName)); }
 	}
 
-	/// <summary>False when the target component is destroyed or disabled.</summary>
-	public bool isEnabled
-	{
-		get
-		{
-			if (mCachedCallback != null) return true;
-			if (mTarget == null) return false;
-			return mTarget.enabled;
-		}
-	}
-
 	public void Clear() { mTarget = null; mMethodName = null; mCachedCallback = null; }
 
 	public void Set(Callback call)
@@ -156,14 +145,6 @@ public class EventDelegate
 		}
 	}
 
-	public static bool IsValid(List<EventDelegate> list)
-	{
-		if (list == null) return false;
-		foreach (EventDelegate del in list)
-			if (del != null && del.isValid) return true;
-		return false;
-	}
-
 	/// <summary>Replaces the list's contents with the callback.</summary>
 	public static EventDelegate Set(List<EventDelegate> list, Callback callback)
 	{
@@ -172,13 +153,6 @@ public class EventDelegate
 		list.Clear();
 		list.Add(del);
 		return del;
-	}
-
-	public static void Set(List<EventDelegate> list, EventDelegate del)
-	{
-		if (list == null) return;
-		list.Clear();
-		list.Add(del);
 	}
 
 	/// <summary>Appends the callback unless the list already holds it.</summary>
@@ -193,44 +167,5 @@ public class EventDelegate
 		del.oneShot = oneShot;
 		list.Add(del);
 		return del;
-	}
-
-	public static void Add(List<EventDelegate> list, EventDelegate ev) { Add(list, ev, ev != null && ev.oneShot); }
-
-	public static void Add(List<EventDelegate> list, EventDelegate ev, bool oneShot)
-	{
-		if (list == null || ev == null) return;
-		foreach (EventDelegate existing in list)
-			if (existing != null && existing.Equals(ev)) return;
-		ev.oneShot = oneShot;
-		list.Add(ev);
-	}
-
-	public static bool Remove(List<EventDelegate> list, Callback callback)
-	{
-		if (list == null) return false;
-		for (int i = 0; i < list.Count; ++i)
-		{
-			if (list[i] != null && list[i].Equals(callback))
-			{
-				list.RemoveAt(i);
-				return true;
-			}
-		}
-		return false;
-	}
-
-	public static bool Remove(List<EventDelegate> list, EventDelegate ev)
-	{
-		if (list == null) return false;
-		for (int i = 0; i < list.Count; ++i)
-		{
-			if (list[i] != null && list[i].Equals(ev))
-			{
-				list.RemoveAt(i);
-				return true;
-			}
-		}
-		return false;
 	}
 }

@@ -9,27 +9,21 @@ using UnityEngine;
 /// <summary>Lays its children out in cells, in name order unless told otherwise.</summary>
 public class UIGrid : UIWidgetContainer
 {
-	public enum Arrangement { Horizontal, Vertical, CellSnap }
-	public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
+	public enum Arrangement { Horizontal, CellSnap }
+	public enum Sorting { None, Alphabetic, Horizontal, Vertical }
 
 	public delegate void OnReposition();
 
 	public Arrangement arrangement = Arrangement.Horizontal;
 	public Sorting sorting = Sorting.Alphabetic;
-	public UIWidget.Pivot pivot = UIWidget.Pivot.TopLeft;
 	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
-	public bool animateSmoothly = false;
 	public bool hideInactive = true;
-	public bool keepWithinPanel = false;
 	public OnReposition onReposition;
 	public Comparison<Transform> onCustomSort;
 
 	[NonSerialized] bool mReposition = false;
-
-	/// <summary>Set to lay out on the next frame.</summary>
-	public bool repositionNow { set { if (value) { mReposition = true; enabled = true; } } }
 
 	/// <summary>The children that take part (active ones when hideInactive), in layout order.</summary>
 	public List<Transform> GetChildList()
@@ -70,12 +64,6 @@ public class UIGrid : UIWidgetContainer
 	public static int SortByName(Transform a, Transform b) { return string.CompareOrdinal(a.name, b.name); }
 	public static int SortHorizontal(Transform a, Transform b) { return a.localPosition.x.CompareTo(b.localPosition.x); }
 	public static int SortVertical(Transform a, Transform b) { return b.localPosition.y.CompareTo(a.localPosition.y); }
-
-	public Transform GetChild(int index)
-	{
-		List<Transform> list = GetChildList();
-		return index < list.Count ? list[index] : null;
-	}
 
 	protected virtual void Start()
 	{
@@ -121,7 +109,7 @@ public class UIGrid : UIWidgetContainer
 /// <summary>Stacks its children by their widget sizes, in name order unless told otherwise.</summary>
 public class UITable : UIWidgetContainer
 {
-	public enum Direction { Down, Up }
+	public enum Direction { Down }
 	public enum Sorting { None, Alphabetic, Horizontal, Vertical, Custom }
 
 	public delegate void OnReposition();
@@ -129,16 +117,12 @@ public class UITable : UIWidgetContainer
 	public int columns = 0;
 	public Direction direction = Direction.Down;
 	public Sorting sorting = Sorting.Alphabetic;
-	public UIWidget.Pivot pivot = UIWidget.Pivot.TopLeft;
 	public bool hideInactive = true;
-	public bool keepWithinPanel = false;
 	public Vector2 padding = Vector2.zero;
 	public OnReposition onReposition;
 	public Comparison<Transform> onCustomSort;
 
 	[NonSerialized] bool mReposition = false;
-
-	public bool repositionNow { set { if (value) { mReposition = true; enabled = true; } } }
 
 	public List<Transform> GetChildList()
 	{
@@ -204,17 +188,11 @@ public class UITable : UIWidgetContainer
 /// <summary>A scrollable area: its panel moves; the game resets it, reads its scroll bar and stops its momentum.</summary>
 public class UIScrollView : MonoBehaviour
 {
-	public enum Movement { Horizontal, Vertical, Unrestricted, Custom }
-	public enum DragEffect { None, Momentum, MomentumAndSpring }
+	public enum Movement { Horizontal, Vertical, Unrestricted }
 
 	public Movement movement = Movement.Horizontal;
-	public DragEffect dragEffect = DragEffect.MomentumAndSpring;
-	public bool restrictWithinPanel = true;
-	public bool disableDragIfFits = false;
-	public float momentumAmount = 35f;
 	public UIProgressBar horizontalScrollBar;
 	public UIProgressBar verticalScrollBar;
-	public Vector2 contentPivot = Vector2.zero;
 
 	[NonSerialized] public Vector3 currentMomentum = Vector3.zero;
 
@@ -257,30 +235,6 @@ public class UIScrollView : MonoBehaviour
 		currentMomentum = Vector3.zero;
 		if (horizontalScrollBar != null) horizontalScrollBar.value = 0f;
 		if (verticalScrollBar != null) verticalScrollBar.value = 0f;
-	}
-
-	/// <summary>Moves the content by the offset (the panel's clip offset follows the other way).</summary>
-	public void MoveRelative(Vector3 relative)
-	{
-		transform.localPosition += relative;
-		if (panel != null)
-		{
-			Vector2 co = panel.clipOffset;
-			co.x -= relative.x;
-			co.y -= relative.y;
-			panel.clipOffset = co;
-		}
-	}
-
-	public void RestrictWithinBounds(bool instant) { }
-	public void UpdateScrollbars() { }
-	public void UpdatePosition() { }
-	public void InvalidateBounds() { }
-	public void SetDragAmount(float x, float y, bool updateScrollbars) { }
-	public void DisableSpring()
-	{
-		SpringPanel sp = GetComponent<SpringPanel>();
-		if (sp != null) sp.enabled = false;
 	}
 }
 
@@ -352,14 +306,10 @@ public class UICenterOnChild : MonoBehaviour
 	public delegate void OnCenterCallback(GameObject centeredObject);
 
 	public float springStrength = 8f;
-	public float nextPageThreshold = 0f;
 	public SpringPanel.OnFinished onFinished;
 	public OnCenterCallback onCenter;
 
 	[NonSerialized] GameObject mCenteredObject;
-
-	/// <summary>The child last centred on.</summary>
-	public GameObject centeredObject { get { return mCenteredObject; } }
 
 	protected virtual void Start()
 	{

@@ -1,4 +1,4 @@
-// Stands in for NGUI's helpers: NGUITools (children, activation, destruction), NGUIText (label
+// Stands in for NGUI's helpers: NGUITools (children, parents, hierarchy paths), NGUIText (label
 // alignment and markup) and RealTime (the unscaled clock). Also the message sending that NGUI's
 // UICamera does (OnClick, OnTooltip ...) to every component of an object.
 using System;
@@ -9,89 +9,6 @@ using UnityEngine;
 
 public static class NGUITools
 {
-	/// <summary>A new empty child object (local position 0, scale 1), on the parent's layer.</summary>
-	public static GameObject AddChild(GameObject parent)
-	{
-		GameObject go = new GameObject("GameObject");
-		Attach(go, parent);
-		return go;
-	}
-
-	/// <summary>A copy of the prefab as a child of the parent (local position 0, rotation 0, scale 1).</summary>
-	public static GameObject AddChild(GameObject parent, GameObject prefab)
-	{
-		if (prefab == null) return AddChild(parent);
-		GameObject go = UnityEngine.Object.Instantiate(prefab) as GameObject;
-		if (go == null) return null;
-		go.name = prefab.name;
-		Attach(go, parent);
-		return go;
-	}
-
-	/// <summary>A new child object named after the component type, carrying it.</summary>
-	public static T AddChild<T>(GameObject parent) where T : Component
-	{
-		GameObject go = AddChild(parent);
-		go.name = typeof(T).Name;
-		return go.AddComponent<T>();
-	}
-
-	static void Attach(GameObject go, GameObject parent)
-	{
-		if (parent == null) return;
-		Transform t = go.transform;
-		t.parent = parent.transform;
-		t.localPosition = Vector3.zero;
-		t.localRotation = Quaternion.identity;
-		t.localScale = Vector3.one;
-		go.layer = parent.layer;
-	}
-
-	/// <summary>Turns the object on or off.</summary>
-	public static void SetActive(GameObject go, bool state)
-	{
-		SetActive(go, state, true);
-	}
-
-	public static void SetActive(GameObject go, bool state, bool compatibilityMode)
-	{
-		if (go == null) return;
-		go.SetActive(state);
-	}
-
-	public static bool GetActive(GameObject go)
-	{
-		return go != null && go.activeInHierarchy;
-	}
-
-	public static bool GetActive(Behaviour mb)
-	{
-		return mb != null && mb.enabled && mb.gameObject.activeInHierarchy;
-	}
-
-	/// <summary>Turns every child of the object on or off.</summary>
-	public static void SetActiveChildren(GameObject go, bool state)
-	{
-		if (go == null) return;
-		Transform t = go.transform;
-		for (int i = 0; i < t.childCount; ++i) t.GetChild(i).gameObject.SetActive(state);
-	}
-
-	/// <summary>Detaches the object from its parent and destroys it.</summary>
-	public static void Destroy(UnityEngine.Object obj)
-	{
-		if (obj == null) return;
-		if (obj is GameObject go) go.transform.parent = null;
-		else if (obj is Transform tr) tr.parent = null;
-		UnityEngine.Object.Destroy(obj is Transform t2 ? t2.gameObject : obj);
-	}
-
-	public static void DestroyImmediate(UnityEngine.Object obj)
-	{
-		if (obj == null) return;
-		UnityEngine.Object.DestroyImmediate(obj);
-	}
-
 	/// <summary>Destroys every child of the transform; they are detached at once, so the transform has no children afterwards.</summary>
 	public static void DestroyChildren(Transform t)
 	{
@@ -124,19 +41,6 @@ public static class NGUITools
 		return null;
 	}
 
-	public static T FindInParents<T>(Transform trans) where T : Component
-	{
-		return trans != null ? FindInParents<T>(trans.gameObject) : null;
-	}
-
-	/// <summary>The component on the object, added when missing.</summary>
-	public static T AddMissingComponent<T>(this GameObject go) where T : Component
-	{
-		T comp = go.GetComponent<T>();
-		if (comp == null) comp = go.AddComponent<T>();
-		return comp;
-	}
-
 	/// <summary>The object's path in the hierarchy ("Root/Panel/Button").</summary>
 	public static string GetHierarchy(GameObject obj)
 	{
@@ -145,35 +49,12 @@ public static class NGUITools
 		for (Transform t = obj.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
 		return path;
 	}
-
-	public static GameObject GetRoot(GameObject go)
-	{
-		if (go == null) return null;
-		Transform t = go.transform;
-		while (t.parent != null) t = t.parent;
-		return t.gameObject;
-	}
-
-	/// <summary>Depth one above the highest widget or panel below the object.</summary>
-	public static int CalculateNextDepth(GameObject go)
-	{
-		int depth = -1;
-		if (go != null)
-			foreach (UIWidget w in go.GetComponentsInChildren<UIWidget>()) depth = Math.Max(depth, w.depth);
-		return depth + 1;
-	}
-
-	public static void MarkParentAsChanged(Transform t)
-	{
-		if (t != null) MarkParentAsChanged(t.gameObject);
-	}
 }
 
 /// <summary>Text helpers: alignment, and the markup labels understand.</summary>
 public static class NGUIText
 {
-	public enum Alignment { Automatic, Left, Center, Right, Justified }
-	public enum SymbolStyle { None, Normal, Colored }
+	public enum Alignment { Automatic, Center, Right }
 
 	/// <summary>The text without NGUI markup: colours [rrggbb] / [rrggbbaa] / [-], [b] [i] [u] [s] [c] [sub] [sup] and
 	/// their closing tags, [url=...] / [/url].</summary>
@@ -215,29 +96,11 @@ public static class NGUIText
 			if (!Uri.IsHexDigit(ch)) return false;
 		return true;
 	}
-
-	/// <summary>Colour of a [rrggbb] tag value.</summary>
-	public static Color ParseColor(string text, int offset = 0)
-	{
-		int r = Convert.ToInt32(text.Substring(offset, 2), 16);
-		int g = Convert.ToInt32(text.Substring(offset + 2, 2), 16);
-		int b = Convert.ToInt32(text.Substring(offset + 4, 2), 16);
-		return new Color(r / 255f, g / 255f, b / 255f, 1f);
-	}
-
-	public static string EncodeColor(Color c)
-	{
-		int r = Mathf.RoundToInt(Mathf.Clamp01(c.r) * 255f);
-		int g = Mathf.RoundToInt(Mathf.Clamp01(c.g) * 255f);
-		int b = Mathf.RoundToInt(Mathf.Clamp01(c.b) * 255f);
-		return r.ToString("X2") + g.ToString("X2") + b.ToString("X2");
-	}
 }
 
 /// <summary>The clock that ignores the time scale (the engine's unscaled time).</summary>
 public class RealTime : MonoBehaviour
 {
-	public static float time { get { return Time.unscaledTime; } }
 	public static float deltaTime { get { return Time.unscaledDeltaTime; } }
 }
 

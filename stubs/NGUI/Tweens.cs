@@ -21,7 +21,6 @@ public abstract class UITweener : MonoBehaviour
 	public bool ignoreTimeScale = true;
 	public float delay = 0f;
 	public float duration = 1f;
-	public int tweenGroup = 0;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	bool mStarted = false;
@@ -39,16 +38,6 @@ public abstract class UITweener : MonoBehaviour
 			return mAmountPerDelta < 0f ? -a : a;
 		}
 	}
-
-	/// <summary>0 at `from`, 1 at `to`.</summary>
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); }
-	}
-
-	/// <summary>True while it plays toward `from`.</summary>
-	public bool isReversed { get { return mAmountPerDelta < 0f; } }
 
 	protected virtual void Update()
 	{
@@ -187,23 +176,6 @@ public abstract class UITweener : MonoBehaviour
 		mFactor = mAmountPerDelta < 0f ? 1f : 0f;
 		Sample(mFactor, false);
 	}
-
-	/// <summary>Plays it the other way from where it is now.</summary>
-	public void Toggle()
-	{
-		if (mFactor > 0f) mAmountPerDelta = -amountPerDelta;
-		else mAmountPerDelta = Mathf.Abs(amountPerDelta);
-		enabled = true;
-	}
-
-	public void SetOnFinished(EventDelegate.Callback del) { EventDelegate.Set(onFinished, del); }
-	public void SetOnFinished(EventDelegate del) { EventDelegate.Set(onFinished, del); }
-	public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-	public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
-	public void RemoveOnFinished(EventDelegate del) { EventDelegate.Remove(onFinished, del); }
-
-	public virtual void SetStartToCurrentValue() { }
-	public virtual void SetEndToCurrentValue() { }
 }
 
 /// <summary>Fades the alpha of the UIWidget or UIPanel on its object (else the first one below it).</summary>
@@ -248,18 +220,6 @@ public class TweenAlpha : UITweener
 	{
 		value = factor <= 0f ? from : factor >= 1f ? to : Mathf.Lerp(from, to, factor);
 	}
-
-	public static TweenAlpha Begin(GameObject go, float duration, float alpha)
-	{
-		TweenAlpha comp = UITweenerHelper.Begin<TweenAlpha>(go, duration);
-		comp.from = comp.value;
-		comp.to = alpha;
-		if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-		return comp;
-	}
-
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 }
 
 /// <summary>Tints the UIWidget on its object.</summary>
@@ -299,9 +259,6 @@ public class TweenColor : UITweener
 	{
 		value = factor <= 0f ? from : factor >= 1f ? to : Color.Lerp(from, to, factor);
 	}
-
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 }
 
 /// <summary>Moves its object's local position (or world position when worldSpace).</summary>
@@ -325,18 +282,6 @@ public class TweenPosition : UITweener
 	{
 		value = factor <= 0f ? from : factor >= 1f ? to : from * (1f - factor) + to * factor;
 	}
-
-	public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
-	{
-		TweenPosition comp = UITweenerHelper.Begin<TweenPosition>(go, duration);
-		comp.from = comp.value;
-		comp.to = pos;
-		if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-		return comp;
-	}
-
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
 }
 
 /// <summary>Turns its object (from/to are Euler angles).</summary>
@@ -357,9 +302,6 @@ public class TweenRotation : UITweener
 			: new Vector3(Mathf.Lerp(from.x, to.x, factor), Mathf.Lerp(from.y, to.y, factor), Mathf.Lerp(from.z, to.z, factor));
 		value = Quaternion.Euler(e);
 	}
-
-	public override void SetStartToCurrentValue() { from = value.eulerAngles; }
-	public override void SetEndToCurrentValue() { to = value.eulerAngles; }
 }
 
 /// <summary>Scales its object (local scale).</summary>
@@ -377,34 +319,5 @@ public class TweenScale : UITweener
 	protected override void OnUpdate(float factor, bool isFinished)
 	{
 		value = factor <= 0f ? from : factor >= 1f ? to : from * (1f - factor) + to * factor;
-	}
-
-	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
-	{
-		TweenScale comp = UITweenerHelper.Begin<TweenScale>(go, duration);
-		comp.from = comp.value;
-		comp.to = scale;
-		if (duration <= 0f) { comp.Sample(1f, true); comp.enabled = false; }
-		return comp;
-	}
-
-	public override void SetStartToCurrentValue() { from = value; }
-	public override void SetEndToCurrentValue() { to = value; }
-}
-
-static class UITweenerHelper
-{
-	/// <summary>The object's tween of that type (added if missing), reset to play forward from its current value.</summary>
-	internal static T Begin<T>(GameObject go, float duration) where T : UITweener
-	{
-		T comp = go.GetComponent<T>();
-		if (comp == null) comp = go.AddComponent<T>();
-		comp.style = UITweener.Style.Once;
-		comp.duration = duration;
-		comp.delay = 0f;
-		comp.tweenFactor = 0f;
-		comp.PlayForward();
-		comp.ResetToBeginning();
-		return comp;
 	}
 }

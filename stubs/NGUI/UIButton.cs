@@ -20,19 +20,12 @@ public class UIButtonColor : UIWidgetContainer
 	public Color hover = new Color(225f / 255f, 200f / 255f, 150f / 255f, 1f);
 	public Color pressed = new Color(183f / 255f, 163f / 255f, 123f / 255f, 1f);
 	public Color disabledColor = Color.grey;
-	public float duration = 0.2f;
 
 	[SerializeField] bool mIsEnabled = true;
 	[NonSerialized] protected Color mDefaultColor = Color.white;
 	[NonSerialized] protected bool mInitDone = false;
 	[NonSerialized] protected UIWidget mWidget;
 	[NonSerialized] protected State mState = State.Normal;
-
-	public State state
-	{
-		get { return mState; }
-		set { SetState(value, false); }
-	}
 
 	/// <summary>The colour of the normal state (the target widget's colour when it is first seen).</summary>
 	public Color defaultColor
@@ -97,12 +90,6 @@ public class UIButtonColor : UIWidgetContainer
 		}
 	}
 
-	/// <summary>Back to the normal state (or disabled) and colour.</summary>
-	public virtual void ResetDefaultColor()
-	{
-		SetState(isEnabled ? State.Normal : State.Disabled, true);
-	}
-
 	void ApplyColor(Color c)
 	{
 		if (mWidget != null) mWidget.color = c;
@@ -114,12 +101,6 @@ public class UIButton : UIButtonColor
 {
 	/// <summary>The button whose onClick list is running (null otherwise).</summary>
 	public static UIButton current;
-
-	public bool dragHighlight = false;
-	public string hoverSprite;
-	public string pressedSprite;
-	public string disabledSprite;
-	public string normalSprite;
 
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 

@@ -4,7 +4,6 @@
 // ResetAndUpdateAnchors lays a widget out against targets that carry a widget and leaves it as it
 // is when the targets are empty.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
@@ -37,11 +36,6 @@ public abstract class UIRect : MonoBehaviour
 
 		/// <summary>The target as set (null when the scene left it empty).</summary>
 		internal Transform explicitTarget { get { return mTarget != null ? mTarget : null; } }
-
-		public UIRect rect
-		{
-			get { Transform t = explicitTarget; return t != null ? t.GetComponent<UIRect>() : null; }
-		}
 
 		public void Set(float relative, float absolute)
 		{
@@ -111,11 +105,6 @@ public abstract class UIRect : MonoBehaviour
 		}
 	}
 
-	public bool isAnchored
-	{
-		get { return leftAnchor.explicitTarget != null || rightAnchor.explicitTarget != null || bottomAnchor.explicitTarget != null || topAnchor.explicitTarget != null; }
-	}
-
 	/// <summary>Anchors all four sides to the object, offsets in pixels from its edges.</summary>
 	public void SetAnchor(GameObject go, int left, int bottom, int right, int top)
 	{
@@ -125,11 +114,6 @@ public abstract class UIRect : MonoBehaviour
 		bottomAnchor.Set(t, 0f, bottom);
 		topAnchor.Set(t, 1f, top);
 		ResetAnchors();
-	}
-
-	public void SetAnchor(GameObject go)
-	{
-		SetAnchor(go, 0, 0, 0, 0);
 	}
 
 	/// <summary>Anchors all four sides to the parent object at the given relative points and offsets.</summary>
@@ -194,7 +178,6 @@ public abstract class UIRect : MonoBehaviour
 		return new Vector4(-w * 0.5f, -h * 0.5f, w * 0.5f, h * 0.5f);
 	}
 
-	public virtual void MarkAsChanged() { }
 	public virtual void ParentHasChanged() { }
 }
 
@@ -238,12 +221,6 @@ public class UIWidget : UIRect
 		set { mDepth = value; }
 	}
 
-	public Pivot pivot
-	{
-		get { return mPivot; }
-		set { mPivot = value; }
-	}
-
 	/// <summary>Where the object's position sits inside the rectangle (0..1 per axis; 0.5 = centre).</summary>
 	public Vector2 pivotOffset
 	{
@@ -281,25 +258,6 @@ public class UIWidget : UIRect
 		get { return transform.TransformPoint(localCenter); }
 	}
 
-	/// <summary>Corners (bottom-left, top-left, top-right, bottom-right) relative to the object's position.</summary>
-	public Vector3[] localCorners
-	{
-		get
-		{
-			Vector2 off = pivotOffset;
-			float l = -off.x * mWidth, b = -off.y * mHeight, r = l + mWidth, t = b + mHeight;
-			return new[] { new Vector3(l, b), new Vector3(l, t), new Vector3(r, t), new Vector3(r, b) };
-		}
-	}
-
-	public void SetDimensions(int w, int h)
-	{
-		width = w;
-		height = h;
-	}
-
-	public virtual void MakePixelPerfect() { }
-
 	protected override void OnAnchor()
 	{
 		Vector4? lr = TargetRect(leftAnchor);
@@ -332,20 +290,15 @@ public class UIWidget : UIRect
 
 public class UIBasicSprite : UIWidget
 {
-	public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
-	public enum FillDirection { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-	public enum Flip { Nothing, Horizontally, Vertically, Both }
+	public enum Type { Simple, Filled }
+	public enum Flip { Nothing, Horizontally }
 
 	[SerializeField] protected Type mType = Type.Simple;
-	[SerializeField] protected FillDirection mFillDirection = FillDirection.Radial360;
 	[SerializeField] protected float mFillAmount = 1f;
-	[SerializeField] protected bool mInvert = false;
 	[SerializeField] protected Flip mFlip = Flip.Nothing;
 
 	public Type type { get { return mType; } set { mType = value; } }
-	public FillDirection fillDirection { get { return mFillDirection; } set { mFillDirection = value; } }
 	public float fillAmount { get { return mFillAmount; } set { mFillAmount = Mathf.Clamp01(value); } }
-	public bool invert { get { return mInvert; } set { mInvert = value; } }
 	public Flip flip { get { return mFlip; } set { mFlip = value; } }
 }
 
@@ -365,27 +318,13 @@ public class UISprite : UIBasicSprite
 		get { return mSpriteName; }
 		set { mSpriteName = value; }
 	}
-
-	/// <summary>True when an atlas is set and (if it lists its sprites) has this sprite.</summary>
-	public bool isValid
-	{
-		get { return mAtlas != null && !string.IsNullOrEmpty(mSpriteName) && mAtlas.HasSprite(mSpriteName); }
-	}
 }
 
 public class UILabel : UIWidget
 {
-	public enum Overflow { ShrinkContent, ClampContent, ResizeHeight, ResizeFreely }
-	public enum Effect { None, Shadow, Outline, Outline8 }
-
 	[SerializeField] string mText = "";
 	[SerializeField] int mFontSize = 16;
 	[SerializeField] NGUIText.Alignment mAlignment = NGUIText.Alignment.Automatic;
-	[SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
-	[SerializeField] Effect mEffectStyle = Effect.None;
-	[SerializeField] Color mEffectColor = Color.black;
-	[SerializeField] bool mEncoding = true;
-	[SerializeField] int mMaxLineCount = 0;
 
 	public string text
 	{
@@ -404,27 +343,14 @@ public class UILabel : UIWidget
 		get { return mAlignment; }
 		set { mAlignment = value; }
 	}
-
-	public Overflow overflowMethod { get { return mOverflow; } set { mOverflow = value; } }
-	public Effect effectStyle { get { return mEffectStyle; } set { mEffectStyle = value; } }
-	public Color effectColor { get { return mEffectColor; } set { mEffectColor = value; } }
-	public bool supportEncoding { get { return mEncoding; } set { mEncoding = value; } }
-	public int maxLineCount { get { return mMaxLineCount; } set { mMaxLineCount = Math.Max(0, value); } }
-
-	/// <summary>The text as shown: markup ([ff0000], [-], [b] ...) removed when encoding is on.</summary>
-	public string processedText
-	{
-		get { return mEncoding ? NGUIText.StripSymbols(mText) : mText; }
-	}
 }
 
 public class UIPanel : UIRect
 {
-	public enum Clipping { None, TextureMask, SoftClip, ConstrainButDontClip }
+	public enum Clipping { None }
 
 	[SerializeField] float mAlpha = 1f;
 	[SerializeField] int mDepth = 0;
-	[SerializeField] int mSortingOrder = 0;
 	[SerializeField] Clipping mClipping = Clipping.None;
 	[SerializeField] Vector2 mClipOffset = Vector2.zero;
 	[SerializeField] Vector4 mClipRange = new Vector4(0f, 0f, 300f, 200f);
@@ -441,7 +367,6 @@ public class UIPanel : UIRect
 		set { mDepth = value; }
 	}
 
-	public int sortingOrder { get { return mSortingOrder; } set { mSortingOrder = value; } }
 	public Clipping clipping { get { return mClipping; } set { mClipping = value; } }
 
 	public Vector2 clipOffset
@@ -461,39 +386,16 @@ public class UIPanel : UIRect
 	{
 		get { return new Vector4(mClipRange.x + mClipOffset.x, mClipRange.y + mClipOffset.y, mClipRange.z, mClipRange.w); }
 	}
-
-	public void Refresh() { }
-	public void RebuildAllDrawCalls() { }
 }
 
 /// <summary>The UI's root: its virtual screen size.</summary>
 public class UIRoot : MonoBehaviour
 {
-	public enum Scaling { Flexible, Constrained, ConstrainedOnMobiles }
-
-	public Scaling scalingStyle = Scaling.Constrained;
 	public int manualWidth = 720;
 	public int manualHeight = 1280;
-	public int minimumHeight = 320;
-	public int maximumHeight = 1536;
-	public bool fitWidth = false;
-	public bool fitHeight = true;
-
-	public int activeHeight { get { return manualHeight; } }
 }
 
-/// <summary>A sprite atlas. Nothing is drawn; it may list its sprite names (empty list = any name).</summary>
+/// <summary>A sprite atlas. Nothing is drawn.</summary>
 public class UIAtlas : MonoBehaviour
 {
-	public List<string> spriteNames = new List<string>();
-
-	public bool HasSprite(string name)
-	{
-		return spriteNames == null || spriteNames.Count == 0 || spriteNames.Contains(name);
-	}
-
-	public List<string> GetListOfSprites()
-	{
-		return spriteNames != null ? new List<string>(spriteNames) : new List<string>();
-	}
 }
