@@ -3,17 +3,10 @@
 // <PlayerPrefs.Folder>/playfab.json. A call does its work at once and answers through its callback on a later engine
 // frame. Calls other than the logins need a logged-in session (else NotAuthenticated).
 //
-// Test hooks (PlayFabStandIn):
-//   ExpireSession()                          the session ticket expires: calls fail with InvalidSessionTicket until a new login.
-//   GrantItem(customId, itemId, uses = 1)    puts an item in that player's inventory (uses null = not consumable); returns its instance id.
-//   SetUserData(customId, key, value)        writes that player's user data (e.g. "savegame"; the account is made if missing).
-//   GetUserData(customId, key)               reads it (null when the player or the key is missing).
-//   Inventory(customId)                      the item ids the player holds (empty when no such player).
-//   SessionPlayFabId                         the logged-in player's PlayFabId (null when none).
-//   FilePath                                 the cloud's file.   Reset(): logs out, no expired session.
-// customId is the id the game logs in with (its sign-in id, SignInStandIn.PlayerId). Errors: NotAuthenticated (no
-// login yet), InvalidSessionTicket (expired), AccountNotFound, ItemNotFound, NoRemainingUses (consuming an item without
-// uses left, or one that is not consumable), InvalidParams.
+// Test hook (PlayFabStandIn): Reset() logs out.
+// The game logs in with a custom id (its sign-in id, SignInStandIn.PlayerId). Errors: NotAuthenticated (no login yet),
+// AccountNotFound, ItemNotFound, NoRemainingUses (consuming an item without uses left, or one that is not consumable),
+// InvalidParams.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,47 +18,6 @@ using PlayFab.ClientModels;
 
 public static class PlayFabStandIn
 {
-    public static string FilePath { get { return PlayFab.PlayFabCloud.FilePath; } }
-    public static string SessionPlayFabId { get { return PlayFab.PlayFabCloud.SessionId; } }
-
-    public static void ExpireSession()
-    {
-        PlayFab.PlayFabCloud.SessionExpired = true;
-    }
-
-    public static string GrantItem(string customId, string itemId, int? remainingUses = 1)
-    {
-        return PlayFab.PlayFabCloud.Change(customId, (cloud, player) => {
-            var item = new PlayFab.PlayFabCloud.ItemRecord {
-                ItemId = itemId, ItemInstanceId = (++cloud.LastInstance).ToString("X16"),
-                RemainingUses = remainingUses, PurchaseDate = DateTime.UtcNow };
-            player.Inventory.Add(item);
-            return item.ItemInstanceId;
-        });
-    }
-
-    public static void SetUserData(string customId, string key, string value)
-    {
-        PlayFab.PlayFabCloud.Change(customId, (cloud, player) => {
-            player.Data[key] = new PlayFab.PlayFabCloud.DataRecord { Value = value, LastUpdated = DateTime.UtcNow };
-            return 0;
-        });
-    }
-
-    public static string GetUserData(string customId, string key)
-    {
-        return PlayFab.PlayFabCloud.Change(customId, (cloud, player) => {
-            PlayFab.PlayFabCloud.DataRecord r;
-            return player.Data.TryGetValue(key, out r) ? r.Value : null;
-        }, false);
-    }
-
-    public static List<string> Inventory(string customId)
-    {
-        return PlayFab.PlayFabCloud.Change(customId, (cloud, player) => player.Inventory.Select(i => i.ItemId).ToList(), false)
-            ?? new List<string>();
-    }
-
     public static void Reset()
     {
         PlayFab.PlayFabCloud.SessionId = null;
@@ -96,11 +48,6 @@ namespace PlayFab
         public int HttpCode;
         public PlayFabErrorCode Error;
         public string ErrorMessage;
-
-        public string GenerateErrorReport()
-        {
-            return Error + ": " + ErrorMessage;
-        }
     }
 
     /// <summary>The stand-in's cloud: the file of accounts, and the session of this client.</summary>
@@ -165,16 +112,6 @@ namespace PlayFab
                 Save(cloud);
                 return result;
             }
-        }
-
-        /// <summary>For the test hooks: the account of a custom id, made if missing.</summary>
-        public static T Change<T>(string customId, Func<CloudFile, Player, T> change, bool create = true)
-        {
-            return Edit(cloud => {
-                bool created;
-                var player = FindOrCreate(cloud, "custom:" + customId, create, out created);
-                return player == null ? default(T) : change(cloud, player);
-            });
         }
 
         public static Player FindOrCreate(CloudFile cloud, string loginKey, bool create, out bool created)
