@@ -1,13 +1,12 @@
 // Stands in for Unity IAP (UnityEngine.Purchasing; .Security in Security.cs): a store that initializes with the
-// products the game configures, each with a local price (StoreStandIn.DefaultPrice unless SetPrice gave it one, in
-// StoreStandIn.Currency), and calls OnInitialized on a later engine frame. It answers unpaid: InitiatePurchase ends in
-// OnPurchaseFailed(product, PaymentDeclined). Only a purchase a test has marked paid goes through: it reaches
+// products the game configures, each with a local price (StoreStandIn.DefaultPrice, in StoreStandIn.Currency), and
+// calls OnInitialized on a later engine frame. It answers unpaid: InitiatePurchase ends in OnPurchaseFailed(product,
+// PaymentDeclined). Only a purchase a test has marked paid goes through: it reaches
 // ProcessPurchase with a receipt that this store issued, the only kind of receipt the validator stand-in accepts.
 //
 // Test hooks (StoreStandIn): MarkPaid(productId) pays for the next InitiatePurchase of that product (once per call);
-// SetPrice(productId, price); DefaultPrice (0.99); Currency ("USD"); InitializeFails (false; true = OnInitializeFailed
-// with PurchasingUnavailable); Delivered (the product ids that reached ProcessPurchase); Reset() restores the defaults,
-// forgets marks, prices and receipts.
+// DefaultPrice (0.99); Currency ("USD"); InitializeFails (false; true = OnInitializeFailed with PurchasingUnavailable);
+// Delivered (the product ids that reached ProcessPurchase); Reset() restores the defaults, forgets marks and receipts.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,11 +27,6 @@ public static class StoreStandIn
     public static void MarkPaid(string productId)
     {
         paid.Add(productId);
-    }
-
-    public static void SetPrice(string productId, decimal price)
-    {
-        prices[productId] = price;
     }
 
     public static void Reset()
@@ -58,8 +52,7 @@ namespace UnityEngine.Purchasing
     public enum ProductType
     {
         Consumable,
-        NonConsumable,
-        Subscription
+        NonConsumable
     }
 
     public enum PurchaseProcessingResult
@@ -71,8 +64,7 @@ namespace UnityEngine.Purchasing
     public enum InitializationFailureReason
     {
         PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
+        NoProductsAvailable
     }
 
     public enum PurchaseFailureReason
@@ -80,11 +72,7 @@ namespace UnityEngine.Purchasing
         PurchasingUnavailable,
         ExistingPurchasePending,
         ProductUnavailable,
-        SignatureInvalid,
-        UserCancelled,
-        PaymentDeclined,
-        DuplicateTransaction,
-        Unknown
+        PaymentDeclined
     }
 
     public interface IPurchasingModule
@@ -130,8 +118,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreExtension
@@ -194,7 +180,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; internal set; }
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public class ProductCollection
@@ -205,8 +190,6 @@ namespace UnityEngine.Purchasing
         {
             this.products = products;
         }
-
-        public Product[] all { get { return products.ToArray(); } }
 
         public Product WithID(string id)
         {
@@ -271,11 +254,6 @@ namespace UnityEngine.Purchasing
 
         public ProductCollection products { get { return collection; } }
 
-        public void InitiatePurchase(string productId)
-        {
-            InitiatePurchase(collection.WithID(productId));
-        }
-
         public void InitiatePurchase(Product product)
         {
             if (product == null || collection.WithID(product.definition.id) != product || !product.availableToPurchase) {
@@ -306,11 +284,6 @@ namespace UnityEngine.Purchasing
                 if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending)
                     pendingConfirmation.Add(product);
             });
-        }
-
-        public void ConfirmPendingPurchase(Product product)
-        {
-            pendingConfirmation.Remove(product);
         }
 
         public T GetExtension<T>() where T : IStoreExtension
