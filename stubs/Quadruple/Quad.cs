@@ -110,8 +110,6 @@ namespace Quadruple
 
         public static implicit operator Quad(int v) => (long)v;
 
-        public static implicit operator Quad(uint v) => (long)v;
-
         public static implicit operator Quad(float v) => (double)v;
 
         public static implicit operator Quad(double d)
