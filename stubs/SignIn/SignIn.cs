@@ -44,7 +44,6 @@ namespace UnityEngine.SocialPlatforms
 
     public interface ISocialPlatform
     {
-        ILocalUser localUser { get; }
     }
 
     /// <summary>The one player of this device.</summary>
@@ -87,10 +86,6 @@ namespace GooglePlayGames
     public sealed class PlayGamesPlatform : ISocialPlatform
     {
         static readonly PlayGamesPlatform instance = new PlayGamesPlatform();
-
-        public static PlayGamesPlatform Instance { get { return instance; } }
-
-        public ILocalUser localUser { get { return LocalPlayer.Instance; } }
 
         /// <summary>Makes this the platform that UnityEngine.Social uses (here there is only one).</summary>
         public static PlayGamesPlatform Activate()
