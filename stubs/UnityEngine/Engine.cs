@@ -18,13 +18,6 @@ namespace UnityEngine
 
         internal static List<GameObject> LiveObjects() { return new List<GameObject>(live); }
 
-        internal static int RootIndex(GameObject go)
-        {
-            int i = 0;
-            foreach (var g in live) { if (g == go) return i; if (g.transformCore.parentCore == null) i++; }
-            return -1;
-        }
-
         internal static List<Object> FindObjects(Type type, bool all)
         {
             var result = new List<Object>();

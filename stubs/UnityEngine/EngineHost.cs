@@ -43,9 +43,7 @@ namespace UnityEngine
             scenes[name] = build;
         }
 
-        public static IEnumerable<string> SceneNames { get { return sceneOrder; } }
         internal static int SceneIndex(string name) { return sceneOrder.IndexOf(name); }
-        internal static bool HasScene(string name) { return scenes.ContainsKey(name); }
 
         public static void LoadScene(string name)
         {

@@ -35,7 +35,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool isStatic { get; set; }
-        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(sceneHandle); } }
 
         public bool activeSelf { get { return activeSelfCore; } }
 
@@ -49,10 +48,6 @@ namespace UnityEngine
                 return true;
             }
         }
-
-        [Obsolete("use activeSelf")] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {
@@ -87,17 +82,7 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (var c in components)
-                if (!c.destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-            return null;
-        }
-
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-
         public T[] GetComponents<T>() { var l = new List<T>(); GetComponents(l); return l.ToArray(); }
-        public Component[] GetComponents(Type type) { var l = new List<Component>(); Collect(type, this, false, true, l); return l.ToArray(); }
 
         public void GetComponents<T>(List<T> results)
         {
@@ -108,7 +93,6 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             var l = new List<Component>();
@@ -125,23 +109,10 @@ namespace UnityEngine
             for (int i = 0; i < r.Length; i++) r[i] = (T)(object)l[i];
             return r;
         }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var l = new List<Component>();
-            Collect(type, this, includeInactive, false, l);
-            return l.ToArray();
-        }
 
         // Searches this object and its parents (inactive ones included).
         public T GetComponentInParent<T>() { return GetComponentInParent<T>(true); }
         public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
-        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, true); }
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
             // A component that is there comes first; a placeholder makes a blank one only when no parent has one.
@@ -156,7 +127,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
         public T[] GetComponentsInParent<T>(bool includeInactive)
         {
             var l = new List<T>();
@@ -186,37 +156,6 @@ namespace UnityEngine
             }
         }
 
-        // ---- messages ----
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (var c in components.ToArray())
-                if (c is MonoBehaviour mb && !c.destroyed) any |= Messages.SendWithValue(mb, methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            if (!activeInHierarchy) return;
-            SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-            foreach (var child in transformCore.children.ToArray())
-                child.gameObjectCore.BroadcastMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = transformCore; t != null; t = t.parentCore)
-                t.gameObjectCore.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
-
         // ---- finding ----
 
         // The active object with that name (or path "A/B"), as the engine does.
@@ -240,22 +179,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (var go in Engine.LiveObjects())
-                if (go.activeInHierarchy && go.tag == tag) return go;
-            return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var l = new List<GameObject>();
-            foreach (var go in Engine.LiveObjects())
-                if (go.activeInHierarchy && go.tag == tag) l.Add(go);
-            return l.ToArray();
-        }
     }
-
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 }

@@ -50,21 +50,6 @@ namespace UnityEngine
             return true;
         }
 
-        // SendMessage: a method taking the value, or taking nothing.
-        internal static bool SendWithValue(MonoBehaviour target, string name, object value)
-        {
-            var m = Find(target.GetType(), name, 1);
-            if (m != null && (value == null ? !m.GetParameters()[0].ParameterType.IsValueType : m.GetParameters()[0].ParameterType.IsInstanceOfType(value)))
-            {
-                Invoke(target, m, new[] { value });
-                return true;
-            }
-            m = Find(target.GetType(), name, 0);
-            if (m == null) return false;
-            Invoke(target, m, null);
-            return true;
-        }
-
         internal static object Invoke(MonoBehaviour target, MethodInfo m, object[] args)
         {
             try

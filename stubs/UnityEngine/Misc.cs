@@ -1,5 +1,4 @@
-// Stands in for small engine helpers: UnityException, WWW.EscapeURL, JsonUtility, ScriptableObject,
-// Application-level enums and the Gizmos/GUI hooks scripts may mention.
+// Stands in for small engine helpers: UnityException, WWW.EscapeURL and JsonUtility.ToJson.
 using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -10,13 +9,6 @@ namespace UnityEngine
     {
         public UnityException() { }
         public UnityException(string message) : base(message) { }
-        public UnityException(string message, Exception inner) : base(message, inner) { }
-    }
-
-    public class MissingReferenceException : Exception
-    {
-        public MissingReferenceException() { }
-        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class WWW : IDisposable
@@ -36,7 +28,6 @@ namespace UnityEngine
             return sb.ToString();
         }
 
-        public static string UnEscapeURL(string s) { return s == null ? null : Uri.UnescapeDataString(s.Replace('+', ' ')); }
         public void Dispose() { }
     }
 
@@ -72,36 +63,5 @@ namespace UnityEngine
             if (obj == null) return "";
             return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
         }
-        public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, settings); }
-        public static object FromJson(string json, Type type) { return JsonConvert.DeserializeObject(json, type, settings); }
-        public static void FromJsonOverwrite(string json, object target) { JsonConvert.PopulateObject(json, target, settings); }
-    }
-
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
-    }
-
-    public static class Gizmos
-    {
-        public static Color color { get; set; }
-        public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawWireCube(Vector3 c, Vector3 s) { }
-        public static void DrawSphere(Vector3 c, float r) { }
-    }
-
-    public static class Handheld
-    {
-        public static void Vibrate() { }
-    }
-
-    public struct LayerMask
-    {
-        public int value;
-        public static implicit operator int(LayerMask m) { return m.value; }
-        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-        public static int NameToLayer(string n) { return n == "Default" ? 0 : n == "UI" ? 5 : -1; }
-        public static string LayerToName(int l) { return l == 0 ? "Default" : l == 5 ? "UI" : ""; }
     }
 }

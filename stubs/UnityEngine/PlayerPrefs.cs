@@ -66,22 +66,11 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { return key != null && Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue) { return key != null && Values.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
-        public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return key != null && Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
-
-        public static bool HasKey(string key) { return key != null && Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key)
-        {
-            if (key != null && Values.Remove(key)) Save();
-        }
 
         public static void DeleteAll()
         {

@@ -1,5 +1,4 @@
 // Stands in for the engine's Random: the engine's global random generator (rolls, delays, bug AI).
-using System;
 
 namespace UnityEngine
 {
@@ -24,10 +23,5 @@ namespace UnityEngine
         }
 
         public static float value { get { return (float)rng.NextDouble(); } }
-
-        public static Vector2 insideUnitCircle
-        {
-            get { double a = rng.NextDouble() * Math.PI * 2, r = Math.Sqrt(rng.NextDouble()); return new Vector2((float)(Math.Cos(a) * r), (float)(Math.Sin(a) * r)); }
-        }
     }
 }

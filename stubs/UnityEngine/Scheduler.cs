@@ -115,17 +115,6 @@ namespace UnityEngine
                 if (co.owner == owner && ReferenceEquals(co.root, routine)) Finish(co);
         }
 
-        internal static void Stop(MonoBehaviour owner, Coroutine c)
-        {
-            if (c != null && !c.done && c.owner == owner) Finish(c);
-        }
-
-        internal static void Stop(MonoBehaviour owner, string methodName)
-        {
-            foreach (var co in running.ToArray())
-                if (co.owner == owner && co.methodName == methodName) Finish(co);
-        }
-
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (var co in running.ToArray())
@@ -152,13 +141,6 @@ namespace UnityEngine
             foreach (var e in invokes)
                 if (ReferenceEquals(e.owner, owner) && (name == null || e.name == name)) e.cancelled = true;
             invokes.RemoveAll(e => e.cancelled);
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string name)
-        {
-            foreach (var e in invokes)
-                if (!e.cancelled && ReferenceEquals(e.owner, owner) && (name == null || e.name == name)) return true;
-            return false;
         }
 
         // Each due call runs once this frame; a repeating one is then due again 'rate' seconds after its last due time.

@@ -10,15 +10,8 @@ namespace UnityEngine
         public string text { get; set; }
         public bool active { get; set; }
         public Status status { get; private set; } = Status.Visible;
-        public bool wasCanceled { get { return status == Status.Canceled; } }
-        public bool done { get { return status == Status.Done; } }
         public static bool visible { get { return current != null && current.active; } }
-        public static bool isSupported { get { return true; } }
-        public static bool hideInput { get; set; }
 
-        public static TouchScreenKeyboard Open(string text) { return Open(text, TouchScreenKeyboardType.Default, true, false, false, false, ""); }
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType) { return Open(text, keyboardType, true, false, false, false, ""); }
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert) { return Open(text, keyboardType, autocorrection, multiline, secure, alert, ""); }
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder)
         {
             if (current != null) current.active = false;
@@ -46,12 +39,11 @@ namespace UnityEngine
 
         internal static void Reset() { current = null; }
 
-        public enum Status { Visible = 0, Done = 1, Canceled = 2, LostFocus = 3 }
+        public enum Status { Visible = 0, Done = 1 }
     }
 
     public enum TouchScreenKeyboardType
     {
-        Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5,
-        NamePhonePad = 6, EmailAddress = 7, Social = 9, Search = 10
+        Default = 0, ASCIICapable = 1
     }
 }

@@ -10,33 +10,18 @@ namespace UnityEngine.SceneManagement
         readonly int handleCore;
         readonly string nameCore;
 
-        internal Scene(int handle) { handleCore = handle; nameCore = handle == Engine.sceneHandle ? EngineHost.ActiveScene : null; }
         internal Scene(int handle, string name) { handleCore = handle; nameCore = name; }
 
-        public int handle { get { return handleCore; } }
         public string name { get { return nameCore ?? ""; } }
         public string path { get { return string.IsNullOrEmpty(nameCore) ? "" : "Assets/Scenes/" + nameCore + ".unity"; } }
         public int buildIndex { get { return string.IsNullOrEmpty(nameCore) ? -1 : EngineHost.SceneIndex(nameCore); } }
-        public bool isLoaded { get { return !string.IsNullOrEmpty(nameCore) && nameCore == EngineHost.ActiveScene; } }
         public bool IsValid() { return !string.IsNullOrEmpty(nameCore); }
-        public int rootCount
-        {
-            get { int n = 0; foreach (var go in Engine.LiveObjects()) if (go.transformCore.parentCore == null) n++; return n; }
-        }
-        public GameObject[] GetRootGameObjects()
-        {
-            var l = new System.Collections.Generic.List<GameObject>();
-            foreach (var go in Engine.LiveObjects()) if (go.transformCore.parentCore == null) l.Add(go);
-            return l.ToArray();
-        }
 
-        public static bool operator ==(Scene a, Scene b) { return a.handleCore == b.handleCore; }
-        public static bool operator !=(Scene a, Scene b) { return a.handleCore != b.handleCore; }
         public override bool Equals(object o) { return o is Scene s && s.handleCore == handleCore; }
         public override int GetHashCode() { return handleCore; }
     }
 
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum LoadSceneMode { Single = 0 }
 
     public static class SceneManager
     {
@@ -45,7 +30,6 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, Scene> activeSceneChanged;
 
         public static int sceneCount { get { return string.IsNullOrEmpty(EngineHost.ActiveScene) ? 0 : 1; } }
-        public static int sceneCountInBuildSettings { get { int n = 0; foreach (var s in EngineHost.SceneNames) n++; return n; } }
 
         public static Scene GetActiveScene() { return new Scene(Engine.sceneHandle, EngineHost.ActiveScene); }
 
@@ -53,18 +37,6 @@ namespace UnityEngine.SceneManagement
         {
             if (index != 0 || sceneCount == 0) throw new ArgumentException("Invalid scene index " + index);
             return GetActiveScene();
-        }
-
-        public static Scene GetSceneByName(string name)
-        {
-            return name == EngineHost.ActiveScene ? GetActiveScene() : new Scene(0, null);
-        }
-
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            // As the engine: the load happens at the next frame.
-            EngineHost.LoadSceneLater(sceneName, new AsyncOperation());
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
