@@ -1,12 +1,11 @@
 // Stands in for Unity IAP (UnityEngine.Purchasing; .Security in Security.cs): a store that initializes with the
-// products the game configures, each with a local price (StoreStandIn.DefaultPrice, in StoreStandIn.Currency), and
+// products the game configures, each at one local price ($0.99), and
 // calls OnInitialized on a later engine frame. It answers unpaid: InitiatePurchase ends in OnPurchaseFailed(product,
 // PaymentDeclined). Only a purchase a test has marked paid goes through: it reaches
 // ProcessPurchase with a receipt that this store issued, the only kind of receipt the validator stand-in accepts.
 //
 // Test hooks (StoreStandIn): MarkPaid(productId) pays for the next InitiatePurchase of that product (once per call);
-// DefaultPrice (0.99); Currency ("USD"); InitializeFails (false; true = OnInitializeFailed with PurchasingUnavailable);
-// Delivered (the product ids that reached ProcessPurchase); Reset() restores the defaults, forgets marks and receipts.
+// Delivered (the product ids that reached ProcessPurchase); Reset() forgets marks, deliveries and receipts.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,12 +15,9 @@ using UnityEngine.Purchasing;
 
 public static class StoreStandIn
 {
-    public static decimal DefaultPrice = 0.99m;
-    public static string Currency = "USD";
-    public static bool InitializeFails;
+    internal const decimal Price = 0.99m;
     public static readonly List<string> Delivered = new List<string>();
 
-    internal static readonly Dictionary<string, decimal> prices = new Dictionary<string, decimal>();
     internal static readonly List<string> paid = new List<string>();
 
     public static void MarkPaid(string productId)
@@ -31,19 +27,9 @@ public static class StoreStandIn
 
     public static void Reset()
     {
-        DefaultPrice = 0.99m;
-        Currency = "USD";
-        InitializeFails = false;
         Delivered.Clear();
-        prices.Clear();
         paid.Clear();
         UnityEngine.Purchasing.Security.ReceiptBook.Clear();
-    }
-
-    internal static decimal PriceOf(string productId)
-    {
-        decimal p;
-        return prices.TryGetValue(productId, out p) ? p : DefaultPrice;
     }
 }
 
@@ -213,11 +199,6 @@ namespace UnityEngine.Purchasing
         {
             var definitions = builder.products.ToList();
             ServiceCalls.Later(() => {
-                if (StoreStandIn.InitializeFails) {
-                    Debug.Log("Store: initialization failed");
-                    listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable);
-                    return;
-                }
                 if (definitions.Count == 0) {
                     listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
                     return;
@@ -245,11 +226,8 @@ namespace UnityEngine.Purchasing
 
         static ProductMetadata Metadata(ProductDefinition d)
         {
-            decimal price = StoreStandIn.PriceOf(d.id);
-            string currency = StoreStandIn.Currency;
-            string amount = price.ToString("0.00", CultureInfo.InvariantCulture);
-            string text = currency == "USD" ? "$" + amount : amount + " " + currency;
-            return new ProductMetadata(text, d.id, d.id, currency, price);
+            decimal price = StoreStandIn.Price;
+            return new ProductMetadata("$" + price.ToString("0.00", CultureInfo.InvariantCulture), d.id, d.id, "USD", price);
         }
 
         public ProductCollection products { get { return collection; } }
