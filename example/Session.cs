@@ -121,14 +121,19 @@ public class Session
         Run(seconds, step);
     }
 
-    // The engine's frames run faster than the machine's clock; the server stand-in's clock moves on with the game's
-    // time, so that it never runs behind what the game has seen (the start keeps it beside the PlayerPrefs, for the
-    // next run).
+    // The engine's frames run faster than the machine's clock; the server stand-in's clock moves on with each frame
+    // of the game's time, so that it never runs behind what the game has seen, even inside a long wait (the start
+    // keeps it beside the PlayerPrefs, for the next run).
     void Run(float seconds, float step)
     {
-        System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
-        EngineHost.Run(seconds, step);
-        if (serverClockFile != null) MoveServerClock(TimeSpan.FromSeconds(seconds) - watch.Elapsed);
+        for (float t = 0f; t < seconds - 1e-6f; t += step)
+        {
+            float frame = Math.Min(step, seconds - t);
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            EngineHost.Frame(frame);
+            if (serverClockFile != null) GameServerStandIn.Offset += TimeSpan.FromSeconds(frame) - watch.Elapsed;
+        }
+        MoveServerClock(TimeSpan.Zero);
     }
 
     void MoveServerClock(TimeSpan by)
