@@ -16,6 +16,20 @@ public static class GameScenes
         foreach (string field in EMPTY_IN_SCENE) EngineHost.NoPlaceholder.Add(field);
         EngineHost.RegisterScene(SPLASH, BuildSplash);
         EngineHost.RegisterScene(GAME, BuildGame);
+        UIScreen.Cover = TopCover;
+    }
+
+    // What a touch meets first: the intro while it shows (it lies over the whole game), else the panel or tutorial
+    // dialog that the game opened last (it closes every panel before it opens a dialog, so a panel open with a dialog
+    // was opened over it). Each lies on a full-screen background that takes every touch beneath it.
+    static GameObject TopCover()
+    {
+        IntroPanelController intro = UnityEngine.Object.FindObjectOfType<IntroPanelController>();
+        if (intro != null && intro.TweenAlpha.gameObject.activeInHierarchy) return intro.TweenAlpha.gameObject;
+        GlobalUIController gui = UnityEngine.Object.FindObjectOfType<GlobalUIController>();
+        if (gui != null && gui.OpenGamePanels.Count > 0) return gui.OpenGamePanels[gui.OpenGamePanels.Count - 1].gameObject;
+        TutorialController tutorial = UnityEngine.Object.FindObjectOfType<TutorialController>();
+        return tutorial != null && tutorial.DialogController != null ? tutorial.DialogController.gameObject : null;
     }
 
     static void BuildSplash()
@@ -75,6 +89,13 @@ public static class GameScenes
         }
 
         new GameObject("UI Object Pools");
+
+        // The tooltip window in a panel of its own: the held control's text on a background.
+        GameObject tooltipPanel = new GameObject("TooltipPanel");
+        tooltipPanel.AddComponent<UIPanel>();
+        PrinerexUITooltip tooltip = Child(tooltipPanel, "Tooltip").AddComponent<PrinerexUITooltip>();
+        tooltip.text = Child(tooltip.gameObject, "Label").AddComponent<UILabel>();
+        tooltip.background = Child(tooltip.gameObject, "Background").AddComponent<UISprite>();
 
         EngineHost.FillPlaceholders();
         Wiring.Apply();

@@ -1,7 +1,6 @@
 // The engine's part for one run of the game: a fresh engine, the game's scenes, the game server stand-in,
 // frames on the engine's clock, and the player's typed commands standing in for the touch screen.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -15,9 +14,10 @@ public class Session
     public const float SETTLE = 1f;
 
     public static readonly string[] Help = {
-        "show                          the active labels and buttons, with their paths",
-        "press <button>                press a button (its path, the end of its path, or its label)",
-        "call <object> <Method> [args] run a public method that the scene's wiring would call (<object>: a class or a path)",
+        "show                          what a touch reaches: the labels, buttons and sliders, with their addresses",
+        "press <button>                press a button (its address, the end of its address, or its label)",
+        "hold <button>                 hold a button for a second (its tooltip shows), then let go",
+        "slide <slider> <value>        drag a slider to a value from 0 to 1",
         "type <text>                   type on the on-screen keyboard (or into the open text input)",
         "key <KeyCode>                 press a key (Escape)",
         "wait <seconds>                let time pass",
@@ -74,8 +74,11 @@ public class Session
         case "press":
             if (!UIScreen.Press(rest)) output("no button '" + rest + "' to press");
             break;
-        case "call":
-            Call(rest);
+        case "hold":
+            Hold(rest);
+            break;
+        case "slide":
+            Slide(rest);
             break;
         case "type":
             Type(rest);
@@ -164,43 +167,22 @@ public class Session
         input.Submit();
     }
 
-    // call <class or path> <Method> [args]: what the scene's inspector wiring would run on a tap.
-    void Call(string rest)
+    // A finger held on the button through the tooltip delay; the tooltip that shows is printed before it lifts.
+    void Hold(string key)
     {
-        string[] parts = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        if (parts.Length < 2) { output("call <object> <Method> [args]"); return; }
-        string[] args = parts.Skip(2).ToArray();
-        foreach (Component c in Targets(parts[0]))
-        {
-            MethodInfo m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .FirstOrDefault(mi => mi.Name == parts[1] && mi.GetParameters().Length == args.Length);
-            if (m == null) continue;
-            ParameterInfo[] ps = m.GetParameters();
-            object[] values = new object[ps.Length];
-            for (int i = 0; i < ps.Length; i++) values[i] = Convert(args[i], ps[i].ParameterType);
-            UIButton.current = c.GetComponent<UIButton>();
-            try { m.Invoke(c, values); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
-            finally { UIButton.current = null; }
-            return;
-        }
-        output("no " + parts[0] + " with a public " + parts[1] + "(" + args.Length + " arguments)");
+        UIButton button = UIScreen.FindButton(key);
+        if (button == null) { output("no button '" + key + "' to hold"); return; }
+        UIScreen.Hold(button, seconds => Run(seconds, FRAME));
+        foreach (string l in UIScreen.Read()) if (l.StartsWith("tooltip ")) output(l);
+        UIScreen.Release();
     }
 
-    static IEnumerable<Component> Targets(string name)
+    void Slide(string rest)
     {
-        GameObject go = name.Contains("/") || GameObject.Find(name) != null ? GameObject.Find(name) : null;
-        if (go != null) return go.GetComponents<Component>();
-        Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
-        if (type == null) return new Component[0];
-        return UnityEngine.Object.FindObjectsOfType(type).Cast<Component>();
-    }
-
-    static object Convert(string text, Type type)
-    {
-        if (type.IsEnum) return Enum.Parse(type, text, true);
-        if (type == typeof(string)) return text;
-        return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        int space = rest.LastIndexOf(' ');
+        UISlider slider = space > 0 ? UIScreen.FindSlider(rest.Substring(0, space)) : null;
+        if (slider == null) output("no slider '" + rest + "' to slide");
+        else UIScreen.Slide(slider, float.Parse(rest.Substring(space + 1), CultureInfo.InvariantCulture));
     }
 
     // The engine starts each run in a fresh process; in one process (tests), the game's static state is reset instead.

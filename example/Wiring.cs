@@ -139,9 +139,13 @@ public static partial class Wiring
             panel.ConfirmButtonLabel.transform.parent = panel.ConfirmButton.transform;
             Click(panel.ConfirmButton, panel, "ConfirmActionButtonPressed");
         }
-        // A screen button's title is on it ("HATCHERIES", "hatch", "Fuse", "RETREAT", ...).
+        // A screen button's title is on it ("HATCHERIES", "hatch", "Fuse", "RETREAT", ...), and so is the tooltip a hold
+        // shows.
         foreach (UnitScreenUIController button in All<UnitScreenUIController>())
+        {
             if (button.TitleLabel != null && button.Button != null) button.TitleLabel.transform.parent = button.Button.transform;
+            if (button.Button != null) button.TooltipTool = MoveTo(button.TooltipTool, button.Button.gameObject);
+        }
         foreach (RadialMenuController menu in All<RadialMenuController>())
             WireRadialMenu(menu);
         foreach (RadialMenuButtonController button in All<RadialMenuButtonController>())
@@ -169,7 +173,8 @@ public static partial class Wiring
         Finished(menu.ShadowTweenAlpha, menu, "ShadowTweenAlphaFinished");
     }
 
-    // The base radial button: it grows from nothing as it moves out, and its press runs its callback. Its labels sit on it.
+    // The base radial button: it grows from nothing as it moves out, and its press runs its callback. Its labels and
+    // the tooltip a hold shows sit on it.
     static void WireRadialMenuButton(RadialMenuButtonController button)
     {
         button.TweenScale = MoveTo(button.TweenScale, button.gameObject);
@@ -180,6 +185,7 @@ public static partial class Wiring
         button.TweenScale.enabled = false;
         button.TweenPosition.enabled = false;
         button.Button = MoveTo(button.Button, button.gameObject);
+        button.TooltipTool = MoveTo(button.TooltipTool, button.gameObject);
         Click(button.Button, button, "ExecuteCallback");
     }
 }

@@ -16,10 +16,20 @@ public class MenusTests : System.IDisposable
 
     static bool Shows(Play play, string text) { return play.Screen().Any(l => l.Contains(text)); }
 
+    // A new game past its tutorial, whose dialogs would cover the menus.
+    static Play NewGame()
+    {
+        Play play = new Play();
+        foreach (DIALOG_SEQUENCE d in System.Enum.GetValues(typeof(DIALOG_SEQUENCE))) play.GS.DialogsFinished.Add((int)d);
+        play.Do("press AgreeButton");
+        play.Do("wait 12");
+        return play;
+    }
+
     [Fact]
     public void TheGameMenuRadialOpensEachPanelAndCloses()
     {
-        Play play = Play.NewGame();
+        Play play = NewGame();
         play.Do("press Menu");
         List<string> radial = play.Screen();
         foreach (string icon in new[] { "settings", "achievements", "leaderboard", "stats" })
@@ -33,7 +43,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void StatisticsListTheStatsPlayedSoFar()
     {
-        Play play = Play.NewGame();
+        Play play = NewGame();
         Menu(play, "stats");
         Assert.Equal("Statistics", play.Label("PanelTitle"));
         string text = play.Label("ContentsLabel");
@@ -45,7 +55,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void AchievementsListShowsProgressAndTheToastOpensIt()
     {
-        Play play = Play.NewGame();
+        Play play = NewGame();
         Menu(play, "achievements");
         Assert.StartsWith("Earned: 0 Total: ", play.Label("AchievementsPanelPrefab(Clone)/ProgressBarLabel"));
         Assert.Contains(play.Screen(), l => l.EndsWith("TitleLabel: Spawner I"));
@@ -54,7 +64,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void LeaderboardsShowThePlayersPostedValueAroundThePlayer()
     {
-        Play play = Play.NewGame();
+        Play play = NewGame();
         play.Do("wait 61");
         Menu(play, "leaderboard");
         Assert.Equal("Larvae Spawned", play.Label("LeaderboardTitleLabel"));
@@ -67,18 +77,20 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void SettingsChangeTheNotationLanguageAndGraphicsAndAreKeptInTheSave()
     {
-        Play play = Play.NewGame();
+        Play play = NewGame();
         play.GS.Meat.Count = 1234567.0;
         Menu(play, "settings");
         play.Do("press NumberFormatButton");
         Assert.Equal("Scientific", play.Label("SelectedNumberFormatLabel"));
-        Assert.Contains("e", play.Label("MEAT/MainLabel"));
         play.Do("press LanguageButton");
         Assert.Equal("German", play.Label("SelectedLanguageLabel"));
         bool tooltips = Shows(play, "TooltipsCheckmark/Caption");
         play.Do("press TooltipsButton");
         Assert.NotEqual(tooltips, Shows(play, "TooltipsCheckmark/Caption"));
-        play.Do("call " + "GlobalUIController/GlobalOverlayUI/SettingsPanelPrefab(Clone)/MusicSlider set_value 0.2");
+        Assert.Contains(play.Screen(), l => l.EndsWith("/MusicSlider: 0.5"));
+        play.Do("slide MusicSlider 0.2");
+        play.Do("press CloseButton");
+        Assert.Contains("e", play.Label("MEAT/MainLabel"));
         play.Do("wait 4");
 
         Play again = play.Restart();
@@ -91,7 +103,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void ExportThenImportRestoresTheSaveAndAMalformedStringIsRefused()
     {
-        Play play = Play.NewGame();
+        Play play = NewGame();
         play.GS.Meat.Count = 5000.0;
         Menu(play, "settings");
         play.Do("press Import/Export");
@@ -112,7 +124,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void HardResetStartsOverAndKeepsPurchases()
     {
-        Play play = Play.NewGame();
+        Play play = NewGame();
         play.GS.Meat.Count = 5000.0;
         play.GS.PurchaseItems.Add(new PurchaseItem("noads", 1));
         Menu(play, "settings");
@@ -125,7 +137,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void SwarmpediaHeadersCollapseAndTheChoiceIsKept()
     {
-        Play play = Play.NewGame();
+        Play play = NewGame();
         play.Do("press Swarmpedia");
         Assert.True(Shows(play, "ItemTitleLabel: Hatcheries"));
         play.Do("press Larvae");
@@ -140,7 +152,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void UpdateNotesAndLinksOpen()
     {
-        Play play = Play.NewGame();
+        Play play = NewGame();
         Menu(play, "settings");
         Assert.Contains(play.Do("press Reddit"), l => l.StartsWith("OpenURL: https://www.reddit.com/"));
         play.Do("press Update Notes");
@@ -178,7 +190,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void ACloudSaveWithMoreProgressCanBeKeptOrLoaded()
     {
-        Play play = Play.NewGame();
+        Play play = NewGame();
         play.GS.Crystal.Count = 50.0;
         Menu(play, "settings");
         play.Do("press Sync");
@@ -195,10 +207,15 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void TheRatingPromptOpensTheStoreOrContact()
     {
-        Play play = Play.NewGame();
-        play.Do("call ReviewController TryToShowReviewPrompt");
+        Play play = NewGame();
+        // Two days on and back after hours away: closing the welcome-back panel asks for a rating, once.
+        play.Do("clock 50");
+        play.Do("pause");
+        play.Do("resume");
+        play.Do("wait 12");
+        play.Do("press OfflineEarningsPanelPrefab(Clone)/CloseButton");
         Assert.Contains(play.Do("press Contact Us"), l => l.StartsWith("OpenURL: mailto:"));
-        play.Do("call ReviewController TryToShowReviewPrompt");
+        UnityEngine.Object.FindObjectOfType<ReviewController>().TryToShowReviewPrompt();
         Assert.Contains(play.Do("press RateButton"), l => l.StartsWith("OpenURL: market://"));
     }
 }

@@ -39,6 +39,7 @@ public class PlaythroughTests
     public void AGameWithCrystalsAndGoldBugsOnTheHudLoadsAfterARestart()
     {
         Play play = Play.NewGame();
+        play.GS.DialogsFinished.Add((int)DIALOG_SEQUENCE.WELCOME);           // its dialog would cover the HUD
         play.GS.AdjustPlayerStat(PLAYER_STAT_TYPE.CRYSTAL_EARNED, 1);
         play.GS.AdjustPlayerStat(PLAYER_STAT_TYPE.GOLD_BUGS_CAPTURED, 1);
         play.GS.Crystal.Count = 7;

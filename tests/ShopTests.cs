@@ -20,8 +20,7 @@ public class ShopTests
         {
             Play first = Play.NewGame();
             foreach (DIALOG_SEQUENCE d in Enum.GetValues(typeof(DIALOG_SEQUENCE)))
-                if (d != DIALOG_SEQUENCE.FIRST_GOLD_BUG && d != DIALOG_SEQUENCE.FIRST_ELIXIR && d != DIALOG_SEQUENCE.FIRST_SHARD)
-                    first.GS.DialogsFinished.Add((int)d);
+                first.GS.DialogsFinished.Add((int)d);
             foreach (AchievementItem a in first.GS.AchievementItems) a.DateEarned = 1;   // no achievement's crystals in the loot
             first.GS.ElixirItems.Find(e => e.ElixirType == ELIXIR_TYPE.WOOHOO).Count = 1;
             first.Session.Quit();
@@ -118,6 +117,7 @@ public class ShopTests
         play.Do("press OpenShopButton");
         Assert.InRange(Loot(play.GS) - loot, 1, 3);
         Assert.Equal("Special Offer Packs", play.Label("PanelTitle"));
+        play.Do("press CloseButton");
         Assert.Equal("6/10", play.Label("GoldBugsRemainingLabel"));
     }
 
@@ -142,6 +142,7 @@ public class ShopTests
         Play play = FarAlong();
         play.GS.PlayerStats[(int)PLAYER_STAT_TYPE.GOLD_BUGS_CAPTURED] = 29;
         CatchGoldBug(play);                                           // 30 caught
+        play.Do("press GrabLootButton");
         play.GS.Crystal.Count = 150;
 
         play.Do("press GoldBugUpgradesButton");
@@ -150,9 +151,12 @@ public class ShopTests
         play.Do("press UpgradeButton");
         Assert.Equal(1, play.GS.GoldBugUpgrades[(int)GOLD_BUG_UPGRADE.SCARAB_KING]);
         Assert.Equal(20, play.GS.UnspentGoldBugs());
-        Assert.Equal("20", play.Label("GoldBugCountLabel"));
         Assert.Equal("Scarab King / I", play.Label("ScarabKingUpgradeButtonLabel"));
+        play.Do("press CloseButton");
+        Assert.Equal("20", play.Label("GoldBugCountLabel"));
         Assert.Equal("10/11", play.Label("GoldBugsRemainingLabel"));
+        play.Do("press GoldBugUpgradesButton");
+        play.Do("press ScarabKingUpgradeButton");
         Assert.Equal("20", play.Label("UpgradeCostLabel"));
         play.Do("press UpgradeButton");
         play.Do("press UpgradeButton");                               // 10 left: level III (30) is too dear
@@ -161,11 +165,12 @@ public class ShopTests
 
         play.Do("press ResetButton");
         Assert.Equal("Regain all your spent gold bugs (30) so you can use them on different upgrades.", play.Label("ActionDescriptionLabel"));
-        play.Do("call ConfirmActionPanel ConfirmButtonPressed");
+        play.Do("press ConfirmButton");
         Assert.Equal(50, (int)(double)play.GS.Crystal.Count);
         Assert.All(play.GS.GoldBugUpgrades, level => Assert.Equal(0, level));
-        Assert.Equal("30", play.Label("GoldBugCountLabel"));
         Assert.Equal("Scarab King", play.Label("ScarabKingUpgradeButtonLabel"));
+        play.Do("press CloseButton");
+        Assert.Equal("30", play.Label("GoldBugCountLabel"));
     }
 
     [Fact]
@@ -213,7 +218,6 @@ public class ShopTests
         play.Do("press " + ButtonOf(play, "2. 0050 Feast"));
         Assert.Equal(6, feast.Count);
         Assert.Equal(50, (int)(double)play.GS.Crystal.Count);
-        Assert.Equal("7", play.Label("ElixirCountLabel"));
 
         play.Do("press ShardsButton");
         play.Do("wait 1");
@@ -229,6 +233,8 @@ public class ShopTests
         Assert.Equal("Crystals", play.Label("PanelTitle"));
         Assert.True(Shows(play, "2. 0110/BuyButton [Get 110]"));
         Assert.True(Shows(play, "2. 0110/ItemCostLabel: $0.99"));
+        play.Do("press CloseButton");
+        Assert.Equal("7", play.Label("ElixirCountLabel"));
     }
 
     [Fact]
@@ -322,6 +328,7 @@ public class ShopTests
         Assert.Null(TapjoyStandIn.Showing);
         Assert.Equal(0, TapjoyStandIn.Balance);
         Assert.Equal(crystals + 25, (int)(double)play.GS.Crystal.Count);
+        play.Do("press CloseButton");
         Assert.Equal((crystals + 25).ToString(), play.Label("CrystalCountLabel"));
     }
 

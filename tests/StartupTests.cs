@@ -17,11 +17,12 @@ public class StartupTests
         play.Do("press AgreeButton");
         play.Do("wait 12");
 
+        // Play starts under the tutorial's first dialog.
         Assert.DoesNotContain(play.Screen(), l => l.EndsWith("/AgreeButton"));
-        Assert.Equal("Larva", play.Label("ScreenTitleLabel"));
-        double before = double.Parse(play.Label("UnitCountLabel"));
+        Assert.StartsWith("Welcome, young hive!", play.Label("DialogLabel"));
+        double before = (double)play.GS.Larvae.Count;
         play.Do("wait 5");
-        Assert.Equal(before + 5, double.Parse(play.Label("UnitCountLabel")));
+        Assert.Equal(5.0, (double)play.GS.Larvae.Count - before, 0);
     }
 
     [Fact]
@@ -50,7 +51,7 @@ public class StartupTests
         Assert.True(play.GS.FailedPlayerAuth);
         Assert.Contains("player authentication failed", play.Log);
         Assert.DoesNotContain("attempting PlayFab login", play.Log);
-        Assert.Equal("Larva", play.Label("ScreenTitleLabel"));
+        Assert.StartsWith("Welcome, young hive!", play.Label("DialogLabel"));
 
         Play again = play.Restart();
         again.Do("wait 12");
