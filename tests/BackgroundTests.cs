@@ -215,6 +215,16 @@ public class BackgroundTests
     }
 
     [Fact]
+    public void TheServerClockKeepsUpWithTheGameInsideALongWait()
+    {
+        Play play = Veteran();
+        play.Do("wait 310");                                          // a server time resync falls inside it
+        play.Do("pause");
+        play.Do("resume");
+        Assert.Matches(@"^Offline for \d+s\.$", play.Log.Last(l => l.StartsWith("Offline for ")));
+    }
+
+    [Fact]
     public void B14to17_ServicesRunByThemselves()
     {
         Play play = Veteran();

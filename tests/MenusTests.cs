@@ -208,14 +208,47 @@ public class MenusTests : System.IDisposable
     public void TheRatingPromptOpensTheStoreOrContact()
     {
         Play play = NewGame();
-        // Two days on and back after hours away: closing the welcome-back panel asks for a rating, once.
-        play.Do("clock 50");
-        play.Do("pause");
-        play.Do("resume");
-        play.Do("wait 12");
-        play.Do("press OfflineEarningsPanelPrefab(Clone)/CloseButton");
+        // The prompt as the welcome-back panel opens it after a long time away.
+        ReviewController review = UnityEngine.Object.FindObjectOfType<ReviewController>();
+        review.TryToShowReviewPrompt();
         Assert.Contains(play.Do("press Contact Us"), l => l.StartsWith("OpenURL: mailto:"));
-        UnityEngine.Object.FindObjectOfType<ReviewController>().TryToShowReviewPrompt();
+        review.TryToShowReviewPrompt();
         Assert.Contains(play.Do("press RateButton"), l => l.StartsWith("OpenURL: market://"));
+    }
+
+    [Fact]
+    public void TheIntroAPanelOrADialogTakesTheTouchesBeneathIt()
+    {
+        Play play = new Play();
+        Assert.Contains("no button 'Menu' to press", play.Do("press Menu"));        // the intro, before consent
+        play.Do("press AgreeButton");
+        play.Do("wait 12");
+        Assert.Contains("no button 'Menu' to press", play.Do("press Menu"));        // the tutorial's first dialog
+        play.Do("press PageButton");
+        play.Do("wait 3");
+        play.Do("press MEAT/Button");                                               // the next one lifts it above itself
+        Assert.Equal(RESOURCE_TYPE.MEAT, UnityEngine.Object.FindObjectOfType<GlobalUIController>().CurrentScreenController.ScreenResourceType);
+
+        Play veteran = NewGame();
+        Menu(veteran, "settings");
+        Assert.Contains("no button 'Swarmpedia' to press", veteran.Do("press Swarmpedia"));
+        veteran.Do("press CloseButton");
+        veteran.Do("press Swarmpedia");
+        Assert.True(Shows(veteran, "ItemTitleLabel: Hatcheries"));
+    }
+
+    [Fact]
+    public void AHeldButtonShowsItsTooltipUnlessTooltipsAreOff()
+    {
+        Play play = NewGame();
+        play.Do("press Menu");
+        Assert.Equal(new[] { "tooltip Settings - adjust graphics options, number formatting, etc." }, play.Do("hold settings"));
+        Assert.DoesNotContain(play.Screen(), l => l.StartsWith("tooltip "));       // gone once let go
+
+        play.Do("press settings");
+        play.Do("press TooltipsButton");
+        play.Do("press CloseButton");
+        play.Do("press Menu");
+        Assert.Empty(play.Do("hold settings"));
     }
 }

@@ -121,6 +121,9 @@ public class ScreensTests
         Assert.Equal(before.Next(), after);
         Assert.Equal((int)after, play.GS.GetIntPlayerPref(PLAYER_PREFERENCE.SCREEN_INFO_MODE));
         Assert.StartsWith("Unit info display:", play.Label("TitleLabel"));
+        // The info mode None hides the info text (at font size 0).
+        while (UnityEngine.Object.FindObjectOfType<GlobalUIController>().ScreenInfoMode != SCREEN_INFO_MODE.NONE) play.Do("press InfoButton");
+        Assert.Null(play.Label("ScreenInfoLabel"));
     }
 
     [Fact]

@@ -201,6 +201,19 @@ public class ShopTests
     }
 
     [Fact]
+    public void TheElixirRadialsButtonsEachHaveTheirOwnAddress()
+    {
+        Play play = FarAlong();
+        ElixirItem feast = play.GS.ElixirItems.Find(e => e.ElixirType == ELIXIR_TYPE.FEAST);
+        feast.Count = 1;
+        play.Do("press ElixirsMenuButton");
+        Assert.Contains(play.Screen(), l => l.StartsWith("button ") && l.Contains("RadialMenuButtonControllerPrefab(Clone)#5 "));
+        play.Do("press RadialMenuButtonControllerPrefab(Clone)#2");                // the second is Feast
+        Assert.Equal(0, feast.Count);
+        Assert.Equal(1, play.GS.ElixirItems.Find(e => e.ElixirType == ELIXIR_TYPE.WOOHOO).Count);
+    }
+
+    [Fact]
     public void J42_J43_TheShopsAreasListTheirItemsAndElixirsAndShardsAreBoughtWithCrystals()
     {
         Play play = FarAlong();
