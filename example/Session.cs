@@ -136,7 +136,7 @@ public class Session
             EngineHost.Frame(frame);
             if (serverClockFile != null) GameServerStandIn.Offset += TimeSpan.FromSeconds(frame) - watch.Elapsed;
         }
-        MoveServerClock(TimeSpan.Zero);
+        MoveServerClock(TimeSpan.Zero);     // kept for the next run
     }
 
     void MoveServerClock(TimeSpan by)
@@ -180,8 +180,9 @@ public class Session
     void Slide(string rest)
     {
         int space = rest.LastIndexOf(' ');
-        UISlider slider = space > 0 ? UIScreen.FindSlider(rest.Substring(0, space)) : null;
-        if (slider == null) output("no slider '" + rest + "' to slide");
+        string name = space > 0 ? rest.Substring(0, space) : rest;
+        UISlider slider = UIScreen.FindSlider(name);
+        if (slider == null) output("no slider '" + name + "' to slide");
         else UIScreen.Slide(slider, float.Parse(rest.Substring(space + 1), CultureInfo.InvariantCulture));
     }
 

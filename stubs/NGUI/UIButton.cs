@@ -1,8 +1,8 @@
 // Stands in for NGUI's buttons and event camera: UIWidgetContainer, UIButtonColor (state colours
 // and isEnabled), UIButton (the onClick list run with UIButton.current set to the button) and
 // UICamera (the static press / tooltip state that the game reads). Nothing is drawn and there is
-// no pointer: a press comes from the host through UIScreen.Press, which sends OnClick to the
-// button's object as UICamera does.
+// no pointer: a press or a hold comes from the host through UIScreen, which sends OnClick (or
+// OnPress and OnTooltip) to the button's object as UICamera does.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

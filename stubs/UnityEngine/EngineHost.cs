@@ -134,12 +134,6 @@ namespace UnityEngine
             finally { InFrame = false; }
         }
 
-        // Runs frames of 'step' seconds until 'seconds' have passed.
-        public static void Run(float seconds, float step = 0.1f)
-        {
-            for (float t = 0f; t < seconds - 1e-6f; t += step) Frame(Math.Min(step, seconds - t));
-        }
-
         static void RunPendingLoads()
         {
             if (pendingLoads.Count == 0) return;

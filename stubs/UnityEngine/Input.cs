@@ -1,5 +1,6 @@
 // Stands in for the engine's Input: key presses fed by EngineHost.PressKey (down for one frame); a tap on the screen
-// (EngineHost.Tap, made by every UIScreen.Press) is mouse button 0 down for one frame, as touches are on a phone.
+// (EngineHost.Tap, made by every UIScreen press, hold and slide) is mouse button 0 down for one frame, as touches
+// are on a phone.
 using System.Collections.Generic;
 
 namespace UnityEngine
