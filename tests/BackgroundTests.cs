@@ -207,6 +207,16 @@ public class BackgroundTests
     }
 
     [Fact]
+    public void TheServerClockKeepsUpWithTheGameInsideALongWait()
+    {
+        Play play = Play.PastTutorial();
+        play.Do("wait 310");                                          // a server time resync falls inside it
+        play.Do("pause");
+        play.Do("resume");
+        Assert.Matches(@"^Offline for \d+s\.$", play.Log.Last(l => l.StartsWith("Offline for ")));
+    }
+
+    [Fact]
     public void B14to17_ServicesRunByThemselves()
     {
         Play play = Play.PastTutorial();

@@ -19,7 +19,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void TheGameMenuRadialOpensEachPanelAndCloses()
     {
-        Play play = Play.NewGame();
+        Play play = Play.PastTutorial();
         play.Do("press Menu");
         List<string> radial = play.Screen();
         foreach (string icon in new[] { "settings", "achievements", "leaderboard", "stats" })
@@ -33,7 +33,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void StatisticsListTheStatsPlayedSoFar()
     {
-        Play play = Play.NewGame();
+        Play play = Play.PastTutorial();
         Menu(play, "stats");
         Assert.Equal("Statistics", play.Label("PanelTitle"));
         string text = play.Label("ContentsLabel");
@@ -45,7 +45,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void AchievementsListShowsProgressAndTheToastOpensIt()
     {
-        Play play = Play.NewGame();
+        Play play = Play.PastTutorial();
         Menu(play, "achievements");
         Assert.StartsWith("Earned: 0 Total: ", play.Label("AchievementsPanelPrefab(Clone)/ProgressBarLabel"));
         Assert.Contains(play.Screen(), l => l.EndsWith("TitleLabel: Spawner I"));
@@ -54,7 +54,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void LeaderboardsShowThePlayersPostedValueAroundThePlayer()
     {
-        Play play = Play.NewGame();
+        Play play = Play.PastTutorial();
         play.Do("wait 61");
         Menu(play, "leaderboard");
         Assert.Equal("Larvae Spawned", play.Label("LeaderboardTitleLabel"));
@@ -67,18 +67,20 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void SettingsChangeTheNotationLanguageAndGraphicsAndAreKeptInTheSave()
     {
-        Play play = Play.NewGame();
+        Play play = Play.PastTutorial();
         play.GS.Meat.Count = 1234567.0;
         Menu(play, "settings");
         play.Do("press NumberFormatButton");
         Assert.Equal("Scientific", play.Label("SelectedNumberFormatLabel"));
-        Assert.Contains("e", play.Label("MEAT/MainLabel"));
         play.Do("press LanguageButton");
         Assert.Equal("German", play.Label("SelectedLanguageLabel"));
         bool tooltips = Shows(play, "TooltipsCheckmark/Caption");
         play.Do("press TooltipsButton");
         Assert.NotEqual(tooltips, Shows(play, "TooltipsCheckmark/Caption"));
-        play.Do("call " + "GlobalUIController/GlobalOverlayUI/SettingsPanelPrefab(Clone)/MusicSlider set_value 0.2");
+        Assert.Contains(play.Screen(), l => l.EndsWith("/MusicSlider: 0.5"));
+        play.Do("slide MusicSlider 0.2");
+        play.Do("press CloseButton");
+        Assert.Contains("e", play.Label("MEAT/MainLabel"));
         play.Do("wait 4");
 
         Play again = play.Restart();
@@ -93,7 +95,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void ExportThenImportRestoresTheSaveAndAMalformedStringIsRefused()
     {
-        Play play = Play.NewGame();
+        Play play = Play.PastTutorial();
         play.GS.Meat.Count = 5000.0;
         Menu(play, "settings");
         play.Do("press Import/Export");
@@ -114,7 +116,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void HardResetStartsOverAndKeepsPurchases()
     {
-        Play play = Play.NewGame();
+        Play play = Play.PastTutorial();
         play.GS.Meat.Count = 5000.0;
         play.GS.PurchaseItems.Add(new PurchaseItem("noads", 1));
         Menu(play, "settings");
@@ -127,7 +129,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void SwarmpediaHeadersCollapseAndTheChoiceIsKept()
     {
-        Play play = Play.NewGame();
+        Play play = Play.PastTutorial();
         play.Do("press Swarmpedia");
         Assert.True(Shows(play, "ItemTitleLabel: Hatcheries"));
         play.Do("press Larvae");
@@ -142,7 +144,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void UpdateNotesAndLinksOpen()
     {
-        Play play = Play.NewGame();
+        Play play = Play.PastTutorial();
         Menu(play, "settings");
         Assert.Contains(play.Do("press Reddit"), l => l.StartsWith("OpenURL: https://www.reddit.com/"));
         play.Do("press Update Notes");
@@ -180,7 +182,7 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void ACloudSaveWithMoreProgressCanBeKeptOrLoaded()
     {
-        Play play = Play.NewGame();
+        Play play = Play.PastTutorial();
         play.GS.Crystal.Count = 50.0;
         Menu(play, "settings");
         play.Do("press Sync");
@@ -197,10 +199,48 @@ public class MenusTests : System.IDisposable
     [Fact]
     public void TheRatingPromptOpensTheStoreOrContact()
     {
-        Play play = Play.NewGame();
-        play.Do("call ReviewController TryToShowReviewPrompt");
+        Play play = Play.PastTutorial();
+        // The prompt as the welcome-back panel opens it after a long time away.
+        ReviewController review = UnityEngine.Object.FindObjectOfType<ReviewController>();
+        review.TryToShowReviewPrompt();
         Assert.Contains(play.Do("press Contact Us"), l => l.StartsWith("OpenURL: mailto:"));
-        play.Do("call ReviewController TryToShowReviewPrompt");
+        review.TryToShowReviewPrompt();
         Assert.Contains(play.Do("press RateButton"), l => l.StartsWith("OpenURL: market://"));
+    }
+
+    [Fact]
+    public void TheIntroAPanelOrADialogTakesTheTouchesBeneathIt()
+    {
+        Play play = new Play();
+        Assert.Contains("no button 'Menu' to press", play.Do("press Menu"));        // the intro, before consent
+        play.Do("press AgreeButton");
+        play.Do("wait 12");
+        Assert.Contains("no button 'Menu' to press", play.Do("press Menu"));        // the tutorial's first dialog
+        play.Do("press PageButton");
+        play.Do("wait 3");
+        play.Do("press MEAT/Button");                                               // the next one lifts it above itself
+        Assert.Equal(RESOURCE_TYPE.MEAT, UnityEngine.Object.FindObjectOfType<GlobalUIController>().CurrentScreenController.ScreenResourceType);
+
+        Play veteran = Play.PastTutorial();
+        Menu(veteran, "settings");
+        Assert.Contains("no button 'Swarmpedia' to press", veteran.Do("press Swarmpedia"));
+        veteran.Do("press CloseButton");
+        veteran.Do("press Swarmpedia");
+        Assert.True(Shows(veteran, "ItemTitleLabel: Hatcheries"));
+    }
+
+    [Fact]
+    public void AHeldButtonShowsItsTooltipUnlessTooltipsAreOff()
+    {
+        Play play = Play.PastTutorial();
+        play.Do("press Menu");
+        Assert.Equal(new[] { "tooltip Settings - adjust graphics options, number formatting, etc." }, play.Do("hold settings"));
+        Assert.DoesNotContain(play.Screen(), l => l.StartsWith("tooltip "));       // gone once let go
+
+        play.Do("press settings");
+        play.Do("press TooltipsButton");
+        play.Do("press CloseButton");
+        play.Do("press Menu");
+        Assert.Empty(play.Do("hold settings"));
     }
 }

@@ -23,6 +23,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() { return gameObjectCore.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObjectCore.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return gameObjectCore.GetComponentInParent<T>(); }
+        public T[] GetComponentsInParent<T>(bool includeInactive) { return gameObjectCore.GetComponentsInParent<T>(includeInactive); }
     }
 
     public class Behaviour : Component

@@ -82,6 +82,12 @@ namespace UnityEngine
             return cur;
         }
 
+        public bool IsChildOf(Transform p)
+        {
+            for (Transform t = this; t != null; t = t.parentCore) if (t == p) return true;
+            return false;
+        }
+
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         // ---- values ----
