@@ -296,10 +296,8 @@ public class UITooltip : MonoBehaviour
 
 	public Camera uiCamera;
 	public UILabel text;
-	public GameObject tooltipRoot;
 	public UISprite background;
 	public float appearSpeed = 10f;
-	public bool scalingTransitions = true;
 
 	[NonSerialized] protected GameObject mTooltip;
 	[NonSerialized] protected Transform mTrans;
@@ -388,6 +386,4 @@ public class UITooltip : MonoBehaviour
 			mInstance.mTarget = 0f;
 		}
 	}
-
-	public static void ShowText(string text) { Show(text); }
 }

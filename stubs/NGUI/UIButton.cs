@@ -128,19 +128,12 @@ public class UICamera : MonoBehaviour
 	public static UICamera current;
 	public static Camera currentCamera;
 
-	/// <summary>The object under the pointer, the object pressed, the selected object.</summary>
+	/// <summary>The object under the pointer, the object pressed.</summary>
 	public static GameObject hoveredObject;
 	public static GameObject pressedObject;
-	public static GameObject selectedObject;
 
 	/// <summary>The object whose tooltip is shown (set by ShowTooltip).</summary>
 	public static GameObject tooltipObject { get; private set; }
-
-	public bool useMouse = true;
-	public bool useTouch = true;
-	public float tooltipDelay = 1f;
-
-	public Camera cachedCamera { get { return GetComponent<Camera>(); } }
 
 	/// <summary>True while the object (or a child of it) is held pressed.</summary>
 	public static bool IsPressed(GameObject go)

@@ -189,7 +189,6 @@ public class UIWidget : UIRect
 	[SerializeField] protected Pivot mPivot = Pivot.Center;
 	[SerializeField] protected int mWidth = 100;
 	[SerializeField] protected int mHeight = 100;
-	[SerializeField] protected int mDepth = 0;
 
 	public Color color
 	{
@@ -213,12 +212,6 @@ public class UIWidget : UIRect
 	{
 		get { return mHeight; }
 		set { mHeight = Math.Max(value, 2); }
-	}
-
-	public int depth
-	{
-		get { return mDepth; }
-		set { mDepth = value; }
 	}
 
 	/// <summary>Where the object's position sits inside the rectangle (0..1 per axis; 0.5 = centre).</summary>
