@@ -29,15 +29,11 @@ namespace UTNotifications
 
         public static Manager Instance => instance;
 
-        /// <summary>True once Initialize has been called.</summary>
-        public bool Initialized { get; private set; }
-
         /// <summary>What is scheduled now (host/test hook).</summary>
         public IReadOnlyList<ScheduledNotification> ScheduledNotifications => scheduled.AsReadOnly();
 
         public bool Initialize(bool willHandleReceivedNotifications, int startId = 0, bool incrementalId = false)
         {
-            Initialized = true;
             return true;
         }
 

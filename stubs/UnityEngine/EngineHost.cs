@@ -29,7 +29,6 @@ namespace UnityEngine
         // "ClassName.FieldName" entries whose null references get no placeholder (runtime state a scene leaves empty,
         // e.g. a field the game sets from a prefab later and tests for null until then).
         public static readonly HashSet<string> NoPlaceholder = new HashSet<string>();
-        public static bool Paused { get; private set; }
         public static string ActiveScene { get; private set; } = "";
         public static bool InFrame { get; private set; }
 
@@ -56,7 +55,6 @@ namespace UnityEngine
             BeginScene();
             try { build(); }
             finally { EndScene(); }
-            Time.levelLoadTime = Time.timeAsDouble;
             SceneManagement.SceneManager.RaiseLoaded(name);
             SceneManagement.SceneManager.RaiseActiveChanged(old, name);
         }
@@ -160,7 +158,6 @@ namespace UnityEngine
 
         public static void ApplicationPause(bool paused)
         {
-            Paused = paused;
             foreach (var mb in Behaviours()) if (mb.awoken && !mb.destroyed) Messages.Send(mb, "OnApplicationPause", paused);
             foreach (var mb in Behaviours()) if (mb.awoken && !mb.destroyed) Messages.Send(mb, "OnApplicationFocus", !paused);
         }
@@ -187,7 +184,6 @@ namespace UnityEngine
             sceneOrder.Clear();
             pendingLoads.Clear();
             ActiveScene = "";
-            Paused = false;
             QuitRequested = false;
             Exceptions.Clear();
             Time.Reset();

@@ -53,8 +53,7 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        static int level = 2;
-        public static void SetQualityLevel(int index) { level = index; }
+        public static void SetQualityLevel(int index) { }
     }
 }
 

@@ -8,7 +8,6 @@ namespace UnityEngine
         internal static int frameCore;
 
         public static double timeAsDouble { get { return timeCore; } }
-        internal static double levelLoadTime;
         public static float deltaTime { get { return deltaCore; } }
         public static float unscaledDeltaTime { get { return unscaledDeltaCore; } }
         public static float timeScale { get; set; } = 1f;
@@ -27,7 +26,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            timeCore = unscaledTimeCore = realtimeCore = levelLoadTime = 0;
+            timeCore = unscaledTimeCore = realtimeCore = 0;
             deltaCore = unscaledDeltaCore = 0f;
             frameCore = 0;
             timeScale = 1f;
