@@ -19,14 +19,18 @@ public static class GameScenes
         UIScreen.Cover = TopCover;
     }
 
-    // What a touch meets first: the intro while it shows (it lies over the whole game), else the panel or tutorial
-    // dialog that the game opened last (it closes every panel before it opens a dialog, so a panel open with a dialog
-    // was opened over it). Each lies on a full-screen background that takes every touch beneath it.
+    // What a touch meets first: the intro while it shows (it lies over the whole game), else the radial menu opened
+    // last (a dialog or panel closes every action menu as it opens, so an open radial menu was opened over it), else
+    // the panel or tutorial dialog that the game opened last (it closes every panel before it opens a dialog, so a
+    // panel open with a dialog was opened over it). Each lies on a full-screen background that takes every touch
+    // beneath it.
     static GameObject TopCover()
     {
         IntroPanelController intro = UnityEngine.Object.FindObjectOfType<IntroPanelController>();
         if (intro != null && intro.TweenAlpha.gameObject.activeInHierarchy) return intro.TweenAlpha.gameObject;
         GlobalUIController gui = UnityEngine.Object.FindObjectOfType<GlobalUIController>();
+        if (gui != null && gui.OpenRadialMenuControllers.Count > 0)
+            return gui.OpenRadialMenuControllers[gui.OpenRadialMenuControllers.Count - 1].gameObject;
         if (gui != null && gui.OpenGamePanels.Count > 0) return gui.OpenGamePanels[gui.OpenGamePanels.Count - 1].gameObject;
         TutorialController tutorial = UnityEngine.Object.FindObjectOfType<TutorialController>();
         return tutorial != null && tutorial.DialogController != null ? tutorial.DialogController.gameObject : null;

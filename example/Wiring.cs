@@ -157,8 +157,11 @@ public static partial class Wiring
     }
 
     // The base radial menu: the shadow and backdrop fade in and out, the shadow grows, and the shadow's fade-out closes it.
+    // The backdrop is a button: a touch outside the menu's buttons closes every action menu.
     static void WireRadialMenu(RadialMenuController menu)
     {
+        Ensure<UIButton>(menu.BackgroundTweenAlpha.gameObject);
+        Ensure<ActionMenusBackdrop>(menu.BackgroundTweenAlpha.gameObject);
         foreach (TweenAlpha fade in new[] { menu.ShadowTweenAlpha, menu.BackgroundTweenAlpha })
         {
             Ensure<UISprite>(fade.gameObject);
@@ -187,6 +190,15 @@ public static partial class Wiring
         button.Button = MoveTo(button.Button, button.gameObject);
         button.TooltipTool = MoveTo(button.TooltipTool, button.gameObject);
         Click(button.Button, button, "ExecuteCallback");
+    }
+}
+
+// A radial menu's backdrop: a click on it, outside the menu's buttons, closes every action menu.
+public class ActionMenusBackdrop : MonoBehaviour
+{
+    void OnClick()
+    {
+        GlobalUIController.Instance.CloseAllActionMenus(true);
     }
 }
 

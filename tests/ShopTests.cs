@@ -212,6 +212,33 @@ public class ShopTests
     }
 
     [Fact]
+    public void AnOpenRadialMenuTakesTheTouchesBeneathItAndItsBackdropClosesIt()
+    {
+        Play play = Play.PastTutorial(DIALOG_SEQUENCE.FIRST_ELIXIR);
+        play.GS.Crystal.Count = 100;
+        play.Do("press ShopButton");
+        play.Do("press ShopPanelPrefab(Clone)/ElixirsButton");
+        play.Do("press " + ButtonOf(play, "2. 0010 Woohoo"));
+        play.Do("wait 3");
+        Assert.Contains(play.Screen(), l => l.EndsWith("/tempParentGameObject/ElixirsMenuButton"));   // the dialog lifts it
+
+        play.Do("press ElixirsMenuButton");
+        Assert.Contains(play.Screen(), l => l.EndsWith("RadialMenuPrefab(Clone)/ElixirsMenuButton"));
+        Assert.Equal(new[] { "no button 'PageButton' to press" }, play.Do("press PageButton"));
+
+        play.Do("press RadialMenuPrefab(Clone)/BackgroundTweenAlpha");
+        Assert.Empty(GlobalUIController.Instance.OpenRadialMenuControllers);
+        Assert.Contains(play.Screen(), l => l.EndsWith("/tempParentGameObject/ElixirsMenuButton"));
+        play.Do("press PageButton");
+        play.Do("wait 3");
+        Assert.DoesNotContain(play.Screen(), l => l.Contains("DialogControllerPrefab(Clone)"));
+
+        play.Do("press ElixirsMenuButton");
+        Assert.Contains(play.Screen(), l => l.EndsWith("RadialMenuPrefab(Clone)/ElixirsMenuButton"));
+        Assert.Empty(UnityEngine.EngineHost.Exceptions);
+    }
+
+    [Fact]
     public void J42_J43_TheShopsAreasListTheirItemsAndElixirsAndShardsAreBoughtWithCrystals()
     {
         Play play = FarAlong();
