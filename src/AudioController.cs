@@ -13,6 +13,7 @@ public class AudioController : Singleton<AudioController>
     private float sfxPlayerVolume;
     private float mutedMusicVolume;
     private float mutedSFXVolume;
+    private bool muted;
     private float timeSinceUpdate;
     private Dictionary<string, DateTime> lastPlayedTimes = new Dictionary<string, DateTime>();
     // Prevents sound spam from burgeoning UI controls at Saturn
@@ -57,6 +58,10 @@ public class AudioController : Singleton<AudioController>
 
     public void Mute(bool mute)
     {
+        // A repeated call changes nothing, so a second mute keeps the saved volumes.
+        if (mute == muted)
+            return;
+        muted = mute;
         if (mute)
         {
             // The saved volumes are what Mute(false) restores.

@@ -185,6 +185,10 @@ public class BuyQtyController : MonoBehaviour, IActionMenu
                 {
                     BuyQtyInfo.CustomBuyQtyPreference = BuyQtyInfo.SelectedBuyQtyPreference = BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE;
                     BuyQtyInfo.CustomQty = BuyQtyInfo.SelectedQty = validPercentage;
+                    if (this.onQuantityChanged != null)
+                    {
+                        this.onQuantityChanged();
+                    }
                     return;
                 }
                 
@@ -202,6 +206,10 @@ public class BuyQtyController : MonoBehaviour, IActionMenu
                 percentage = Mathf.Clamp(percentage, 1f, 100f);
                 BuyQtyInfo.CustomBuyQtyPreference = BuyQtyInfo.SelectedBuyQtyPreference = BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE;
                 BuyQtyInfo.CustomQty = BuyQtyInfo.SelectedQty = percentage;
+                if (this.onQuantityChanged != null)
+                {
+                    this.onQuantityChanged();
+                }
                 return;
             }
             
@@ -226,9 +234,8 @@ public class BuyQtyController : MonoBehaviour, IActionMenu
                 parseText = numericPart;
             }
             
-            // The number is floored before the suffix scales it, so "1.5k" gives 1 times 1000, not
-            // 1500.
-            Quadruple.Quad parsedNum = Quadruple.Quad.Floor(Quadruple.Quad.Parse(parseText));
+            // The number is floored after the suffix scales it, so "1.5k" gives 1500.
+            Quadruple.Quad parsedNum = Quadruple.Quad.Parse(parseText);
             
             if (suffix != null)
             {
@@ -250,6 +257,7 @@ public class BuyQtyController : MonoBehaviour, IActionMenu
                 // (suffix index + 1 (k)) * 3 will give us an exponential value
                 parsedNum *= Quadruple.Quad.Pow(10, (suffixIndex + 1) * 3);
             }
+            parsedNum = Quadruple.Quad.Floor(parsedNum);
             
             // Zero is raised to one so a whole-number quantity never buys nothing.
             if (parsedNum == 0 && qtysAllowedMode != QTYS_ALLOWED_MODE.PERCENTAGES_ONLY)
@@ -408,9 +416,8 @@ public class BuyQtyController : MonoBehaviour, IActionMenu
 
     public void CustomQtyPanelControllerClosed()
     {
-        // Only an open keyboard is closed and released; a closed one is left set, so Update keeps
-        // asking the panel to close.
-        if (this.tsk != null && this.tsk.active)
+        // The keyboard is closed and released, so Update stops asking the closed panel to close.
+        if (this.tsk != null)
         {
             this.tsk.active = false;
             this.tsk = null;

@@ -24,10 +24,15 @@ public class ConfirmActionPanel : CloseablePanel
     }
 
     /// <summary>
-    /// The confirm action runs before the panel starts closing.
+    /// The confirm action runs before the panel starts closing, once: closing disables the close
+    /// button, as CloseButtonPressed reads it.
     /// </summary>
     public void ConfirmButtonPressed()
     {
+        if (!CloseButton.isEnabled)
+        {
+            return;
+        }
         if (ConfirmAction != null)
         {
             ConfirmAction();

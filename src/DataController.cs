@@ -252,7 +252,7 @@ public class DataController : Singleton<DataController>
 
         // Saves from 1.0.x and earlier get rocket fuel equal to 1/100 of energy spent. For
         // example, 5000 energy spent gives 50 fuel.
-        if (version[0] <= 1 && version[1] == 0)
+        if (version[0] == 0 || (version[0] == 1 && version[1] == 0))
         {
             Quad energySpent = GS.PlayerStats[(int)PLAYER_STAT_TYPE.ENERGY_SPENT];
 
@@ -337,7 +337,7 @@ public class DataController : Singleton<DataController>
         }
 
         // Saves up to 1.4 get the chosen-mutation buy quantity reset to a 50% custom percentage.
-        if (version[0] <= 1 && version[1] <= 4)
+        if (version[0] == 0 || (version[0] == 1 && version[1] <= 4))
         {
             GS.ScreenButtonsBuyQtyInfo[((int)RESOURCE_TYPE.MUTAGEN + 1) * 10 + (int)SCREEN_BUTTON_POSITION.MID + 1] = new ScreenButtonBuyQtyInfo(BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, 50, 50);
         }
@@ -672,7 +672,7 @@ public class DataController : Singleton<DataController>
 
     public string JsonSerializeGameState(GameState gs)
     {
-        string json = JsonConvert.SerializeObject(GS);
+        string json = JsonConvert.SerializeObject(gs);
         return json;
     }
 

@@ -916,9 +916,9 @@ public class GameController : Singleton<GameController> {
             else {
                 var time = timeRequest.downloadHandler.text; // json ex: "1472492772000"
                 Debug.Log("server time stamp: " + time);
-                // long.Parse throws on a body that is not numeric. When that happens the coroutine
-                // stops and no callback runs.
-                var unixTime = long.Parse(time);
+                // A body that is not numeric reads as 0, which is refused as an invalid stamp below.
+                long unixTime;
+                long.TryParse(time, out unixTime);
                 // long unset: 1892519071955
                 if (unixTime <= 0 || unixTime == long.MaxValue) {
                     Debug.Log("invalid unix time stamp: " + unixTime);

@@ -482,7 +482,7 @@ public class GlobalUIController : Singleton<GlobalUIController> {
             sb.Length = 0;
             sb.Append("Gold Bugs - collect more to unlock permanent upgrades!\n\n");
             sb.Append("[22FF22]");
-            sb.Append(NumberFormatting.MegaFormat(goldbugsLeft));
+            sb.Append(NumberFormatting.MegaFormat(Math.Max(0, goldbugsLeft)));
             sb.Append("[-] Bugs available to catch (max ");
             sb.Append("[22FF22]");
             sb.Append(NumberFormatting.MegaFormat(maxGoldBugs));

@@ -13,8 +13,8 @@ public class HFLButtonController : UnitScreenUIController
     /// </summary>
     protected override void ResetState()
     {
-        BuyQtyController.onQuantityChanged += OnQuantityChanged;
         base.ResetState();
+        BuyQtyController.onQuantityChanged += OnQuantityChanged;
     }
 
     public void InitWithDetails(int hflLevel, string title, string tooltipText)

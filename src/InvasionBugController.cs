@@ -199,7 +199,7 @@ public class InvasionBugController : PooledObject
         // Cancels the pending steal, laser and aim timers so a tapped or shot bug cannot steal
         // afterwards.
         CancelInvoke();
-        StopCoroutine(_RandomMovement());
+        StopAllCoroutines();
         this.TweenPosition.enabled = false;
         this.TweenScale.PlayReverse();
     }

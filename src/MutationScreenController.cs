@@ -391,6 +391,9 @@ public class MutationScreenController : ScreenController
 		// The spent-mutagen total is recomputed after every spend, because the respec button and
 		// respec dialog show this cached figure.
 		GS.UpdateCachedMutagenSpent();
+		// Active mutagen went down, so larvae are refreshed along with the new mutation's effect.
+		UpdateMutationEffect(selectedUnitItem);
+		UpdateMutationEffect(GS.Mutagen);
 
 		ProgressButtonController.ShowFloatingBuyQty(-cachedNextMutationUnlockCost, GS.Mutagen.UnitData.AssetName, true);
 

@@ -23,7 +23,7 @@ public abstract class NotificationController : PooledObject
     {
         var screenTitleLabel = Singleton<GlobalUIController>.Instance.ScreenTitleLabel;
         // This gives the bottom edge used for placement, and the notice sits 18 units below it.
-        var screenTitleLabelWorldBottomY = screenTitleLabel.transform.localPosition.y + screenTitleLabel.height / 2f;
+        var screenTitleLabelWorldBottomY = screenTitleLabel.transform.localPosition.y - screenTitleLabel.height / 2f;
         NotificationWidget.transform.localPosition = new Vector3(0f, screenTitleLabelWorldBottomY - 18f, 0f);
         BackgroundTweenAlpha.GetComponent<UIWidget>().alpha = 0f;
         BackgroundTweenAlpha.PlayForward();

@@ -219,13 +219,13 @@ public class PlayFabController : Singleton<PlayFabController> {
             switch (error.Error) {
                 case PlayFabErrorCode.InvalidSessionTicket:
                     Debug.Log("invalid session ticket. trying to log back in");
+                    ReLoginAndSyncWithPlayFab();
                     break;
                 case PlayFabErrorCode.NotAuthenticated:
                     Debug.Log("player not authenticated. trying to log back in");
+                    ReLoginAndSyncWithPlayFab();
                     break;
             }
-
-            ReLoginAndSyncWithPlayFab();
         });
     }
 

@@ -548,9 +548,8 @@ public abstract class ScreenController : Singleton<ScreenController>
 
         if (qtyBuyExtraAmount > 0)
         {
-            // The extra amount always appears on the middle button, 0.5 s later, whichever button
-            // was passed in.
-            StartCoroutine(_ShowFloatingLabelDelayed(MidActionButtonController, qtyBuyExtraAmount,
+            // The extra amount appears on the same button, 0.5 s later.
+            StartCoroutine(_ShowFloatingLabelDelayed(actionButtonController, qtyBuyExtraAmount,
                 selectedUnitData.AssetName));
         }
     }

@@ -71,9 +71,8 @@ public class SettingsPanelController : CloseablePanel
         SetCloudUIState();
         SetRestorePurchasesState();
 
-        // Both volumes default to 0.5 when no pref exists, while the slider callbacks below
-        // compare against a default of 1, so the first slider move with no pref saved counts as a
-        // change.
+        // Both volumes default to 0.5 when no pref exists, as in the slider callbacks, so setting
+        // the sliders here counts as no change.
         MusicSlider.value = GS.GetFloatPlayerPref(PLAYER_PREFERENCE.MUSIC_VOLUME, 0.5f);
         SFXSlider.value = GS.GetFloatPlayerPref(PLAYER_PREFERENCE.SFX_VOLUME, 0.5f);
         VersionLabel.text = "v" + Singleton<DataController>.Instance.GameVersion;
@@ -308,7 +307,7 @@ public class SettingsPanelController : CloseablePanel
     {
         // Only pushes a volume when it differs from the stored pref. This avoids redundant sets
         // when the slider is assigned during ResetState.
-        if (MusicSlider.value != GS.GetFloatPlayerPref(PLAYER_PREFERENCE.MUSIC_VOLUME, 1f))
+        if (MusicSlider.value != GS.GetFloatPlayerPref(PLAYER_PREFERENCE.MUSIC_VOLUME, 0.5f))
         {
             Singleton<AudioController>.Instance.SetMusicVolume(MusicSlider.value);
         }
@@ -316,7 +315,7 @@ public class SettingsPanelController : CloseablePanel
 
     public void SFXSliderValueChanged()
     {
-        if (SFXSlider.value != GS.GetFloatPlayerPref(PLAYER_PREFERENCE.SFX_VOLUME, 1f))
+        if (SFXSlider.value != GS.GetFloatPlayerPref(PLAYER_PREFERENCE.SFX_VOLUME, 0.5f))
         {
             Singleton<AudioController>.Instance.SetSFXVolume(SFXSlider.value);
             // Plays a sample at the new level so the player hears the SFX volume.

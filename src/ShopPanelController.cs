@@ -74,15 +74,14 @@ public class ShopPanelController : CloseablePanel
         SBUtils.SetDefaultButtonColors(ShardsButton, Constants.GREEN_COLOR);
         SBUtils.SetDefaultButtonColors(PacksButton, Constants.GREEN_COLOR);
 
-        // The selected area's button is gold and the rest green. The last branch tests NONE, not
-        // PACKS, so the Packs button is gold only when no area is chosen.
+        // The selected area's button is gold and the rest green.
         if (currentShopArea == SHOP_ITEM_TYPE.CRYSTAL)
             SBUtils.SetAllButtonColors(CrystalButton, Constants.GOLD_COLOR);
         else if (currentShopArea == SHOP_ITEM_TYPE.ELIXIRS)
             SBUtils.SetAllButtonColors(ElixirsButton, Constants.GOLD_COLOR);
         else if (currentShopArea == SHOP_ITEM_TYPE.SHARDS)
             SBUtils.SetAllButtonColors(ShardsButton, Constants.GOLD_COLOR);
-        else if (currentShopArea == SHOP_ITEM_TYPE.NONE)
+        else if (currentShopArea == SHOP_ITEM_TYPE.PACKS)
             SBUtils.SetAllButtonColors(PacksButton, Constants.GOLD_COLOR);
     }
 
@@ -102,8 +101,12 @@ public class ShopPanelController : CloseablePanel
         yield return Yielders.WaitFor(ta.duration);
 
         int purchasables = 0;
-        // Clears any pending selection because the old items are about to be pooled.
-        itemToBePurchased = null;
+        // Clears the selection because the old items are about to be pooled; an IAP purchase still
+        // pending (close disabled) keeps its item for ItemPurchaseResult.
+        if (CloseButton.isEnabled)
+        {
+            itemToBePurchased = null;
+        }
 
         RemoveAllPurchases();
         
@@ -238,9 +241,10 @@ public class ShopPanelController : CloseablePanel
 
     public void ShowBuyFloatingLabels()
     {
-        // Uses First, so this throws if the item being bought is no longer in the table.
-        Transform item = ((ShopItemController[])ShopItemsTable.GetComponentsInChildren<ShopItemController>())
-                .First(i => i.ShopItemData.IAPID == itemToBePurchased.IAPID).BuyButton.transform;
+        // An item no longer in the table (another area is shown) has its label over the table.
+        ShopItemController bought = ((ShopItemController[])ShopItemsTable.GetComponentsInChildren<ShopItemController>())
+                .FirstOrDefault(i => i.ShopItemData.IAPID == itemToBePurchased.IAPID);
+        Transform item = bought != null ? bought.BuyButton.transform : ShopItemsTable.transform;
 
         if (itemToBePurchased.ShopItemType == SHOP_ITEM_TYPE.NONE)
         {

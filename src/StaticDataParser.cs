@@ -83,7 +83,7 @@ public class StaticDataParser {
         }
 
         sb.Length = 0;
-        sb.Append(source.Substring(firstBrace, matchingLastBrace - firstBrace - 1));
+        sb.Append(source.Substring(firstBrace, matchingLastBrace - firstBrace + 1));
     }
 
     /// <summary>

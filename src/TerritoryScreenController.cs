@@ -333,7 +333,7 @@ public class TerritoryScreenController : ScreenController
 	public void EmpowerButtonPressed()
 	{
 		int maxPossible = selectedUnitItem.MaxPossibleEmpowerUpgrades();
-		int desired = (int)SBUtils.DesiredGivenMaxPossible(maxPossible, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.EmpowerUpgrade.Count);
+		int desired = (int)Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossible, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.EmpowerUpgrade.Count));
 		if (maxPossible < desired || desired == 0)
 		{
 			AudioController.PlayErrorSFX();

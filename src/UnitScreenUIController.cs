@@ -37,7 +37,10 @@ public class UnitScreenUIController : PooledObject
         // An empty cache (Qty 0) forces a redraw unless the live quantity is also 0 and not
         // affordable.
         cachedBuyQty = new AffordableQty();
-        BuyQtyController.UpdateBuyQtyLabel();
+        if (BuyQtyController != null)
+        {
+            BuyQtyController.UpdateBuyQtyLabel();
+        }
     }
 
     public void Show(SCREEN_BUTTON_POSITION position, float delay)

@@ -93,6 +93,22 @@ public class MenusTests : System.IDisposable
     }
 
     [Fact]
+    public void AMuteForAnAdOrTheOfferwallGivesBackTheChosenVolumesEvenWhenCalledTwice()
+    {
+        Play play = Play.PastTutorial();
+        AudioController audio = AudioController.Instance;
+        audio.SetMusicVolume(0.2f);
+        audio.SetSFXVolume(0.3f);
+        audio.Mute(false);                                            // nothing muted yet
+        audio.Mute(true);
+        audio.Mute(true);
+        audio.Mute(false);
+
+        Assert.Equal(0.2f, play.GS.GetFloatPlayerPref(PLAYER_PREFERENCE.MUSIC_VOLUME, 0.5f));
+        Assert.Equal(0.3f, play.GS.GetFloatPlayerPref(PLAYER_PREFERENCE.SFX_VOLUME, 0.5f));
+    }
+
+    [Fact]
     public void ExportThenImportRestoresTheSaveAndAMalformedStringIsRefused()
     {
         Play play = Play.PastTutorial();
@@ -111,6 +127,23 @@ public class MenusTests : System.IDisposable
         play.Do("clipboard " + exported);
         play.Do("press Import");
         Assert.True((double)play.GS.Meat.Count >= 5000.0);
+    }
+
+    [Fact]
+    public void AnImportedSaveFromA0_xReleaseGetsTheFuelAndQuantityFixesOfTheReleasesAfterIt()
+    {
+        Play play = Play.PastTutorial();
+        play.GS.SetPlayerStatToValue(PLAYER_STAT_TYPE.ENERGY_SPENT, 5000);
+        play.GS.GameSaveVersion = "0.9.20";
+        play.Do("clipboard " + DataController.Instance.ExportGameString(play.GS));  // as that release exported it
+        Menu(play, "settings");
+        play.Do("press Import/Export");
+        play.Do("press Import");
+
+        Assert.Equal(50, (double)play.GS.RocketFuel);
+        ScreenButtonBuyQtyInfo mutation = play.GS.ScreenButtonsBuyQtyInfo[GameState.BuyQtyKey(RESOURCE_TYPE.MUTAGEN, SCREEN_BUTTON_POSITION.MID)];
+        Assert.Equal(BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, mutation.SelectedBuyQtyPreference);
+        Assert.Equal(50, (double)mutation.SelectedQty);
     }
 
     [Fact]

@@ -49,6 +49,15 @@ public class MutationInvasionTests
         Assert.True(Mutation(play, MUTATION_UNIT_TYPE.MUTATION_DRONE).Active);
         Assert.Equal(500, (double)play.GS.Mutagen.Count);
         Assert.Contains("Upgrade", play.Screen().Single(l => l.Contains("/Button [")));
+
+        // A second activation earns no achievement; its larvae still follow the active mutagen left.
+        play.GS.Mutagen.Count = 1e6;
+        play.GS.Larvae.UpdateUnitCalculations();
+        Quad larvae = play.GS.Larvae.TotalProductionPerSecond;
+        play.Do("press 004/Button");
+        play.Do("press Activate");
+        Assert.True(play.GS.Mutagen.Count < 1e6);
+        Assert.True(play.GS.Larvae.TotalProductionPerSecond < larvae);
     }
 
     [Fact]
@@ -264,6 +273,13 @@ public class MutationInvasionTests
         Assert.Equal(150, (double)play.GS.Energy.TotalProductionPerSecond, 3);
         Assert.Equal("25%", play.Label("HFLButtonControllerPrefab(Clone)/BuyQtyController/BuyQtyLabel"));
         Assert.Contains("Recharging at 50/s", play.Label("ScreenInfoLabel"));
+        // A custom share drains at once too.
+        play.Do("press HFLButtonControllerPrefab(Clone)/BuyQtyController");
+        play.Do("press Set / Custom / Qty");
+        play.Do("type 30");
+        Assert.Equal(0.3f, play.GS.HFLDrain);
+        play.Do("press HFLButtonControllerPrefab(Clone)/BuyQtyController");
+        play.Do("press 25%");
 
         // Full, it gives the whole production back to energy.
         play.GS.HFL.Count = play.GS.HFL.CachedUnitCap - 10;

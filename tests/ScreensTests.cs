@@ -290,6 +290,8 @@ public class ScreensTests
         Assert.Equal("+50", play.Label("BuyQuantityLabel"));
         TypeQty(play, "3k");
         Assert.Equal("3K", play.Label("BuyQtyLabel"));
+        TypeQty(play, "1.5k");
+        Assert.Equal(1500, (double)play.GS.ScreenButtonsBuyQtyInfo[22].SelectedQty);
         TypeQty(play, "1e30");
         Assert.Equal(BUY_QTY_PREFERENCE.CUSTOM_INTEGER, play.GS.ScreenButtonsBuyQtyInfo[22].SelectedBuyQtyPreference);
         Assert.Equal(1e30, (double)play.GS.ScreenButtonsBuyQtyInfo[22].SelectedQty, 6);

@@ -63,4 +63,35 @@ public class StartupTests
         Assert.Contains("returning to game", log);
         Assert.DoesNotContain(UIScreen.Read(), l => l.StartsWith("label  IntroPanelController/"));
     }
+
+    [Fact]
+    public void AServerTimeThatIsNotANumberIsRefusedAndRetriedUntilTheServerAnswersOne()
+    {
+        // A server that answers every request with the version, the time included.
+        var server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        server.Start();
+        System.Threading.Tasks.Task.Run(() => {
+            for (int i = 0; i < 20; i++)
+                using (var client = server.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    var reader = new StreamReader(stream);
+                    while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                    byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 5\r\nConnection: close\r\n\r\n1.6.5");
+                    stream.Write(answer, 0, answer.Length);
+                }
+        });
+        List<string> log = new List<string>();
+        Session session = new Session(Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")), "http://" + server.LocalEndpoint, log.Add);
+        session.Start();
+        session.Execute("press AgreeButton");
+        session.Execute("wait 12");
+        Assert.Contains("invalid unix time stamp: 0", log);
+        Assert.DoesNotContain("returning to game", log);
+
+        UnityEngine.Networking.UnityWebRequest.HostMap["*"] = GameServerStandIn.BaseUrl ?? GameServerStandIn.Start();
+        session.Execute("wait 20");
+        server.Stop();
+        Assert.Contains("returning to game", log);
+    }
 }
