@@ -48,7 +48,7 @@ public class AchievementsController : Singleton<AchievementsController> {
                 // Crystals equal to the granted points are added only once the first-nexus dialog,
                 // which introduces crystals, is finished.
                 if(GS.DialogsFinished.Contains((int)DIALOG_SEQUENCE.FIRST_NEXUS_BOUGHT)) {
-                    GS.Crystal.AdjustCountAndPlayerStat((Quadruple.Quad)(long)ai.AD.AchievementPointsGranted, false);
+                    GS.Crystal.AdjustCountAndPlayerStat(ai.AD.AchievementPointsGranted, false);
                 }
 
                 AchievementsPanelController apc = FindObjectOfType(typeof(AchievementsPanelController)) as AchievementsPanelController;
