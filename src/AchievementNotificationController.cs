@@ -19,7 +19,7 @@ public class AchievementNotificationController : NotificationController
         RequirementLabel.text = ai.AD.FormattedRequirementDescription();
         // The crystal reward line is shown only after dialog 9 has been finished. Until then it is
         // hidden, even though points are granted.
-        if (Singleton<DataController>.Instance.GS.DialogsFinished.Contains(9))
+        if (Singleton<DataController>.Instance.GS.DialogsFinished.Contains((int)DIALOG_SEQUENCE.FIRST_NEXUS_BOUGHT))
         {
             CrystalLabel.text = "+" + ai.AD.AchievementPointsGranted;
             CrystalLabel.gameObject.SetActive(true);

@@ -27,7 +27,7 @@ public class ElixirMenuController : Singleton<ElixirMenuController>, IActionMenu
 	{
 		// The button shows once dialog 18 has started or any elixir has a positive count, so it
 		// can stay visible at zero stock after that dialog.
-		this.ElixirsMenuButton.SetActive(GS.DialogsStarted.Contains(18) || GS.ElixirItems.FindAll((ElixirItem i) => i.Count > 0).Count > 0);
+		this.ElixirsMenuButton.SetActive(GS.DialogsStarted.Contains((int)DIALOG_SEQUENCE.FIRST_ELIXIR) || GS.ElixirItems.FindAll((ElixirItem i) => i.Count > 0).Count > 0);
 	}
 
 	public void ElixirItemCountChanged(ElixirItem e)
