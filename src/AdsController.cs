@@ -58,7 +58,7 @@ public class AdsController : Singleton<AdsController>
             GS.TimeToNextGoldBug = 45 + UnityEngine.Random.Range(0, 90);
 
             // Check for Gold Bug reduction upgrade
-            ObscuredInt goldBugUpgradeLevels = GS.GoldBugUpgrades[3];
+            ObscuredInt goldBugUpgradeLevels = GS.GoldBugUpgrades[(int)GOLD_BUG_UPGRADE.SCARAB_KING];
             if(goldBugUpgradeLevels > 0) {
                 // Divides the delay by 1 + 0.1 per level. For example, level 3 turns 90 s into 90
                 // / 1.3, about 69 s.
