@@ -84,7 +84,7 @@ public class DataController : Singleton<DataController>
     void LoadGameFromPlayerPrefs()
     {
         GameState gs;
-        string storedGame = ObscuredPrefs.GetString("Swarm-Simulator.savegame");
+        string storedGame = ObscuredPrefs.GetString(Constants.LOCAL_SAVE_NAME);
 
         try
         {
@@ -644,7 +644,7 @@ public class DataController : Singleton<DataController>
 
         UpdateGameStateForSave();
         string gsjson = JsonSerializeGameState(GS);
-        ObscuredPrefs.SetString("Swarm-Simulator.savegame", gsjson);
+        ObscuredPrefs.SetString(Constants.LOCAL_SAVE_NAME, gsjson);
         ObscuredPrefs.Save();
     }
 
