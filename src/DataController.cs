@@ -138,8 +138,7 @@ public class DataController : Singleton<DataController>
     /// </summary>
     public GameState DeserializeJsonGameState(string json)
     {
-        GameState gs = JsonConvert.DeserializeObject<GameState>(json);
-        return gs;
+        return JsonConvert.DeserializeObject<GameState>(json);
     }
 
     /// <summary>
@@ -672,8 +671,7 @@ public class DataController : Singleton<DataController>
 
     public string JsonSerializeGameState(GameState gs)
     {
-        string json = JsonConvert.SerializeObject(gs);
-        return json;
+        return JsonConvert.SerializeObject(gs);
     }
 
     /// <summary>
