@@ -776,15 +776,15 @@ public class DataController : Singleton<DataController>
     Quad UnitsEarnedForDeltaTime(int unit, float deltaTime, List<Quad> unitCounts, List<Quad> unitVelocities)
     {
         Quad count = 0;
-        Quad Q2 = 1;
+        Quad velocityProduct = 1;
 
         for (int i = unit + 1; i < unitCounts.Count; i++)
         {
             int n = i - unit;
-            // Q2 carries the running product of velocities, so each term multiplies in only one
+            // velocityProduct carries the running product of velocities, so each term multiplies in only one
             // new one.
-            Q2 *= unitVelocities[i];
-            count += (Q2 * unitCounts[i] * Quad.Pow((double)deltaTime, n) / Factorial(n));
+            velocityProduct *= unitVelocities[i];
+            count += (velocityProduct * unitCounts[i] * Quad.Pow((double)deltaTime, n) / Factorial(n));
         }
 
         return count;
