@@ -157,7 +157,7 @@ public class EnergyScreenController : ScreenController {
     private void UpdateNexusBuyButton(bool addButton = true) {
         // Up to four owned nexus, the text and costs depend on the count. At five the buy button
         // is removed.
-        if (selectedUnitItem.Count < 5) {
+        if (selectedUnitItem.Count < Constants.MAX_NUMBER_OF_NEXUS) {
             switch ((int)selectedUnitItem.Count) {
                 case 0: {
                     if (addButton) {
@@ -242,14 +242,14 @@ public class EnergyScreenController : ScreenController {
                     var amountFromFusedCrystals = GS.PlayerStats[(int) PLAYER_STAT_TYPE.CRYSTALS_FUSED];
                     var amountFromSwarmLords = GS.InvasionUnits
                         .Where(i => i.DefeatedOrUpgradedCount > 0 &&
-                                    ((InvasionUnitData) i.UnitData).ResourceType == RESOURCE_TYPE.ENERGY).Count() * 2000;
+                                    ((InvasionUnitData) i.UnitData).ResourceType == RESOURCE_TYPE.ENERGY).Count() * Constants.ENERGY_STORAGE_PER_ENERGY_SWARM_LORD_DEFEATED;
                     // The cap breakdown, with a base of 10000, is listed only when nightbugs,
                     // fused crystals or Swarm Lords change it. Otherwise only the cap total is
                     // shown.
                     if (cachedNightbugBenefit > 1 || amountFromFusedCrystals > 0 || amountFromSwarmLords > 0) {
                         sb.Append("\n    ");
                         sb.Append("[22FF22]");
-                        sb.Append(NumberFormatting.MegaFormat(10000, false));
+                        sb.Append(NumberFormatting.MegaFormat(Constants.DEFAULT_MAX_ENERGY, false));
                         sb.Append("[-] default");
                         if (cachedNightbugBenefit > 1) {
                             sb.Append("\n    ");
@@ -262,7 +262,7 @@ public class EnergyScreenController : ScreenController {
                             sb.Append("\n    ");
                             sb.Append("[22FF22]");
                             sb.Append("+");
-                            sb.Append(NumberFormatting.MegaFormat(amountFromFusedCrystals * 20, false));
+                            sb.Append(NumberFormatting.MegaFormat(amountFromFusedCrystals * Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL, false));
                             sb.Append("[-] from fusing crystals");
                         }
                         if (amountFromSwarmLords > 0) {
@@ -460,7 +460,7 @@ public class EnergyScreenController : ScreenController {
                     if (selectedUnitItem.ElixirItem.Duration > 0) {
                         sb.Append("\n    ");
                         sb.Append("[22FF22]");
-                        sb.Append(NumberFormatting.MegaFormat(0.05f, false));
+                        sb.Append(NumberFormatting.MegaFormat(Constants.DEFAULT_ENERGY_PER_SECOND, false));
                         sb.Append("/s[-] default");
                         sb.Append("\n    ");
                         sb.Append("[22FF22]");
@@ -488,7 +488,7 @@ public class EnergyScreenController : ScreenController {
                     sb.Append(selectedUnitItem.UnitData.Name);
                     sb.Append(" will raise the energy cap by ");
                     sb.Append("[22FF22]");
-                    sb.Append(20);
+                    sb.Append(Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL);
                     sb.Append("[-].\n");
                     sb.Append("Thawing ");
                     sb.Append("[22FF22]");
@@ -497,7 +497,7 @@ public class EnergyScreenController : ScreenController {
                     sb.Append(selectedUnitItem.UnitData.Name);
                     sb.Append(" will recharge ");
                     sb.Append("[22FF22]");
-                    sb.Append(500);
+                    sb.Append(Constants.ENERGY_FROM_THAWING);
                     sb.Append("[-] ");
                     sb.Append(GS.Energy.UnitData.Name);
                     sb.Append(".");
@@ -724,7 +724,7 @@ public class EnergyScreenController : ScreenController {
                 var unitCount = (int) selectedUnitItem.Count;
                 // At five nexus no buy button exists, so the update returns before touching
                 // MidActionButtonController.
-                if (unitCount == 5) {
+                if (unitCount == Constants.MAX_NUMBER_OF_NEXUS) {
                     return;
                 }
                 // While the energy screen is locked the button was not set up by
@@ -826,7 +826,7 @@ public class EnergyScreenController : ScreenController {
                 var desired = SBUtils.DesiredGivenMaxPossible(GS.Crystal.Count, LeftActionButtonController.BuyQtyController.BuyQtyInfo);
                 // Each fused crystal adds 20 to the cap, as the breakdown and fuse notification
                 // also assume.
-                var energyCapGained = desired * 20;
+                var energyCapGained = desired * Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL;
                 buyable = desired <= GS.Crystal.Count;
                 LeftActionButtonController.UpdateUI(
                     new AffordableQty(energyCapGained, buyable), 
@@ -879,12 +879,12 @@ public class EnergyScreenController : ScreenController {
         // crystal, cast to int. With a cap of 10000 and 8800 stored, the room is 1200 / 500 = 2
         // crystals, so thawing never pushes energy past the cap.
         var maxPossible = (int) Quad.Min(selectedUnitItem.Count,
-            (GS.Energy.CachedUnitCap - GS.Energy.Count) / 500);
+            (GS.Energy.CachedUnitCap - GS.Energy.Count) / Constants.ENERGY_FROM_THAWING);
         var desired = SBUtils.DesiredGivenMaxPossible(maxPossible, RightActionButtonController.BuyQtyController.BuyQtyInfo);
         // The requested quantity is clamped again to maxPossible, so a fixed buy quantity never
         // exceeds what fits.
         desired = Quad.Min(maxPossible, desired);
-        var energyGained = 500 * desired;
+        var energyGained = Constants.ENERGY_FROM_THAWING * desired;
         return new[] { desired, energyGained };
     }
 
@@ -924,7 +924,7 @@ public class EnergyScreenController : ScreenController {
             return;
         }
         var desired = SBUtils.DesiredGivenMaxPossible(GS.Crystal.Count, LeftActionButtonController.BuyQtyController.BuyQtyInfo);
-        var energyCapGained = desired * 20;
+        var energyCapGained = desired * Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL;
         var body = "Fusing [22FF22]" +
                    desired +
                    "[-] " +
@@ -938,7 +938,7 @@ public class EnergyScreenController : ScreenController {
 
     private void FuseCrystal() {
         var desired = SBUtils.DesiredGivenMaxPossible(GS.Crystal.Count, LeftActionButtonController.BuyQtyController.BuyQtyInfo);
-        var energyCapGained = desired * 20;
+        var energyCapGained = desired * Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL;
         // The fuse quantity is recomputed when confirmed and rejected if crystals dropped below it
         // since the dialog opened.
         if (desired > GS.Crystal.Count) {
