@@ -66,7 +66,7 @@ public class EnergyScreenController : ScreenController {
         sic.gameObject.name = prefix;
         // The controller is added to ScreenItemControllers before InitWithUnitItem runs, so it is
         // already in the list during init.
-        ScreenItemControllers.Add((ScreenItemController)sic);
+        ScreenItemControllers.Add(sic);
         sic.InitWithUnitItem(ui, this);
         if (repositionGrid) {
             Singleton<GlobalUIController>.Instance.ScreenItemsGrid.Reposition();
@@ -771,17 +771,17 @@ public class EnergyScreenController : ScreenController {
                         int larvaeCost;
                         switch (unitCount) {
                             case 2: {
-                                energyCost = (Quad) 2500;
+                                energyCost = 2500;
                                 larvaeCost = 3333333;
                                 break;
                             }
                             case 3: {
-                                energyCost = (Quad) 10000;
+                                energyCost = 10000;
                                 larvaeCost = 33333330;
                                 break;
                             }
                             default: {
-                                energyCost = (Quad) 36000;
+                                energyCost = 36000;
                                 larvaeCost = 333333300;
                                 break;
                             }
@@ -1066,7 +1066,7 @@ public class EnergyScreenController : ScreenController {
 
     private void AttemptAbilityUse() {
         var maxPossible = Math.Floor((double)GS.Energy.Count / selectedUnitData.EnergyCost);
-        var desired = (int)SBUtils.DesiredGivenMaxPossible((Quad) maxPossible, MidActionButtonController.BuyQtyController.BuyQtyInfo);
+        var desired = (int)SBUtils.DesiredGivenMaxPossible(maxPossible, MidActionButtonController.BuyQtyController.BuyQtyInfo);
         // Only the upper bound is checked here, so a desired value of zero passes, makes no uses
         // and spends no energy.
         if (desired > maxPossible) {
@@ -1192,10 +1192,10 @@ public class EnergyScreenController : ScreenController {
         var energyCost = desired * selectedUnitData.EnergyCost;
         // Energy is deducted only after all uses have been applied and the stats recorded. The
         // effects are therefore computed with the pre-spend energy count.
-        GS.Energy.Count -= (Quad) energyCost;
+        GS.Energy.Count -= energyCost;
         GS.AdjustPlayerStat(PLAYER_STAT_TYPE.ENERGY_SPENT_THIS_ASCENSION, (Quad) energyCost);
         GS.AdjustPlayerStat(PLAYER_STAT_TYPE.TOTAL_ENERGY_SPENT, (Quad) energyCost);
-        MidActionButtonController.ShowFloatingBuyQty((Quad)(-energyCost), GS.Energy.UnitData.AssetName);
+        MidActionButtonController.ShowFloatingBuyQty(-energyCost, GS.Energy.UnitData.AssetName);
         if (GS.MutationScreenUnlocked && GS.RocketFuel < GS.AscensionCost) {
             // Rocket fuel is credited at 1/1000 of the energy spent, so 5000 energy gives 5 raw
             // fuel. This only happens while the mutation screen is unlocked and fuel is still
