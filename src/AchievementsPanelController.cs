@@ -27,9 +27,9 @@ public class AchievementsPanelController : CloseablePanel
         foreach (var item in GS.AchievementItems)
         {
             totalAchievementPoints += item.AD.AchievementPointsGranted;
-            var item1 = AchievementItemControllerPrefab.GetPooledInstance<AchievementItemController>(AchievementsGrid.transform);
-            item1.InitWithAchievementItem(item);
-            AchievementItemControllers.Add(item1);
+            var itemController = AchievementItemControllerPrefab.GetPooledInstance<AchievementItemController>(AchievementsGrid.transform);
+            itemController.InitWithAchievementItem(item);
+            AchievementItemControllers.Add(itemController);
         }
         AchievementsGrid.Reposition();
         // If there are no achievements, the total is 0 and the float division gives NaN.
