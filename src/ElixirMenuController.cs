@@ -42,17 +42,17 @@ public class ElixirMenuController : Singleton<ElixirMenuController>, IActionMenu
 
 	private void SetElixirCountLabel()
 	{
-		int num = 0;
+		int totalCount = 0;
 		using (List<ElixirItem>.Enumerator enumerator = GS.ElixirItems.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
 				ElixirItem current = enumerator.Current;
-				num += current.Count;
+				totalCount += current.Count;
 			}
 		}
 		// The label shows the sum across all elixir types, not a per-type count.
-		ElixirCountLabel.text = NumberFormatting.MegaFormat(num, true);
+		ElixirCountLabel.text = NumberFormatting.MegaFormat(totalCount, true);
 	}
 
 	public void RadialMenuClosed()
@@ -70,18 +70,18 @@ public class ElixirMenuController : Singleton<ElixirMenuController>, IActionMenu
 			return;
 		}
 		this.radialMenuController = this.RadialMenuPrefab.GetPooledInstance<ElixirRadialMenuController>(Singleton<GlobalUIController>.Instance.GlobalOverlayUI);
-		List<ElixirRadialMenuActionItem> list = new List<ElixirRadialMenuActionItem>();
+		List<ElixirRadialMenuActionItem> actionItems = new List<ElixirRadialMenuActionItem>();
 		using (List<ElixirItem>.Enumerator enumerator = GS.ElixirItems.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
 				ElixirItem current = enumerator.Current;
-				list.Add(new ElixirRadialMenuActionItem(new Action(this.RadialButtonPressed), current));
+				actionItems.Add(new ElixirRadialMenuActionItem(new Action(this.RadialButtonPressed), current));
 			}
 		}
 		// Relies on UIButton.current, so this must run from an NGUI button callback; the menu is
 		// anchored to the pressed widget.
-		this.radialMenuController.Init(UIButton.current.GetComponent<UIWidget>(), list);
+		this.radialMenuController.Init(UIButton.current.GetComponent<UIWidget>(), actionItems);
 		// RadialMenuClosed clears the reference, which lets the next press open a fresh pooled
 		// menu.
 		this.radialMenuController.OpenMenu(new Action(this.RadialMenuClosed));
