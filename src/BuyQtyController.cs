@@ -149,8 +149,7 @@ public class BuyQtyController : MonoBehaviour, IActionMenu
 
     private string CustomEntryLabelContents()
     {
-        string result = this.keyboardText + " = " + Constants.GREEN_TEXT + this.BuyQtyLabel.text;
-        return result;
+        return this.keyboardText + " = " + Constants.GREEN_TEXT + this.BuyQtyLabel.text;
     }
 
     
