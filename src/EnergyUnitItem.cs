@@ -258,9 +258,9 @@ public class EnergyUnitItem : UnitItem, ISerializable
         Quad unitBenefit = nightbugItem.Count > 0 ? nightbugItem.Benefit() * nightbugItem.ShardBenefit : 1;
                     
         CachedUnitCap =
-            10_000 * unitBenefit +
-            GS.PlayerStats[70] * 20 +
-            2_000 * GS.InvasionUnits.Count(i => i.DefeatedOrUpgradedCount > 0 && ((InvasionUnitData)i.UnitData).ResourceType == RESOURCE_TYPE.ENERGY);
+            Constants.DEFAULT_MAX_ENERGY * unitBenefit +
+            GS.PlayerStats[70] * Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL +
+            Constants.ENERGY_STORAGE_PER_ENERGY_SWARM_LORD_DEFEATED * GS.InvasionUnits.Count(i => i.DefeatedOrUpgradedCount > 0 && ((InvasionUnitData)i.UnitData).ResourceType == RESOURCE_TYPE.ENERGY);
     }
     public override void UpdateSingleProductionPerSecond()
     {
@@ -269,7 +269,7 @@ public class EnergyUnitItem : UnitItem, ISerializable
                 case ENERGY_UNIT_TYPE.NEXUS:
                     // While the conduit elixir's Duration is above zero, the rate is multiplied by
                     // its ElixirBenefit.
-                    SingleProductionPerSecond = 0.05f; // 5% Energy
+                    SingleProductionPerSecond = Constants.DEFAULT_ENERGY_PER_SECOND; // 5% Energy
                     if (ElixirItem.Duration > 0) SingleProductionPerSecond *= ElixirItem.ElixirData.ElixirBenefit;
                     break;
                 case ENERGY_UNIT_TYPE.ENERGY:
