@@ -362,8 +362,7 @@ public class EnergyUnitItem : UnitItem, ISerializable
                 case ENERGY_UNIT_TYPE.LEPIDOPTERA:
                 case ENERGY_UNIT_TYPE.BAT:
                     EnergyUnitData unitData = (EnergyUnitData) UnitData;
-                    Quad b2 = SBUtils.AsympStatCalc(Count, unitData.Val1, unitData.Val2);
-                    return b2;
+                    return SBUtils.AsympStatCalc(Count, unitData.Val1, unitData.Val2);
                 default:
                     throw new ArgumentOutOfRangeException();
             }
