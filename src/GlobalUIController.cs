@@ -173,9 +173,9 @@ public class GlobalUIController : Singleton<GlobalUIController> {
     }
         
     public void CheckScreenLock() {
-        bool locked = CurrentScreenController.Unlocked();
+        bool unlocked = CurrentScreenController.Unlocked();
 
-        if (!locked) {
+        if (!unlocked) {
             switch (CurrentScreenController.ScreenResourceType) {
                 case RESOURCE_TYPE.TERRITORY:
                     LockScreenMessage.text = "Hatch Queens to unlock Territory swarm units!";
@@ -192,8 +192,8 @@ public class GlobalUIController : Singleton<GlobalUIController> {
             }
         }
 
-        LockScreenPanel.SetActive(!locked);
-        ScreenInfoLabel.transform.parent.gameObject.SetActive(locked);
+        LockScreenPanel.SetActive(!unlocked);
+        ScreenInfoLabel.transform.parent.gameObject.SetActive(unlocked);
     }
     
     public void SetScreenTitleAndDescription(string title, string description, string tooltip = null) {
