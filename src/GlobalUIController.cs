@@ -184,7 +184,7 @@ public class GlobalUIController : Singleton<GlobalUIController> {
                     LockScreenMessage.text = "Spawn Territory units to discover Energy capture and Abilities!";
                     break;
                 case RESOURCE_TYPE.MUTAGEN:
-                    LockScreenMessage.text = "Build " + NumberFormatting.MegaFormat(80) + " Expansions or " + NumberFormatting.MegaFormat(40) + " Hatcheries to start unlocking the mysteries of Mutagen.";
+                    LockScreenMessage.text = "Build " + NumberFormatting.MegaFormat(Constants.MIN_EXPANSIONS_LEVEL_TO_GRANT_MUTAGEN) + " Expansions or " + NumberFormatting.MegaFormat(Constants.MIN_HATCHERIES_LEVEL_TO_GRANT_MUTAGEN) + " Hatcheries to start unlocking the mysteries of Mutagen.";
                     break;
                 case RESOURCE_TYPE.INVASION:
                     LockScreenMessage.text = "Ascend twice to unlock Swarm Lord Invasion Challenges.";
@@ -475,7 +475,7 @@ public class GlobalUIController : Singleton<GlobalUIController> {
         if (GS.PlayerStats[66] > 0) {
             GoldBugUI.SetActive(true);
             GoldBugCountLabel.text = NumberFormatting.MegaFormat(GS.UnspentGoldBugs(), false);
-            int maxGoldBugs = GS.GoldBugUpgrades[3] + 10;
+            int maxGoldBugs = GS.GoldBugUpgrades[3] + Constants.DEFAULT_MAX_GOLD_BUGS_PER_DAY;
             int goldbugsLeft = maxGoldBugs - (int)GS.AdsWatched.Count;
             GoldBugsRemainingLabel.text = Math.Max(0, goldbugsLeft) + "/" + maxGoldBugs;
             
@@ -533,7 +533,7 @@ public class GlobalUIController : Singleton<GlobalUIController> {
         InvasionUnitItem bug = GS.InvasionUnits.Find(i => i.UnitType == GS.ActiveInvasionUnitType);
         if (bug == null) yield break;
         
-        GS.WarCryTimeRemaining = 28800;
+        GS.WarCryTimeRemaining = Constants.WAR_CRY_DEFAULT_TIME;
 
         while (count > 0 && bug.Count > 0 && GS.ActiveInvasionUnitType != INVASION_UNIT_TYPE.NONE) {
             SpawnInvasionBug();
