@@ -476,7 +476,7 @@ public class GlobalUIController : Singleton<GlobalUIController> {
             GoldBugUI.SetActive(true);
             GoldBugCountLabel.text = NumberFormatting.MegaFormat(GS.UnspentGoldBugs(), false);
             int maxGoldBugs = GS.GoldBugUpgrades[3] + Constants.DEFAULT_MAX_GOLD_BUGS_PER_DAY;
-            int goldbugsLeft = maxGoldBugs - (int)GS.AdsWatched.Count;
+            int goldbugsLeft = maxGoldBugs - GS.AdsWatched.Count;
             GoldBugsRemainingLabel.text = Math.Max(0, goldbugsLeft) + "/" + maxGoldBugs;
             
             sb.Length = 0;
