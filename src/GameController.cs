@@ -513,12 +513,12 @@ public class GameController : Singleton<GameController> {
         // shots.
         if (deltaTime > 60 && !Swarmwarping) {
             var activeElixirs = ActiveElixirs();
-            var timeToHFLShot = TimeToRefillHFL();
+            var timeToRefillHFL = TimeToRefillHFL();
             var timeUntilHFLWillShoot = TimeUntilHFLWillShoot();
             UpdateChronomancyBenefit();
             // The loop ends once no timed event is pending or the delta is used up. An HFL refill
             // time of 0 means it is already full, so that alone does not keep the loop running.
-            while ((activeElixirs.Count > 0 || timeToHFLShot != float.PositiveInfinity && timeToHFLShot != 0 ||
+            while ((activeElixirs.Count > 0 || timeToRefillHFL != float.PositiveInfinity && timeToRefillHFL != 0 ||
                     timeUntilHFLWillShoot != float.PositiveInfinity) && deltaTime > 0) {
                 var hflShotThatTick = false;
                 var remainder = deltaTime;
@@ -526,7 +526,7 @@ public class GameController : Singleton<GameController> {
                 var timeToNextElixirCheck =
                     activeElixirs.Count == 0 ? float.MaxValue : activeElixirs.Min(i => i.Duration);
                 if (timeToNextElixirCheck < remainder) remainder = timeToNextElixirCheck;
-                if (timeToHFLShot > 0 && timeToHFLShot < remainder) remainder = timeToHFLShot;
+                if (timeToRefillHFL > 0 && timeToRefillHFL < remainder) remainder = timeToRefillHFL;
                 // The shot wait is scaled by the same time multipliers, which keeps it in the same
                 // units as the buffed delta it is compared against.
                 timeUntilHFLWillShoot *= chronomancyBenefit;
@@ -550,7 +550,7 @@ public class GameController : Singleton<GameController> {
 
                 // update time triggers for next iteration
                 activeElixirs = ActiveElixirs();
-                timeToHFLShot = TimeToRefillHFL();
+                timeToRefillHFL = TimeToRefillHFL();
                 timeUntilHFLWillShoot = TimeUntilHFLWillShoot();
             }
         }
@@ -720,7 +720,7 @@ public class GameController : Singleton<GameController> {
         GameSparksController.Instance.UpdateLeaderboardValue(LEADERBOARD.GOLD_BUGS_CAPTURED, totalGoldBugsCaptured);
         // Ad rewards and no-ads owners get 3 rolls, and everyone else gets 1.
         var numGoldBugBuckets = fromVideoAd || GS.PurchaseItemOwned("com.britelix.swarmsimulator.packnoads") ? 3 : 1;
-        var localColorTimer = .5f;
+        var labelDelay = .5f;
         for (var i = 0; i < numGoldBugBuckets; i++) {
             var type = UnityEngine.Random.value;
             int amount;
@@ -777,11 +777,11 @@ public class GameController : Singleton<GameController> {
 
             if (fromVideoAd || !GS.PurchaseItemOwned("com.britelix.swarmsimulator.packnoads"))
                 GlobalUIController.Instance.SpawnFloatingLabel("+" + amount, floatyText,
-                    GlobalUIController.Instance.GlobalOverlayUI, Constants.GOLD_COLOR, delay: localColorTimer);
+                    GlobalUIController.Instance.GlobalOverlayUI, Constants.GOLD_COLOR, delay: labelDelay);
             else
                 GlobalUIController.Instance.SpawnFloatingLabel("+" + amount, floatyText,
-                    UIButton.current.transform, Constants.GOLD_COLOR, delay: localColorTimer);
-            localColorTimer += .5f;
+                    UIButton.current.transform, Constants.GOLD_COLOR, delay: labelDelay);
+            labelDelay += .5f;
         }
     }
 
@@ -801,7 +801,7 @@ public class GameController : Singleton<GameController> {
         }
 
         var unitsReceivingShard = new Dictionary<UnitItem, int>();
-        var hadPreviousGoldSkinSelected = false;
+        var goldSkinUnlocked = false;
         var doubleShardsPack =
             GS.PurchaseItems.Find(i => i.IAPID == "com.britelix.swarmsimulator.packsharddoubler");
         var doubleShards = doubleShardsPack != null;
@@ -819,7 +819,7 @@ public class GameController : Singleton<GameController> {
             // Crossing 10 shards switches the unit to the gold skin. With the doubler on, 9
             // becomes 11, which also counts as crossing.
             if (startingShardCount < 10 && unit.Shards >= 10) {
-                hadPreviousGoldSkinSelected = true;
+                goldSkinUnlocked = true;
                 unit.SkinSelected = SKIN_TYPE.GOLD;
             }
 
@@ -848,7 +848,7 @@ public class GameController : Singleton<GameController> {
         NotificationsController.Instance.SpawnGenericNotification("Upgrades!", sb.ToString(), "shard");
         GS.AdjustPlayerStat(PLAYER_STAT_TYPE.SHARDS_EARNED, count);
 
-        if (hadPreviousGoldSkinSelected) {
+        if (goldSkinUnlocked) {
             GlobalUIController.Instance.CurrentScreenController.SelectScreenItemController(GlobalUIController.Instance
                 .CurrentScreenController.SelectedItemIndex, false);
             TutorialController.Instance.SpawnDialog(DIALOG_SEQUENCE.GOLD_SKIN_UNLOCKED);
@@ -1076,9 +1076,9 @@ public class GameController : Singleton<GameController> {
 
         GlobalUIController.Instance.CloseAllActionMenus(true);
         GlobalUIController.Instance.CloseAllOpenGamePanels();
-        var rc = GlobalUIController.Instance.OfflineEarningsPanelPrefab.GetPooledInstance<OfflineEarningsPanel>(
+        var offlineEarningsPanel = GlobalUIController.Instance.OfflineEarningsPanelPrefab.GetPooledInstance<OfflineEarningsPanel>(
             GlobalUIController.Instance.GlobalOverlayUI);
-        rc.InitWithContents("Welcome Back!", sb.ToString(), timeDelta);
+        offlineEarningsPanel.InitWithContents("Welcome Back!", sb.ToString(), timeDelta);
     }
 
     private void AddClockTime(float deltaTime) {
