@@ -366,7 +366,7 @@ public class GameController : Singleton<GameController> {
         timeSinceTicked += deltaTime;
         // Game time is added in batches of more than 0.1s instead of every frame. Anything under
         // that carries over to the next frame.
-        if (timeSinceTicked > 0.1f) {
+        if (timeSinceTicked > Constants.PROCESS_TIME_TICK_FREQUENCY) {
             if (Idle) {
                 // While idle, game time runs at the chronomancy rate. chronomancyBenefit is 1 +
                 // benefit, so it is at least 1 when the benefit is not negative.
@@ -818,7 +818,7 @@ public class GameController : Singleton<GameController> {
 
             // Crossing 10 shards switches the unit to the gold skin. With the doubler on, 9
             // becomes 11, which also counts as crossing.
-            if (startingShardCount < 10 && unit.Shards >= 10) {
+            if (startingShardCount < Constants.GOLD_SKIN_THRESHOLD && unit.Shards >= Constants.GOLD_SKIN_THRESHOLD) {
                 goldSkinUnlocked = true;
                 unit.SkinSelected = SKIN_TYPE.GOLD;
             }
@@ -1063,7 +1063,7 @@ public class GameController : Singleton<GameController> {
 
         if (GS.PurchaseItemOwned("com.britelix.swarmsimulator.packnoads"))
             sb.Append("\nAll earnings doubled by no ads pack!");
-        else if (timeDelta >= 30 * 60) {
+        else if (timeDelta >= Constants.SECONDS_OFFLINE_TO_DISPLAY_AD) {
             if (GS.DialogsFinished.Contains((int)DIALOG_SEQUENCE.FIRST_AD))
                 sb.Append(
                     "\nWatch an ad to double earnings, or buy the no-ads pack to gain 2x automatically in future!");
