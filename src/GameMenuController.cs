@@ -50,8 +50,8 @@ public class GameMenuController : Singleton<GameMenuController>
 	public void RadialButtonPressed()
 	{
 		// Must run from an NGUI button callback because it reads UIButton.current.
-		GameMenuRadialMenuActionItem componentInParent = UIButton.current.GetComponentInParent<GameMenuRadialMenuActionItem>();
-		switch (componentInParent.GameMenuButtonAction)
+		GameMenuRadialMenuActionItem actionItem = UIButton.current.GetComponentInParent<GameMenuRadialMenuActionItem>();
+		switch (actionItem.GameMenuButtonAction)
 		{
 		case GAME_MENU_ITEM.SETTINGS:
 		case GAME_MENU_ITEM.ACHIEVEMENTS:
