@@ -332,7 +332,7 @@ public class MeatUnitItem : UnitItem, System.Runtime.Serialization.ISerializable
         var ret = 0;
         // The loop tests 1, 2, … levels one by one and stops at 1000, so the result is at most
         // 1000.
-        var max = 1000;
+        var max = Constants.MAX_POSSIBLE_UPGRADES;
         while (ret < max && CanAffordFasterUpgradeLevels(ret + 1)) ret++;
         return ret;
     }
@@ -350,7 +350,7 @@ public class MeatUnitItem : UnitItem, System.Runtime.Serialization.ISerializable
     {
         var ret = 0;
         // Same 1000 cap as MaxPossibleFasterUpgrades.
-        var max = 1000;
+        var max = Constants.MAX_POSSIBLE_UPGRADES;
         while (ret < max && CanAffordTwinUpgradeLevels(ret + 1)) ret++;
         return ret;
     }
