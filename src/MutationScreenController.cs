@@ -363,9 +363,8 @@ public class MutationScreenController : ScreenController
 
 		if (LeftActionButtonController != null)
 		{
-			// The respec price is fixed at 10 crystals; the dialog text and RespecMutagen repeat
-			// the same number separately, so all three must change together.
-			var respecCost = 10;
+			// The respec price is fixed at 10 crystals.
+			var respecCost = Constants.MUTAGEN_RESPEC_COST;
 			var hasCurrency = GS.Crystal.Count >= respecCost;
 
 			LeftActionButtonController.UpdateUI(
@@ -443,14 +442,14 @@ public class MutationScreenController : ScreenController
 	{
 		var confirmActionPanel =
 			Singleton<GlobalUIController>.Instance.ConfirmActionPanelPrefab.GetPooledInstance<ConfirmActionPanel>(Singleton<GlobalUIController>.Instance.GlobalOverlayUI);
-		confirmActionPanel.InitWithInfo("[22FF22]Respec Mutagen", "Consumes [FF5050]-" + 10 + "[-] crystals in order to reset all your mutations. You will gain [22FF22]+" + NumberFormatting.MegaFormat(GS.CachedTotalMutagenSpent, false, false) + "[-] active mutagen.", "[22FF22]RESPEC", "respec", RespecMutagen);
+		confirmActionPanel.InitWithInfo("[22FF22]Respec Mutagen", "Consumes [FF5050]-" + Constants.MUTAGEN_RESPEC_COST + "[-] crystals in order to reset all your mutations. You will gain [22FF22]+" + NumberFormatting.MegaFormat(GS.CachedTotalMutagenSpent, false, false) + "[-] active mutagen.", "[22FF22]RESPEC", "respec", RespecMutagen);
 	}
 	
 	void RespecMutagen()
 	{
 		// This check is repeated here because the confirm panel can be accepted after crystals
 		// have dropped below the respec price.
-		if (GS.Crystal.Count < 10)
+		if (GS.Crystal.Count < Constants.MUTAGEN_RESPEC_COST)
 			return;
 
 		foreach (var ui in GS.MutationUnits)
@@ -482,7 +481,7 @@ public class MutationScreenController : ScreenController
 		// UpdateCachedMutagenSpent, which would recompute it from the now-zeroed mutations.
 		GS.Mutagen.Count += GS.CachedTotalMutagenSpent;
 
-		GS.Crystal.AdjustCountAndPlayerStat(-10);
+		GS.Crystal.AdjustCountAndPlayerStat(-Constants.MUTAGEN_RESPEC_COST);
 
 		// The notification also reads the cached total, so it has to stay ahead of the recompute
 		// below.
