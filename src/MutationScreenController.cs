@@ -236,7 +236,7 @@ public class MutationScreenController : ScreenController
 							sb.Append("[22FF22]");
 							// A 0.2 factor turns the multiplier into a spawn chance, so a 5x
 							// benefit reads as 100%, the stated cap.
-							sb.Append(NumberFormatting.MegaFormat((Quad)0.2f * selectedUnitItem.Benefit() * (Quad)100, false, false));
+							sb.Append(NumberFormatting.MegaFormat(0.2f * selectedUnitItem.Benefit() * 100, false, false));
 							sb.Append("%[-]). This mutation has diminishing returns, benefit caps at ");
 							sb.Append("[22FF22]");
 							sb.Append("5x[-] (100% spawn chance)");
