@@ -16,7 +16,7 @@ public abstract class NotificationController : PooledObject
         base.ResetState();
         // The hide timer starts whenever the notice is taken from the pool, so every notice hides
         // 4 s after spawning no matter when Init finishes.
-        Invoke("Hide", 4f);
+        Invoke("Hide", Constants.NOTIFICATION_DISPLAY_TIME);
     }
 
     public virtual void Init(Notification n)
@@ -40,12 +40,12 @@ public abstract class NotificationController : PooledObject
         var ta = Singleton<GlobalUIController>.Instance.ScreenDescriptionLabel.GetComponent<TweenAlpha>();
         // The screen title and description fade over the whole time the notice is shown: its 4 s
         // stay plus a fade-in and a fade-out. For example, a 0.3 s background fade gives 4.6 s.
-        ta.duration = 4f + BackgroundTweenAlpha.duration * 2f;
+        ta.duration = Constants.NOTIFICATION_DISPLAY_TIME + BackgroundTweenAlpha.duration * 2f;
         ta.ResetToBeginning();
         ta.PlayForward();
 
         ta = Singleton<GlobalUIController>.Instance.ScreenTitleLabel.GetComponent<TweenAlpha>();
-        ta.duration = 4f + BackgroundTweenAlpha.duration * 2f;
+        ta.duration = Constants.NOTIFICATION_DISPLAY_TIME + BackgroundTweenAlpha.duration * 2f;
         ta.ResetToBeginning();
         ta.PlayForward();
     }
