@@ -23,8 +23,8 @@ public abstract class NotificationController : PooledObject
     {
         var screenTitleLabel = Singleton<GlobalUIController>.Instance.ScreenTitleLabel;
         // This gives the bottom edge used for placement, and the notice sits 18 units below it.
-        var screenTitleLabelWorldBottomY = screenTitleLabel.transform.localPosition.y - screenTitleLabel.height / 2f;
-        NotificationWidget.transform.localPosition = new Vector3(0f, screenTitleLabelWorldBottomY - 18f, 0f);
+        var screenTitleLabelBottomY = screenTitleLabel.transform.localPosition.y - screenTitleLabel.height / 2f;
+        NotificationWidget.transform.localPosition = new Vector3(0f, screenTitleLabelBottomY - 18f, 0f);
         BackgroundTweenAlpha.GetComponent<UIWidget>().alpha = 0f;
         BackgroundTweenAlpha.PlayForward();
         ContentsTweenAlpha.GetComponent<UIWidget>().alpha = 0f;
