@@ -129,20 +129,20 @@ public class NotificationsController : Singleton<NotificationsController>
             var elix = GS.Energy.ElixirItem;
             var secondsToFill = 0;
             var prod = GS.Energy.TotalProductionPerSecond;
-            var qtyRemaining = (Quadruple.Quad)GS.Energy.CachedUnitCap - GS.Energy.Count;
+            var qtyRemaining = GS.Energy.CachedUnitCap - GS.Energy.Count;
 
             if(elix.Duration > 0) {
                 // Elixir-boosted production lasts only elix.Duration seconds; filling with prod
                 // 10/s, 500 remaining and 20 s left uses 200 at full rate, taking 20 s, and the
                 // other 300 at prod / ElixirBenefit.
-                var overtimeQty = Quadruple.Quad.Min(prod * (Quadruple.Quad)elix.Duration, qtyRemaining);
+                var overtimeQty = Quadruple.Quad.Min(prod * elix.Duration, qtyRemaining);
                 secondsToFill += (int)(overtimeQty / prod);
 
                 qtyRemaining -= overtimeQty;
                 // After the elixir ends the rate drops by a factor of ElixirBenefit, so this part
                 // takes ElixirBenefit times as long per unit; with a benefit of 2, 300 more at 5/s
                 // is 60 s, 80 s in all.
-                secondsToFill += (int)(qtyRemaining / (prod / (Quadruple.Quad)elix.ElixirData.ElixirBenefit));
+                secondsToFill += (int)(qtyRemaining / (prod / elix.ElixirData.ElixirBenefit));
             }
             else {
                 secondsToFill += (int)(qtyRemaining / prod);
@@ -155,7 +155,7 @@ public class NotificationsController : Singleton<NotificationsController>
             // s, cutting the total by 40.
             if(warperElix.Duration > 0) {
                 secondsToFill -= (int)warperElix.Duration;
-                secondsToFill += (int)((float)warperElix.Duration / warperElix.ElixirData.ElixirBenefit);
+                secondsToFill += (int)(warperElix.Duration / warperElix.ElixirData.ElixirBenefit);
             }
 
             // factor in chronomancy
