@@ -54,7 +54,7 @@ public class ObjectPool : MonoBehaviour {
 			availableObjects.RemoveAt(lastAvailableIndex);
 		}
 		else {
-			pooledObject = Instantiate(prefab) as PooledObject;
+			pooledObject = Instantiate(prefab);
 			// New instances record this pool so ReturnObject can parent them back.
 			pooledObject.Pool = this;
 		}
