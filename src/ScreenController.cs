@@ -269,7 +269,7 @@ public abstract class ScreenController : Singleton<ScreenController>
         // The asset path is "Backgrounds/" plus the name chosen above, loaded through Resources.
         // If the asset is missing, Instantiate receives null.
         var bgInstance =
-            Instantiate(Resources.Load<GameObject>("Backgrounds/" + backgroundAsset) ) as GameObject;
+            Instantiate(Resources.Load<GameObject>("Backgrounds/" + backgroundAsset));
 
         bgInstance.transform.parent = Singleton<GlobalUIController>.Instance.BackgroundsTransform;
         backgroundSceneController = bgInstance.GetComponent<BackgroundSceneController>();
@@ -396,14 +396,10 @@ public abstract class ScreenController : Singleton<ScreenController>
                 throw new ArgumentOutOfRangeException();
         }
 
-        var instance =
-            Instantiate(
+        return Instantiate(
                 Resources.Load<GameObject>("Units/" +
                                             selectedScreenItemController.UnitItem
-                                                .UnitData.AssetName + assetSuffix), parentTransform) as
-                GameObject;
-
-        return instance;
+                                                .UnitData.AssetName + assetSuffix), parentTransform);
     }
 
     protected virtual void RemovePrevious3DUnit()
@@ -540,7 +536,7 @@ public abstract class ScreenController : Singleton<ScreenController>
     {
         // The base amount is the quantity with the bonus divided out, rounded up. For example, qty
         // 25 with bonus 2.5 gives 10 normal and 15 extra.
-        Quad qtyBuyNormalAmount = Quad.Ceil(qty / (Quad) (double) entomologistBonus);
+        Quad qtyBuyNormalAmount = Quad.Ceil(qty / (double) entomologistBonus);
 
         actionButtonController.ShowFloatingBuyQty(qtyBuyNormalAmount, selectedUnitData.AssetName, true);
 
