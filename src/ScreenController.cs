@@ -455,7 +455,7 @@ public abstract class ScreenController : Singleton<ScreenController>
 
             // Each newly shown action button appears 0.1 s after the previous one. For example,
             // three buttons show at 0, 0.1 and 0.2 s.
-            delay += 0.1f;
+            delay += Constants.BUTTON_ANIMATION_STAGGER;
         }
         else
             abc.BuyQtyController.Init(position);
