@@ -41,7 +41,7 @@ public class OfflineEarningsPanel : CloseablePanel {
 		// The ad offer is only shown when the no-ads pack is absent from GS.PurchaseItems.
 		if (noAdsPurchaseItem == null) {
 			// no purchase item, can play vid ad and close panel
-			if (offlineTime >= 1800) {
+			if (offlineTime >= Constants.SECONDS_OFFLINE_TO_DISPLAY_AD) {
 				PanelButtons.SetActive(true);
 				if (GS.DialogsFinished.Contains((int)DIALOG_SEQUENCE.OFFLINE_EARNING)) {
 					PurchaseNoAdsButton.gameObject.SetActive(true);
