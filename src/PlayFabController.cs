@@ -204,10 +204,10 @@ public class PlayFabController : Singleton<PlayFabController> {
                 GameState cloudGameState = DataController.Instance.GameStateFromExportString(savedState);
 
                 //if more progress in cloud version, let the player choose to load it
-                if (SBUtils.GameStateHasMoreProgressThanCurrent((GameState)cloudGameState)) {
+                if (SBUtils.GameStateHasMoreProgressThanCurrent(cloudGameState)) {
                     Debug.Log("cloud game state has more progress than current, give player option to load it.");
                     var confirmCloudLoadPanel = ConfirmCloudLoadPanelControllerPrefab.GetPooledInstance<ConfirmCloudLoadPanelController>(GlobalUIController.Instance.GlobalOverlayUI);
-                    confirmCloudLoadPanel.InitWithCloudGameSave((GameState)cloudGameState);
+                    confirmCloudLoadPanel.InitWithCloudGameSave(cloudGameState);
                 } else {
                     Debug.Log("local save has more or same progress as cloud, allowing overwrite.");
                     OverwriteCloudGameState(notifyPlayer);
