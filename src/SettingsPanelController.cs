@@ -453,7 +453,7 @@ public class SettingsPanelController : CloseablePanel
 
     public void ImportExportButtonPressed()
     {
-        ImportExportPanelControllerClipboard ieec = ImportExportPanelControllerClipboardPrefab.GetPooledInstance<ImportExportPanelControllerClipboard>(Singleton<GlobalUIController>.Instance.GlobalOverlayUI);
+        ImportExportPanelControllerClipboardPrefab.GetPooledInstance<ImportExportPanelControllerClipboard>(Singleton<GlobalUIController>.Instance.GlobalOverlayUI);
     }
 
     #endregion
