@@ -317,7 +317,7 @@ public class TerritoryScreenController : ScreenController
 
 		int maxPossible = selectedUnitItem.MaxPossibleEmpowerUpgrades();
 		// The desired amount is clamped to 1000 before the int cast.
-		int desired = (int)Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossible, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.EmpowerUpgrade.Count));
+		int desired = (int)Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossible, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.EmpowerUpgrade.Count));
 		bool canBuy = maxPossible >= desired && desired > 0;
 
 		Quad meatCost = selectedUnitItem.EmpowerUpgradeCost(selectedUnitItem.EmpowerUpgrade.Count, desired);
@@ -333,7 +333,7 @@ public class TerritoryScreenController : ScreenController
 	public void EmpowerButtonPressed()
 	{
 		int maxPossible = selectedUnitItem.MaxPossibleEmpowerUpgrades();
-		int desired = (int)Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossible, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.EmpowerUpgrade.Count));
+		int desired = (int)Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossible, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.EmpowerUpgrade.Count));
 		if (maxPossible < desired || desired == 0)
 		{
 			AudioController.PlayErrorSFX();
@@ -380,7 +380,7 @@ public class TerritoryScreenController : ScreenController
 	void UpdateTwinsUI()
 	{
 		int maxPossible = selectedUnitItem.MaxPossibleTwinUpgrades();
-		int desired = (int)Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossible, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.TwinsUpgrade.Count));
+		int desired = (int)Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossible, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.TwinsUpgrade.Count));
 		bool canBuy = maxPossible >= desired && desired > 0;
 
 		Quad meatCost = SBUtils.UpgradeCost(desired, 100, selectedUnitItem.TwinsUpgrade.Count, 500, 0);
@@ -405,7 +405,7 @@ public class TerritoryScreenController : ScreenController
 	public void TwinsButtonPressed()
 	{
 		int maxPossible = selectedUnitItem.MaxPossibleTwinUpgrades();
-		int desired = (int)Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossible, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.TwinsUpgrade.Count));
+		int desired = (int)Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossible, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.TwinsUpgrade.Count));
 		if (maxPossible < desired || desired == 0)
 		{
 			AudioController.PlayErrorSFX();
@@ -550,7 +550,7 @@ public class TerritoryScreenController : ScreenController
 		// A preference of 100% buys every affordable level, up to the 1000 cap.
 		var buyQtyInfo = new ScreenButtonBuyQtyInfo(BUY_QTY_PREFERENCE.PERCENTAGE, BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, 100, 100);
 		int maxPossible = unitItem.MaxPossibleTwinUpgrades();
-		int desired = (int)Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossible, buyQtyInfo, unitItem.TwinsUpgrade.Count));
+		int desired = (int)Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossible, buyQtyInfo, unitItem.TwinsUpgrade.Count));
 		bool canBuy = maxPossible >= desired && desired > 0;
 		if (canBuy)
 		{
@@ -587,7 +587,7 @@ public class TerritoryScreenController : ScreenController
 	{
 		var buyQtyInfo = new ScreenButtonBuyQtyInfo(BUY_QTY_PREFERENCE.PERCENTAGE, BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, 100, 100);
 		int maxPossible = unitItem.MaxPossibleEmpowerUpgrades();
-		int desired = (int)Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossible, buyQtyInfo, unitItem.EmpowerUpgrade.Count));
+		int desired = (int)Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossible, buyQtyInfo, unitItem.EmpowerUpgrade.Count));
 		bool canBuy = maxPossible >= desired && desired > 0;
 		if (canBuy)
 		{
