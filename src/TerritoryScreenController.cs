@@ -292,7 +292,7 @@ public class TerritoryScreenController : ScreenController
 			Singleton<GlobalUIController>.Instance.ShardsUI.SetActive(false);
 			break;
 		default:
-			if (GS.PlayerStats[67] > 0)
+			if (GS.PlayerStats[(int)PLAYER_STAT_TYPE.SHARDS_EARNED] > 0)
 			{
 				Singleton<GlobalUIController>.Instance.ShardsUI.SetActive(true);
 				Singleton<GlobalUIController>.Instance.ShardsCountLabel.text = NumberFormatting.MegaFormat(selectedUnitItem.Shards, true);
