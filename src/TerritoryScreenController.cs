@@ -476,8 +476,7 @@ public class TerritoryScreenController : ScreenController
 	{
 		// With no empower levels the base cost applies. Otherwise the cost is the combined cost of
 		// all levels from zero to the current count.
-		Quad empoweredMeatCost = selectedUnitItem.EmpowerUpgrade.Count == 0 ? selectedUnitData.MeatCost : selectedUnitItem.EmpowerUpgradeCost(0, selectedUnitItem.EmpowerUpgrade.Count);
-		return empoweredMeatCost;
+		return selectedUnitItem.EmpowerUpgrade.Count == 0 ? selectedUnitData.MeatCost : selectedUnitItem.EmpowerUpgradeCost(0, selectedUnitItem.EmpowerUpgrade.Count);
 	}
 
 	Quad MeatCostToHatch(Quad numberToBuy)

@@ -316,9 +316,7 @@ public class TerritoryUnitItem : UnitItem, ISerializable
             ? 0
             : InitialEmpowerCost * (1 - Quad.Pow(EmpowerCostRatio, currentEmpowerLevel)) / (1 - EmpowerCostRatio);
 
-        Quad result = costForUpgradeLevels - costForCurrentUpgradeLevels;
-
-        return result;
+        return costForUpgradeLevels - costForCurrentUpgradeLevels;
     }
 
     public int MaxPossibleEmpowerUpgrades()
