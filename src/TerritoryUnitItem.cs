@@ -324,7 +324,7 @@ public class TerritoryUnitItem : UnitItem, ISerializable
         var count = 0;
 
         // Capped at 1000 levels so the loop always ends.
-        while (count < 1000)
+        while (count < Constants.MAX_POSSIBLE_UPGRADES)
         {
             if (CanAffordEmpowerUpgradeLevels(count + 1))
             {
@@ -351,7 +351,7 @@ public class TerritoryUnitItem : UnitItem, ISerializable
     {
         var count = 0;
 
-        while (count < 1000)
+        while (count < Constants.MAX_POSSIBLE_UPGRADES)
         {
             if (CanAffordTwinUpgradeLevels(count + 1))
             {
