@@ -242,7 +242,7 @@ public class ShopPanelController : CloseablePanel
     public void ShowBuyFloatingLabels()
     {
         // An item no longer in the table (another area is shown) has its label over the table.
-        ShopItemController bought = ((ShopItemController[])ShopItemsTable.GetComponentsInChildren<ShopItemController>())
+        ShopItemController bought = ShopItemsTable.GetComponentsInChildren<ShopItemController>()
                 .FirstOrDefault(i => i.ShopItemData.IAPID == itemToBePurchased.IAPID);
         Transform item = bought != null ? bought.BuyButton.transform : ShopItemsTable.transform;
 

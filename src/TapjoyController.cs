@@ -1,5 +1,4 @@
 using System.Collections;
-using Quadruple;
 using TapjoyUnity;
 using UnityEngine;
 
@@ -135,7 +134,7 @@ public class TapjoyController : Singleton<TapjoyController>
         {
             Debug.Log(string.Format("TapjoyManager.HandleSpendCurrencyResponse awarding {0} to player", amountToAward));
 
-            GS.Crystal.AdjustCountAndPlayerStat((Quad) (long) amountToAward, true);
+            GS.Crystal.AdjustCountAndPlayerStat((long) amountToAward, true);
         }
     }
 

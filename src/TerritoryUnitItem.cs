@@ -233,7 +233,7 @@ public class TerritoryUnitItem : UnitItem, ISerializable
             // time.
             if (_initialEmpowerCost == Quad.Zero)
             {
-                _initialEmpowerCost = (Quad) ((TerritoryUnitData) UnitData).MeatCost * EmpowerCostRatio;
+                _initialEmpowerCost = ((TerritoryUnitData) UnitData).MeatCost * EmpowerCostRatio;
             }
 
             return _initialEmpowerCost;
