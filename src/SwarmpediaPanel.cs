@@ -107,8 +107,8 @@ public class SwarmpediaPanel : CloseablePanel
     /// </summary>
     private void ShiftToSection(SWARMPEDIA_SECTION section)
     {
-        var section1Header = ItemsTable.GetComponentsInChildren<SwarmpediaHeaderItemController>().First(i => i.SwarmpediaData.Section == section);
-        var yPosOfFirst = section1Header.transform.localPosition.y;
+        var sectionHeader = ItemsTable.GetComponentsInChildren<SwarmpediaHeaderItemController>().First(i => i.SwarmpediaData.Section == section);
+        var yPosOfFirst = sectionHeader.transform.localPosition.y;
         // Adding the table padding puts the header flush with the top of the clip area.
         var offset = new Vector3(0, yPosOfFirst + ItemsTable.padding.y, 0);
 
