@@ -33,16 +33,16 @@ public class Test : MonoBehaviour
         // num grows 1.5x per frame (0.1, 0.15, 0.225, ...) to sweep formatting across magnitudes.
         num *= 1.5f;
         NumberFormatting.NumberFormatNotation = NumberFormatNotation;
-        // The notation is set and Init is re-run every frame, before q4 is formatted.
+        // The notation is set and Init is re-run every frame, before quad is formatted.
         NumberFormatting.Init();
-        Quadruple.Quad q4 = Quadruple.Quad.Parse(QuadToParse);
+        Quadruple.Quad quad = Quadruple.Quad.Parse(QuadToParse);
 
-        UnityEngine.Debug.LogFormat(">>> megaformat: {0}", NumberFormatting.MegaFormat(q4));
+        UnityEngine.Debug.LogFormat(">>> megaformat: {0}", NumberFormatting.MegaFormat(quad));
         // Quad to int and back; comparing the two logged forms shows what the int encoding keeps.
-        int leaderboardValue1 = SBUtils.LeaderboardValueFromQuad(q4);
-        UnityEngine.Debug.LogFormat("leaderboard value: {0}", leaderboardValue1);
-        Quadruple.Quad q3 = SBUtils.QuadFromLeaderboardValue(leaderboardValue1);
-        UnityEngine.Debug.LogFormat("quad from leaderboard value:{0}", NumberFormatting.MegaFormat(q3));
+        int leaderboardValue = SBUtils.LeaderboardValueFromQuad(quad);
+        UnityEngine.Debug.LogFormat("leaderboard value: {0}", leaderboardValue);
+        Quadruple.Quad quadFromLeaderboard = SBUtils.QuadFromLeaderboardValue(leaderboardValue);
+        UnityEngine.Debug.LogFormat("quad from leaderboard value:{0}", NumberFormatting.MegaFormat(quadFromLeaderboard));
     }
 
     private void DoubleToQuadFormattingTest()
