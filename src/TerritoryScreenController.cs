@@ -292,7 +292,7 @@ public class TerritoryScreenController : ScreenController
 			Singleton<GlobalUIController>.Instance.ShardsUI.SetActive(false);
 			break;
 		default:
-			if (GS.PlayerStats[67] > 0)
+			if (GS.PlayerStats[(int)PLAYER_STAT_TYPE.SHARDS_EARNED] > 0)
 			{
 				Singleton<GlobalUIController>.Instance.ShardsUI.SetActive(true);
 				Singleton<GlobalUIController>.Instance.ShardsCountLabel.text = NumberFormatting.MegaFormat(selectedUnitItem.Shards, true);
@@ -317,7 +317,7 @@ public class TerritoryScreenController : ScreenController
 
 		int maxPossible = selectedUnitItem.MaxPossibleEmpowerUpgrades();
 		// The desired amount is clamped to 1000 before the int cast.
-		int desired = (int)Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossible, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.EmpowerUpgrade.Count));
+		int desired = (int)Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossible, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.EmpowerUpgrade.Count));
 		bool canBuy = maxPossible >= desired && desired > 0;
 
 		Quad meatCost = selectedUnitItem.EmpowerUpgradeCost(selectedUnitItem.EmpowerUpgrade.Count, desired);
@@ -333,7 +333,7 @@ public class TerritoryScreenController : ScreenController
 	public void EmpowerButtonPressed()
 	{
 		int maxPossible = selectedUnitItem.MaxPossibleEmpowerUpgrades();
-		int desired = (int)Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossible, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.EmpowerUpgrade.Count));
+		int desired = (int)Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossible, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.EmpowerUpgrade.Count));
 		if (maxPossible < desired || desired == 0)
 		{
 			AudioController.PlayErrorSFX();
@@ -380,7 +380,7 @@ public class TerritoryScreenController : ScreenController
 	void UpdateTwinsUI()
 	{
 		int maxPossible = selectedUnitItem.MaxPossibleTwinUpgrades();
-		int desired = (int)Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossible, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.TwinsUpgrade.Count));
+		int desired = (int)Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossible, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.TwinsUpgrade.Count));
 		bool canBuy = maxPossible >= desired && desired > 0;
 
 		Quad meatCost = SBUtils.UpgradeCost(desired, 100, selectedUnitItem.TwinsUpgrade.Count, 500, 0);
@@ -405,7 +405,7 @@ public class TerritoryScreenController : ScreenController
 	public void TwinsButtonPressed()
 	{
 		int maxPossible = selectedUnitItem.MaxPossibleTwinUpgrades();
-		int desired = (int)Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossible, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.TwinsUpgrade.Count));
+		int desired = (int)Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossible, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.TwinsUpgrade.Count));
 		if (maxPossible < desired || desired == 0)
 		{
 			AudioController.PlayErrorSFX();
@@ -476,8 +476,7 @@ public class TerritoryScreenController : ScreenController
 	{
 		// With no empower levels the base cost applies. Otherwise the cost is the combined cost of
 		// all levels from zero to the current count.
-		Quad empoweredMeatCost = selectedUnitItem.EmpowerUpgrade.Count == 0 ? selectedUnitData.MeatCost : selectedUnitItem.EmpowerUpgradeCost(0, selectedUnitItem.EmpowerUpgrade.Count);
-		return empoweredMeatCost;
+		return selectedUnitItem.EmpowerUpgrade.Count == 0 ? selectedUnitData.MeatCost : selectedUnitItem.EmpowerUpgradeCost(0, selectedUnitItem.EmpowerUpgrade.Count);
 	}
 
 	Quad MeatCostToHatch(Quad numberToBuy)
@@ -550,7 +549,7 @@ public class TerritoryScreenController : ScreenController
 		// A preference of 100% buys every affordable level, up to the 1000 cap.
 		var buyQtyInfo = new ScreenButtonBuyQtyInfo(BUY_QTY_PREFERENCE.PERCENTAGE, BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, 100, 100);
 		int maxPossible = unitItem.MaxPossibleTwinUpgrades();
-		int desired = (int)Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossible, buyQtyInfo, unitItem.TwinsUpgrade.Count));
+		int desired = (int)Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossible, buyQtyInfo, unitItem.TwinsUpgrade.Count));
 		bool canBuy = maxPossible >= desired && desired > 0;
 		if (canBuy)
 		{
@@ -587,7 +586,7 @@ public class TerritoryScreenController : ScreenController
 	{
 		var buyQtyInfo = new ScreenButtonBuyQtyInfo(BUY_QTY_PREFERENCE.PERCENTAGE, BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, 100, 100);
 		int maxPossible = unitItem.MaxPossibleEmpowerUpgrades();
-		int desired = (int)Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossible, buyQtyInfo, unitItem.EmpowerUpgrade.Count));
+		int desired = (int)Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossible, buyQtyInfo, unitItem.EmpowerUpgrade.Count));
 		bool canBuy = maxPossible >= desired && desired > 0;
 		if (canBuy)
 		{

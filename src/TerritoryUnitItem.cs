@@ -233,7 +233,7 @@ public class TerritoryUnitItem : UnitItem, ISerializable
             // time.
             if (_initialEmpowerCost == Quad.Zero)
             {
-                _initialEmpowerCost = (Quad) ((TerritoryUnitData) UnitData).MeatCost * EmpowerCostRatio;
+                _initialEmpowerCost = ((TerritoryUnitData) UnitData).MeatCost * EmpowerCostRatio;
             }
 
             return _initialEmpowerCost;
@@ -316,9 +316,7 @@ public class TerritoryUnitItem : UnitItem, ISerializable
             ? 0
             : InitialEmpowerCost * (1 - Quad.Pow(EmpowerCostRatio, currentEmpowerLevel)) / (1 - EmpowerCostRatio);
 
-        Quad result = costForUpgradeLevels - costForCurrentUpgradeLevels;
-
-        return result;
+        return costForUpgradeLevels - costForCurrentUpgradeLevels;
     }
 
     public int MaxPossibleEmpowerUpgrades()
@@ -326,7 +324,7 @@ public class TerritoryUnitItem : UnitItem, ISerializable
         var count = 0;
 
         // Capped at 1000 levels so the loop always ends.
-        while (count < 1000)
+        while (count < Constants.MAX_POSSIBLE_UPGRADES)
         {
             if (CanAffordEmpowerUpgradeLevels(count + 1))
             {
@@ -353,7 +351,7 @@ public class TerritoryUnitItem : UnitItem, ISerializable
     {
         var count = 0;
 
-        while (count < 1000)
+        while (count < Constants.MAX_POSSIBLE_UPGRADES)
         {
             if (CanAffordTwinUpgradeLevels(count + 1))
             {
