@@ -462,21 +462,21 @@ public class MeatScreenController : ScreenController
         if (RightActionButtonController == null)
             return;
 
-        int maxPossibleTwinUpgrades = selectedUnitItem.MaxPossibleFasterUpgrades();
+        int maxPossibleFasterUpgrades = selectedUnitItem.MaxPossibleFasterUpgrades();
         // This is capped at 1000 upgrades per purchase so the int cast and the cost calculation
         // stay bounded.
         int buyQtyDesired = (int)Q.Quad.Min(1000L,
-            SBUtils.DesiredGivenMaxPossible(maxPossibleTwinUpgrades, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.FasterUpgrade.Count));
+            SBUtils.DesiredGivenMaxPossible(maxPossibleFasterUpgrades, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.FasterUpgrade.Count));
 
         Q.Quad cost = SBUtils.UpgradeCost(buyQtyDesired, 1d, selectedUnitItem.FasterUpgrade.Count, 666d, 0, 66d);
         // The faster cost is paid from the unit's own count, which is why costLarger is subtracted
         // from selectedUnitItem.Count below.
-        bool canBuy = maxPossibleTwinUpgrades >= buyQtyDesired && buyQtyDesired > 0;
+        bool canBuy = maxPossibleFasterUpgrades >= buyQtyDesired && buyQtyDesired > 0;
 
         RightActionButtonController.UpdateUI(new AffordableQty(buyQtyDesired, canBuy, AFFORDABLE_PREFIX_TYPE.PLUS), new AffordableQty(cost, canBuy, AFFORDABLE_PREFIX_TYPE.PLUS));
 
-        Q.Quad costLesser = SBUtils.UpgradeCost(1d, 1d, selectedUnitItem.FasterUpgrade.Count, 666d, maxPossibleTwinUpgrades, 66d);
-        Q.Quad costLarger = SBUtils.UpgradeCost(maxPossibleTwinUpgrades, 1d, selectedUnitItem.FasterUpgrade.Count, 666d, 0, 66d);
+        Q.Quad costLesser = SBUtils.UpgradeCost(1d, 1d, selectedUnitItem.FasterUpgrade.Count, 666d, maxPossibleFasterUpgrades, 66d);
+        Q.Quad costLarger = SBUtils.UpgradeCost(maxPossibleFasterUpgrades, 1d, selectedUnitItem.FasterUpgrade.Count, 666d, 0, 66d);
 
         // The progress bar shows how far the remaining count is toward affording the next single
         // upgrade, using the unit's own production rate.
@@ -484,11 +484,11 @@ public class MeatScreenController : ScreenController
     }
     public void FasterButtonPressed()
     {
-        int maxPossibleTwinUpgrades = selectedUnitItem.MaxPossibleFasterUpgrades();
+        int maxPossibleFasterUpgrades = selectedUnitItem.MaxPossibleFasterUpgrades();
         int buyQtyDesired = (int)Q.Quad.Min(1000L,
-            SBUtils.DesiredGivenMaxPossible(maxPossibleTwinUpgrades, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.FasterUpgrade.Count));
+            SBUtils.DesiredGivenMaxPossible(maxPossibleFasterUpgrades, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.FasterUpgrade.Count));
 
-        if (maxPossibleTwinUpgrades < buyQtyDesired || buyQtyDesired == 0)
+        if (maxPossibleFasterUpgrades < buyQtyDesired || buyQtyDesired == 0)
         {
             AudioController.PlayErrorSFX();
             return;
@@ -761,13 +761,13 @@ public class MeatScreenController : ScreenController
         // This buys 100% of what is affordable, independent of the button's own buy-quantity
         // preference.
         ScreenButtonBuyQtyInfo qtyInfo = new ScreenButtonBuyQtyInfo(BUY_QTY_PREFERENCE.PERCENTAGE, BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, 100, 100);
-        int maxPossibleTwinUpgrades = unitItem.MaxPossibleFasterUpgrades();
+        int maxPossibleFasterUpgrades = unitItem.MaxPossibleFasterUpgrades();
         int buyQtyDesired = (int)Q.Quad.Min(1000L,
-            SBUtils.DesiredGivenMaxPossible(maxPossibleTwinUpgrades, qtyInfo, unitItem.FasterUpgrade.Count));
+            SBUtils.DesiredGivenMaxPossible(maxPossibleFasterUpgrades, qtyInfo, unitItem.FasterUpgrade.Count));
 
         // A unit that cannot afford even one upgrade is skipped silently and adds nothing to the
         // notification text.
-        bool canBuy = maxPossibleTwinUpgrades >= buyQtyDesired && buyQtyDesired > 0;
+        bool canBuy = maxPossibleFasterUpgrades >= buyQtyDesired && buyQtyDesired > 0;
         if (canBuy)
         {
             BuyFasterUpgradesForUnit(unitItem, buyQtyDesired);
