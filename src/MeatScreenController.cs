@@ -372,7 +372,7 @@ public class MeatScreenController : ScreenController
                     if (selectedUnitItem.UnitType != MEAT_UNIT_TYPE.DRONE)
                     {
                         unitCost = UnitCostToHatch(1);
-                        Q.Quad childUnitHatchablePerSec = (Q.Quad)selectedUnitItem.Child.TotalProductionPerSecond / unitCost;
+                        Q.Quad childUnitHatchablePerSec = selectedUnitItem.Child.TotalProductionPerSecond / unitCost;
                         unitHatchablePerSec = Q.Quad.Min(childUnitHatchablePerSec, unitHatchablePerSec);
                     }
 
@@ -410,13 +410,13 @@ public class MeatScreenController : ScreenController
                         // This is the share of larvae production consumed at the hatch rate. For
                         // example, a cost of 0.5, a rate of 4 per second and 10 larvae per second
                         // give 20%.
-                        sb.Append(NumberFormatting.MegaFormat(larvaeCost * unitHatchablePerSec / (Q.Quad)GS.Larvae.TotalProductionPerSecond * 100L, false, false));
+                        sb.Append(NumberFormatting.MegaFormat(larvaeCost * unitHatchablePerSec / GS.Larvae.TotalProductionPerSecond * 100L, false, false));
                         sb.Append("%");
                         sb.Append("[-]");
                         sb.Append(" of your larvae");
                         sb.Append((selectedUnitItem.UnitType == MEAT_UNIT_TYPE.DRONE ? " and " : ", "));
                         sb.Append("[22FF22]");
-                        sb.Append(NumberFormatting.MegaFormat(meatCost * unitHatchablePerSec / (Q.Quad)GS.Meat.TotalProductionPerSecond * 100L, false, false));
+                        sb.Append(NumberFormatting.MegaFormat(meatCost * unitHatchablePerSec / GS.Meat.TotalProductionPerSecond * 100L, false, false));
                         sb.Append("%");
                         sb.Append("[-]");
                         sb.Append(" of your meat");
@@ -429,7 +429,7 @@ public class MeatScreenController : ScreenController
                         {
                             sb.Append(" and ");
                             sb.Append("[22FF22]");
-                            sb.Append(NumberFormatting.MegaFormat(unitCost * unitHatchablePerSec / (Q.Quad)selectedUnitItem.Child.TotalProductionPerSecond * 100L, false, false));
+                            sb.Append(NumberFormatting.MegaFormat(unitCost * unitHatchablePerSec / selectedUnitItem.Child.TotalProductionPerSecond * 100L, false, false));
                             sb.Append("%");
                             sb.Append("[-]");
                             sb.Append(" of your ");
