@@ -465,7 +465,7 @@ public class MeatScreenController : ScreenController
         int maxPossibleFasterUpgrades = selectedUnitItem.MaxPossibleFasterUpgrades();
         // This is capped at 1000 upgrades per purchase so the int cast and the cost calculation
         // stay bounded.
-        int buyQtyDesired = (int)Q.Quad.Min(1000L,
+        int buyQtyDesired = (int)Q.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES,
             SBUtils.DesiredGivenMaxPossible(maxPossibleFasterUpgrades, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.FasterUpgrade.Count));
 
         Q.Quad cost = SBUtils.UpgradeCost(buyQtyDesired, 1d, selectedUnitItem.FasterUpgrade.Count, 666d, 0, 66d);
@@ -485,7 +485,7 @@ public class MeatScreenController : ScreenController
     public void FasterButtonPressed()
     {
         int maxPossibleFasterUpgrades = selectedUnitItem.MaxPossibleFasterUpgrades();
-        int buyQtyDesired = (int)Q.Quad.Min(1000L,
+        int buyQtyDesired = (int)Q.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES,
             SBUtils.DesiredGivenMaxPossible(maxPossibleFasterUpgrades, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.FasterUpgrade.Count));
 
         if (maxPossibleFasterUpgrades < buyQtyDesired || buyQtyDesired == 0)
@@ -538,7 +538,7 @@ public class MeatScreenController : ScreenController
             return;
 
         int maxPossibleTwinUpgrades = selectedUnitItem.MaxPossibleTwinUpgrades();
-        int buyQtyDesired = (int)Q.Quad.Min(1000L,
+        int buyQtyDesired = (int)Q.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES,
             SBUtils.DesiredGivenMaxPossible(maxPossibleTwinUpgrades, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.TwinsUpgrade.Count));
 
         // Twins upgrades are paid in Parent units, using the unit's own TwinsCostRatio.
@@ -558,7 +558,7 @@ public class MeatScreenController : ScreenController
     public void TwinsButtonPressed()
     {
         int maxPossibleTwinUpgrades = selectedUnitItem.MaxPossibleTwinUpgrades();
-        int buyQtyDesired = (int)Q.Quad.Min(1000L,
+        int buyQtyDesired = (int)Q.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES,
             SBUtils.DesiredGivenMaxPossible(maxPossibleTwinUpgrades, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.TwinsUpgrade.Count));
 
         if (maxPossibleTwinUpgrades < buyQtyDesired || buyQtyDesired == 0)
@@ -762,7 +762,7 @@ public class MeatScreenController : ScreenController
         // preference.
         ScreenButtonBuyQtyInfo qtyInfo = new ScreenButtonBuyQtyInfo(BUY_QTY_PREFERENCE.PERCENTAGE, BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, 100, 100);
         int maxPossibleFasterUpgrades = unitItem.MaxPossibleFasterUpgrades();
-        int buyQtyDesired = (int)Q.Quad.Min(1000L,
+        int buyQtyDesired = (int)Q.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES,
             SBUtils.DesiredGivenMaxPossible(maxPossibleFasterUpgrades, qtyInfo, unitItem.FasterUpgrade.Count));
 
         // A unit that cannot afford even one upgrade is skipped silently and adds nothing to the
@@ -808,7 +808,7 @@ public class MeatScreenController : ScreenController
     {
         ScreenButtonBuyQtyInfo qtyInfo = new ScreenButtonBuyQtyInfo(BUY_QTY_PREFERENCE.PERCENTAGE, BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, 100, 100);
         int maxPossibleTwinUpgrades = unitItem.MaxPossibleTwinUpgrades();
-        int buyQtyDesired = (int)Q.Quad.Min(1000L,
+        int buyQtyDesired = (int)Q.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES,
             SBUtils.DesiredGivenMaxPossible(maxPossibleTwinUpgrades, qtyInfo, unitItem.TwinsUpgrade.Count));
 
         bool canBuy = maxPossibleTwinUpgrades >= buyQtyDesired && buyQtyDesired > 0;
