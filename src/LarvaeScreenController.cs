@@ -58,7 +58,7 @@ public class LarvaeScreenController : ScreenController {
         if (ScreenItemControllers.Find(i => i.UnitItem == ui) != null) {
             return;
         }
-        LarvaeScreenItemController sic = (LarvaeScreenItemController) ScreenItemControllerPrefab.GetPooledInstance<LarvaeScreenItemController>(Singleton<GlobalUIController>.Instance.ScreenItemsGrid.transform);
+        LarvaeScreenItemController sic = ScreenItemControllerPrefab.GetPooledInstance<LarvaeScreenItemController>(Singleton<GlobalUIController>.Instance.ScreenItemsGrid.transform);
         // A zero-padded name, for example 7 becomes "007", keeps sibling order matching the unit
         // type order.
         sic.gameObject.name = ((int) ui.UnitType).ToString("d3");
@@ -352,13 +352,13 @@ public class LarvaeScreenController : ScreenController {
             // A random spread between 0.9 and 1.1; the second NextDouble comes from the same
             // seeded sequence, so it is deterministic too.
             double f = 0.9d + (f_r * (1.1d - 0.9d));
-            mutagenGrant = Quadruple.Quad.Ceil(base_grant * (Quadruple.Quad) f);
+            mutagenGrant = Quadruple.Quad.Ceil(base_grant * f);
         }
         return new MutagenRoll(mutagenGrant, granted);
     }
 
     Quadruple.Quad BaseMutagenGrant(int upgradeLevel, float qtyfactor) {
-        return Quadruple.Quad.Pow(qtyfactor, (int) upgradeLevel);
+        return Quadruple.Quad.Pow(qtyfactor, upgradeLevel);
     }
 
     float MutagenGrantProbability() {
@@ -377,7 +377,7 @@ public class LarvaeScreenController : ScreenController {
         else {
             int maxPossibleLevels = selectedUnitItem.MaxPossibleHatcheriesUpgrades();
             // A single purchase is capped at 1000 levels.
-            int desiredLevels = (int) Quadruple.Quad.Min((Quadruple.Quad) 1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, LeftActionButtonController.BuyQtyController.BuyQtyInfo, (Quadruple.Quad) selectedUnitItem.HatcheryUpgrade.Count));
+            int desiredLevels = (int) Quadruple.Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.HatcheryUpgrade.Count));
             bool affordable = maxPossibleLevels >= desiredLevels && desiredLevels > 0;
             Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, 300d, selectedUnitItem.HatcheryUpgrade.Count, 10d, 0, 1d);
             LeftActionButtonController.UpdateUI(new AffordableQty(desiredLevels, affordable, AFFORDABLE_PREFIX_TYPE.PLUS), new AffordableQty(desiredCost, affordable, AFFORDABLE_PREFIX_TYPE.PLUS));
@@ -392,7 +392,7 @@ public class LarvaeScreenController : ScreenController {
 
     public void HatcheriesButtonPressed() {
         int maxPossibleLevels = selectedUnitItem.MaxPossibleHatcheriesUpgrades();
-        int desiredLevels = (int) Quadruple.Quad.Min((Quadruple.Quad) 1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, LeftActionButtonController.BuyQtyController.BuyQtyInfo, (Quadruple.Quad) selectedUnitItem.HatcheryUpgrade.Count));
+        int desiredLevels = (int) Quadruple.Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.HatcheryUpgrade.Count));
         Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, 300d, selectedUnitItem.HatcheryUpgrade.Count, 10d, 0, 1d);
         if (maxPossibleLevels < desiredLevels || desiredLevels == 0) {
             AudioController.PlayErrorSFX();
@@ -425,7 +425,7 @@ public class LarvaeScreenController : ScreenController {
         }
         else {
             int maxPossibleLevels = selectedUnitItem.MaxPossibleExpansionsUpgrades();
-            int desiredLevels = (int) Quadruple.Quad.Min((Quadruple.Quad) 1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, RightActionButtonController.BuyQtyController.BuyQtyInfo, (Quadruple.Quad) selectedUnitItem.ExpansionUpgrade.Count));
+            int desiredLevels = (int) Quadruple.Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.ExpansionUpgrade.Count));
             bool affordable = maxPossibleLevels >= desiredLevels && desiredLevels > 0;
             // Expansions start at 10 territory and grow by 2.45 per level, against hatcheries' 300
             // meat and 10.
@@ -440,7 +440,7 @@ public class LarvaeScreenController : ScreenController {
 
     public void ExpansionsButtonPressed() {
         int maxPossibleLevels = selectedUnitItem.MaxPossibleExpansionsUpgrades();
-        int desiredLevels = (int) Quadruple.Quad.Min((Quadruple.Quad) 1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, RightActionButtonController.BuyQtyController.BuyQtyInfo, (Quadruple.Quad) selectedUnitItem.ExpansionUpgrade.Count));
+        int desiredLevels = (int) Quadruple.Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.ExpansionUpgrade.Count));
         Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, 10d, selectedUnitItem.ExpansionUpgrade.Count, 2.45, 0, 1d);
         if (maxPossibleLevels < desiredLevels || desiredLevels == 0) {
             AudioController.PlayErrorSFX();
@@ -473,7 +473,7 @@ public class LarvaeScreenController : ScreenController {
             if (this.ProgressButtonController != null) {
                 // Cocooning unlocks at a flat 3.33333e21 meat; the percentage is hidden once that
                 // amount is reached.
-                float progress = (float) (GS.Meat.Count / (Quadruple.Quad) 3.33333e21);
+                float progress = (float) (GS.Meat.Count / 3.33333e21);
                 // progress label
                 sb.Length = 0;
                 sb.Append(NumberFormatting.MegaFormat(GS.Meat.Count, true, false));
@@ -498,7 +498,7 @@ public class LarvaeScreenController : ScreenController {
     }
 
     public void EnableCocooning() {
-        if (GS.Meat.Count < (Quadruple.Quad) 3.33333e21) {
+        if (GS.Meat.Count < 3.33333e21) {
             AudioController.PlayErrorSFX();
         }
         else {
