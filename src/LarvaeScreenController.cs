@@ -266,7 +266,7 @@ public class LarvaeScreenController : ScreenController {
             // The line appears one level early, because level 79 is the last before the first
             // eligible expansion at 80. The amount shown is recomputed with the same seed the
             // purchase will use.
-            if (selectedUnitItem.ExpansionUpgrade.Count >= 80 - 1) {
+            if (selectedUnitItem.ExpansionUpgrade.Count >= Constants.MIN_EXPANSIONS_LEVEL_TO_GRANT_MUTAGEN - 1) {
                 sb.Append("\n");
                 sb.Append("[22FF22]");
                 sb.Append(NumberFormatting.MegaFormat(MutagenGrantProbability()*100f));
@@ -274,12 +274,12 @@ public class LarvaeScreenController : ScreenController {
                 sb.Append("[-]");
                 sb.Append(" chance to gain ");
                 sb.Append("[22FF22]");
-                sb.Append(NumberFormatting.MegaFormat(RollMutagenForLevel(selectedUnitItem.ExpansionUpgrade.Count + 1, 80, 1.12f).Mutagen, false, true));
+                sb.Append(NumberFormatting.MegaFormat(RollMutagenForLevel(selectedUnitItem.ExpansionUpgrade.Count + 1, Constants.MIN_EXPANSIONS_LEVEL_TO_GRANT_MUTAGEN, Constants.EXPANSIONS_MUTAGEN_FACTOR).Mutagen, false, true));
                 sb.Append("[-]");
                 sb.Append(" mutagen next expansion.");
             }
             // Hatcheries become eligible at level 40, so the line appears from level 39.
-            if (selectedUnitItem.HatcheryUpgrade.Count >= 40 - 1) {
+            if (selectedUnitItem.HatcheryUpgrade.Count >= Constants.MIN_HATCHERIES_LEVEL_TO_GRANT_MUTAGEN - 1) {
                 sb.Append("\n");
                 sb.Append("[22FF22]");
                 sb.Append(NumberFormatting.MegaFormat(MutagenGrantProbability()*100f));
@@ -287,7 +287,7 @@ public class LarvaeScreenController : ScreenController {
                 sb.Append("[-]");
                 sb.Append(" chance to gain ");
                 sb.Append("[22FF22]");
-                sb.Append(NumberFormatting.MegaFormat(RollMutagenForLevel(selectedUnitItem.HatcheryUpgrade.Count + 1, 40, 1.2544f).Mutagen, false, true));
+                sb.Append(NumberFormatting.MegaFormat(RollMutagenForLevel(selectedUnitItem.HatcheryUpgrade.Count + 1, Constants.MIN_HATCHERIES_LEVEL_TO_GRANT_MUTAGEN, Constants.HATCHERIES_MUTAGEN_FACTOR).Mutagen, false, true));
                 sb.Append("[-]");
                 sb.Append(" mutagen next hatchery.");
             }
@@ -377,7 +377,7 @@ public class LarvaeScreenController : ScreenController {
         else {
             int maxPossibleLevels = selectedUnitItem.MaxPossibleHatcheriesUpgrades();
             // A single purchase is capped at 1000 levels.
-            int desiredLevels = (int) Quadruple.Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.HatcheryUpgrade.Count));
+            int desiredLevels = (int) Quadruple.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.HatcheryUpgrade.Count));
             bool affordable = maxPossibleLevels >= desiredLevels && desiredLevels > 0;
             Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, 300d, selectedUnitItem.HatcheryUpgrade.Count, 10d, 0, 1d);
             LeftActionButtonController.UpdateUI(new AffordableQty(desiredLevels, affordable, AFFORDABLE_PREFIX_TYPE.PLUS), new AffordableQty(desiredCost, affordable, AFFORDABLE_PREFIX_TYPE.PLUS));
@@ -392,14 +392,14 @@ public class LarvaeScreenController : ScreenController {
 
     public void HatcheriesButtonPressed() {
         int maxPossibleLevels = selectedUnitItem.MaxPossibleHatcheriesUpgrades();
-        int desiredLevels = (int) Quadruple.Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.HatcheryUpgrade.Count));
+        int desiredLevels = (int) Quadruple.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.HatcheryUpgrade.Count));
         Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, 300d, selectedUnitItem.HatcheryUpgrade.Count, 10d, 0, 1d);
         if (maxPossibleLevels < desiredLevels || desiredLevels == 0) {
             AudioController.PlayErrorSFX();
         }
         else {
             AudioController.PlaySelectSFX();
-            GrantMutagenIfEarned(selectedUnitItem.HatcheryUpgrade.Count, desiredLevels, 40, 1.2544f);
+            GrantMutagenIfEarned(selectedUnitItem.HatcheryUpgrade.Count, desiredLevels, Constants.MIN_HATCHERIES_LEVEL_TO_GRANT_MUTAGEN, Constants.HATCHERIES_MUTAGEN_FACTOR);
             // purchase upgrade
             selectedUnitItem.HatcheryUpgrade.Count += desiredLevels;
             GS.Meat.Count -= desiredCost;
@@ -425,7 +425,7 @@ public class LarvaeScreenController : ScreenController {
         }
         else {
             int maxPossibleLevels = selectedUnitItem.MaxPossibleExpansionsUpgrades();
-            int desiredLevels = (int) Quadruple.Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.ExpansionUpgrade.Count));
+            int desiredLevels = (int) Quadruple.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.ExpansionUpgrade.Count));
             bool affordable = maxPossibleLevels >= desiredLevels && desiredLevels > 0;
             // Expansions start at 10 territory and grow by 2.45 per level, against hatcheries' 300
             // meat and 10.
@@ -440,14 +440,14 @@ public class LarvaeScreenController : ScreenController {
 
     public void ExpansionsButtonPressed() {
         int maxPossibleLevels = selectedUnitItem.MaxPossibleExpansionsUpgrades();
-        int desiredLevels = (int) Quadruple.Quad.Min(1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.ExpansionUpgrade.Count));
+        int desiredLevels = (int) Quadruple.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.ExpansionUpgrade.Count));
         Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, 10d, selectedUnitItem.ExpansionUpgrade.Count, 2.45, 0, 1d);
         if (maxPossibleLevels < desiredLevels || desiredLevels == 0) {
             AudioController.PlayErrorSFX();
         }
         else {
             AudioController.PlaySelectSFX();
-            GrantMutagenIfEarned(selectedUnitItem.ExpansionUpgrade.Count, desiredLevels, 80, 1.12f);
+            GrantMutagenIfEarned(selectedUnitItem.ExpansionUpgrade.Count, desiredLevels, Constants.MIN_EXPANSIONS_LEVEL_TO_GRANT_MUTAGEN, Constants.EXPANSIONS_MUTAGEN_FACTOR);
             // purchase upgrade
             selectedUnitItem.ExpansionUpgrade.Count += desiredLevels;
             GS.AdjustPlayerStat(PLAYER_STAT_TYPE.EXPANSIONS_BUILT, desiredLevels);
@@ -473,12 +473,12 @@ public class LarvaeScreenController : ScreenController {
             if (this.ProgressButtonController != null) {
                 // Cocooning unlocks at a flat 3.33333e21 meat; the percentage is hidden once that
                 // amount is reached.
-                float progress = (float) (GS.Meat.Count / 3.33333e21);
+                float progress = (float) (GS.Meat.Count / Constants.COCOONING_COST);
                 // progress label
                 sb.Length = 0;
                 sb.Append(NumberFormatting.MegaFormat(GS.Meat.Count, true, false));
                 sb.Append("/");
-                sb.Append(NumberFormatting.MegaFormat(3.33333e21, true, false));
+                sb.Append(NumberFormatting.MegaFormat(Constants.COCOONING_COST, true, false));
                 if (progress < 1f) {
                     sb.Append(" (");
                     sb.Append(NumberFormatting.MegaFormat(progress * 100));
@@ -498,7 +498,7 @@ public class LarvaeScreenController : ScreenController {
     }
 
     public void EnableCocooning() {
-        if (GS.Meat.Count < 3.33333e21) {
+        if (GS.Meat.Count < Constants.COCOONING_COST) {
             AudioController.PlayErrorSFX();
         }
         else {
