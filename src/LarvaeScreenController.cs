@@ -379,11 +379,11 @@ public class LarvaeScreenController : ScreenController {
             // A single purchase is capped at 1000 levels.
             int desiredLevels = (int) Quadruple.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.HatcheryUpgrade.Count));
             bool affordable = maxPossibleLevels >= desiredLevels && desiredLevels > 0;
-            Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, 300d, selectedUnitItem.HatcheryUpgrade.Count, 10d, 0, 1d);
+            Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, LarvaeUnitItem.HATCHERY_STARTING_COST, selectedUnitItem.HatcheryUpgrade.Count, LarvaeUnitItem.HATCHERY_RATIO, 0, 1d);
             LeftActionButtonController.UpdateUI(new AffordableQty(desiredLevels, affordable, AFFORDABLE_PREFIX_TYPE.PLUS), new AffordableQty(desiredCost, affordable, AFFORDABLE_PREFIX_TYPE.PLUS));
             // progress
-            Quadruple.Quad thisLevelCost = SBUtils.UpgradeCost(1, 300d, selectedUnitItem.HatcheryUpgrade.Count, 10d, maxPossibleLevels, 1d);
-            Quadruple.Quad maxPossibleCost = SBUtils.UpgradeCost(maxPossibleLevels, 300d, selectedUnitItem.HatcheryUpgrade.Count, 10d, 0, 1d);
+            Quadruple.Quad thisLevelCost = SBUtils.UpgradeCost(1, LarvaeUnitItem.HATCHERY_STARTING_COST, selectedUnitItem.HatcheryUpgrade.Count, LarvaeUnitItem.HATCHERY_RATIO, maxPossibleLevels, 1d);
+            Quadruple.Quad maxPossibleCost = SBUtils.UpgradeCost(maxPossibleLevels, LarvaeUnitItem.HATCHERY_STARTING_COST, selectedUnitItem.HatcheryUpgrade.Count, LarvaeUnitItem.HATCHERY_RATIO, 0, 1d);
             // Progress is measured from the meat left after buying every affordable level, towards
             // the cost of the next level.
             LeftActionButtonController.UpdateProgress(GS.Meat.Count - maxPossibleCost, thisLevelCost, GS.Meat.TotalProductionPerSecond);
@@ -393,7 +393,7 @@ public class LarvaeScreenController : ScreenController {
     public void HatcheriesButtonPressed() {
         int maxPossibleLevels = selectedUnitItem.MaxPossibleHatcheriesUpgrades();
         int desiredLevels = (int) Quadruple.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.HatcheryUpgrade.Count));
-        Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, 300d, selectedUnitItem.HatcheryUpgrade.Count, 10d, 0, 1d);
+        Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, LarvaeUnitItem.HATCHERY_STARTING_COST, selectedUnitItem.HatcheryUpgrade.Count, LarvaeUnitItem.HATCHERY_RATIO, 0, 1d);
         if (maxPossibleLevels < desiredLevels || desiredLevels == 0) {
             AudioController.PlayErrorSFX();
         }
@@ -429,11 +429,11 @@ public class LarvaeScreenController : ScreenController {
             bool affordable = maxPossibleLevels >= desiredLevels && desiredLevels > 0;
             // Expansions start at 10 territory and grow by 2.45 per level, against hatcheries' 300
             // meat and 10.
-            Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, 10d, selectedUnitItem.ExpansionUpgrade.Count, 2.45, 0, 1d);
+            Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, LarvaeUnitItem.EXPANSIONS_STARTING_COST, selectedUnitItem.ExpansionUpgrade.Count, LarvaeUnitItem.EXPANSIONS_RATIO, 0, 1d);
             RightActionButtonController.UpdateUI(new AffordableQty(desiredLevels, affordable, AFFORDABLE_PREFIX_TYPE.PLUS), new AffordableQty(desiredCost, affordable, AFFORDABLE_PREFIX_TYPE.PLUS));
             // progress
-            Quadruple.Quad thisLevelCost = SBUtils.UpgradeCost(1, 10d, selectedUnitItem.ExpansionUpgrade.Count, 2.45, maxPossibleLevels, 1d);
-            Quadruple.Quad maxPossibleCost = SBUtils.UpgradeCost(maxPossibleLevels, 10d, selectedUnitItem.ExpansionUpgrade.Count, 2.45, 0, 1d);
+            Quadruple.Quad thisLevelCost = SBUtils.UpgradeCost(1, LarvaeUnitItem.EXPANSIONS_STARTING_COST, selectedUnitItem.ExpansionUpgrade.Count, LarvaeUnitItem.EXPANSIONS_RATIO, maxPossibleLevels, 1d);
+            Quadruple.Quad maxPossibleCost = SBUtils.UpgradeCost(maxPossibleLevels, LarvaeUnitItem.EXPANSIONS_STARTING_COST, selectedUnitItem.ExpansionUpgrade.Count, LarvaeUnitItem.EXPANSIONS_RATIO, 0, 1d);
             RightActionButtonController.UpdateProgress(GS.Territory.Count - maxPossibleCost, thisLevelCost, GS.Territory.TotalProductionPerSecond);
         }
     }
@@ -441,7 +441,7 @@ public class LarvaeScreenController : ScreenController {
     public void ExpansionsButtonPressed() {
         int maxPossibleLevels = selectedUnitItem.MaxPossibleExpansionsUpgrades();
         int desiredLevels = (int) Quadruple.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.ExpansionUpgrade.Count));
-        Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, 10d, selectedUnitItem.ExpansionUpgrade.Count, 2.45, 0, 1d);
+        Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, LarvaeUnitItem.EXPANSIONS_STARTING_COST, selectedUnitItem.ExpansionUpgrade.Count, LarvaeUnitItem.EXPANSIONS_RATIO, 0, 1d);
         if (maxPossibleLevels < desiredLevels || desiredLevels == 0) {
             AudioController.PlayErrorSFX();
         }
