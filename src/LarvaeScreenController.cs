@@ -364,8 +364,7 @@ public class LarvaeScreenController : ScreenController {
     float MutagenGrantProbability() {
         // Base 20% chance, multiplied by the frequency mutation benefit; with a benefit of 1 the
         // probability is 0.2.
-        float prob = (float) (0.2f * frequencyMutationUnitItem.Benefit());
-        return prob;
+        return (float) (0.2f * frequencyMutationUnitItem.Benefit());
     }
 
     void UpdateHatcheriesUI() {
