@@ -225,7 +225,7 @@ public class LarvaeUnitItem : UnitItem, ISerializable
  
         // The search stops at 1000 levels, so the result is at most 1000 even when more levels are
         // affordable.
-        while(upgradeLevels < 1000)
+        while(upgradeLevels < Constants.MAX_POSSIBLE_UPGRADES)
         {
             if (CanAffordHatcheriesUpgradeLevels(upgradeLevels + 1))
             {
@@ -253,7 +253,7 @@ public class LarvaeUnitItem : UnitItem, ISerializable
     {
         int upgradeLevels = 0;
  
-        while (upgradeLevels < 1000)
+        while (upgradeLevels < Constants.MAX_POSSIBLE_UPGRADES)
         {
             if (CanAffordExpansionsUpgradeLevels(upgradeLevels + 1))
             {
@@ -289,7 +289,7 @@ public class LarvaeUnitItem : UnitItem, ISerializable
                 ExpansionUpgrade.UpgradeAvailable = CanAffordExpansionsUpgradeLevels(1);
                 // Cocooning is a one-time purchase offered only while unowned, with enough meat
                 // and at least four nexus energy units.
-                CocooningUpgrade.UpgradeAvailable = CocooningUpgrade.Count == 0 && GS.Meat.Count >= (Quad)3.33333e21 && GS.EnergyUnits.Find(i => i.UnitType == ENERGY_UNIT_TYPE.NEXUS).Count >= 4;
+                CocooningUpgrade.UpgradeAvailable = CocooningUpgrade.Count == 0 && GS.Meat.Count >= Constants.COCOONING_COST && GS.EnergyUnits.Find(i => i.UnitType == ENERGY_UNIT_TYPE.NEXUS).Count >= 4;
                 UpgradeAvailable = HatcheryUpgrade.UpgradeAvailable || ExpansionUpgrade.UpgradeAvailable || CocooningUpgrade.UpgradeAvailable;
                 // A badge is shown only for an affordable upgrade whose treatment is SHOWN;
                 // UpgradeAvailable on its own ignores treatment.
