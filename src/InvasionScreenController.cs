@@ -221,7 +221,7 @@ public class InvasionScreenController : ScreenController {
             // CALC
             Quadruple.Quad desiredQty = SBUtils.DesiredGivenMaxPossible(GS.Crystal.Count, LeftActionButtonController.BuyQtyController.BuyQtyInfo);
             // Each fused crystal adds 20 to the HFL energy cap, so 7 crystals show +140.
-            Quadruple.Quad cap = desiredQty * 20;
+            Quadruple.Quad cap = desiredQty * Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL;
             bool enough = desiredQty <= GS.Crystal.Count;
 
             LeftActionButtonController.UpdateUI(new AffordableQty(cap, enough, AFFORDABLE_PREFIX_TYPE.PLUS), new AffordableQty(desiredQty, enough, AFFORDABLE_PREFIX_TYPE.PLUS));
@@ -248,11 +248,11 @@ public class InvasionScreenController : ScreenController {
                     sb.Append("[22FF22]" + NumberFormatting.MegaFormat(selectedUnitItem.Count, abbreviate:false) + "[-] energy stored.");
                     // The breakdown only appears in advanced mode and once the cap is above the
                     // 10000 default.
-                    if (selectedUnitItem.CachedUnitCap > 10000 && (Singleton<GlobalUIController>.Instance.ScreenInfoMode == SCREEN_INFO_MODE.ADVANCED)) {
-                        sb.Append("\n    [22FF22]" + NumberFormatting.MegaFormat(10000, abbreviate:false) + "[-] default");
+                    if (selectedUnitItem.CachedUnitCap > Constants.DEFAULT_MAX_HFL_ENERGY && (Singleton<GlobalUIController>.Instance.ScreenInfoMode == SCREEN_INFO_MODE.ADVANCED)) {
+                        sb.Append("\n    [22FF22]" + NumberFormatting.MegaFormat(Constants.DEFAULT_MAX_HFL_ENERGY, abbreviate:false) + "[-] default");
                         // This breakdown assumes the cap is the 10000 default plus 20 per crystal
                         // ever fused, read from the fused-crystals player stat.
-                        sb.Append("\n    [22FF22]+" + NumberFormatting.MegaFormat(GS.PlayerStats[(int) PLAYER_STAT_TYPE.HFL_CRYSTALS_FUSED] * 20, abbreviate:false) + "[-] from fusing crystals");
+                        sb.Append("\n    [22FF22]+" + NumberFormatting.MegaFormat(GS.PlayerStats[(int) PLAYER_STAT_TYPE.HFL_CRYSTALS_FUSED] * Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL, abbreviate:false) + "[-] from fusing crystals");
                     }
                     sb.Append("\n");
                     sb.Append("Recharging at " + "[22FF22]" + NumberFormatting.MegaFormat(selectedUnitItem.TotalProductionPerSecond, shouldFormatAmountUnder1000: false) + "/s[-].");
@@ -263,8 +263,8 @@ public class InvasionScreenController : ScreenController {
                     sb.Append("Can shoot " + "[22FF22]" + NumberFormatting.MegaFormat(Quadruple.Quad.Floor(selectedUnitItem.Count / GS.CostToShootHFL), forceUpdate: true, abbreviate:false) + "[-] times at " + "[22FF22]" + NumberFormatting.MegaFormat(GS.CostToShootHFL) + "[-] energy per shot.");
 
                     if (Singleton<GlobalUIController>.Instance.ScreenInfoMode == SCREEN_INFO_MODE.ADVANCED) {
-                        sb.Append("\nFusing " + "[22FF22]" + 1 + "[-] " + GS.Crystal.UnitData.Name + " will raise the energy cap by " + "[22FF22]" + 20 + "[-].\n");
-                        sb.Append("Thawing " + "[22FF22]" + 1 + "[-] " + GS.Crystal.UnitData.Name + " will recharge " + "[22FF22]" + 500 + "[-] " + GS.Energy.UnitData.Name + ".");
+                        sb.Append("\nFusing " + "[22FF22]" + 1 + "[-] " + GS.Crystal.UnitData.Name + " will raise the energy cap by " + "[22FF22]" + Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL + "[-].\n");
+                        sb.Append("Thawing " + "[22FF22]" + 1 + "[-] " + GS.Crystal.UnitData.Name + " will recharge " + "[22FF22]" + Constants.ENERGY_FROM_THAWING + "[-] " + GS.Energy.UnitData.Name + ".");
                     }
                 } else {
                     sb.Append("HFL: ");
@@ -308,7 +308,7 @@ public class InvasionScreenController : ScreenController {
                         sb.Append("2x[-] Territory production");
                         break;
                     case RESOURCE_TYPE.ENERGY:
-                        sb.Append(string.Format("+{0}[-] Energy capacity", 2000));
+                        sb.Append(string.Format("+{0}[-] Energy capacity", Constants.ENERGY_STORAGE_PER_ENERGY_SWARM_LORD_DEFEATED));
                         break;
                 }
                 sb.Append(": ");
@@ -350,7 +350,7 @@ public class InvasionScreenController : ScreenController {
             ObscuredFloat timeRemaining = GS.WarCryTimeRemaining;
             // Progress measures against an eight-hour War Cry window of 28800 seconds; with 7200
             // seconds left the bar shows (28800 - 7200) / 28800 = 0.75.
-            float progress = (28800f - timeRemaining) / 28800f;
+            float progress = (Constants.WAR_CRY_DEFAULT_TIME - timeRemaining) / Constants.WAR_CRY_DEFAULT_TIME;
 
             // title
             string topLabel = timeRemaining > 0 ? SBUtils.FormatSecondsAsTimeString(timeRemaining) : string.Empty;
@@ -455,7 +455,7 @@ public class InvasionScreenController : ScreenController {
         }
 
         // set up the timer for the enemy invasion
-        GS.InvasionTimeRemaining = 172800f;
+        GS.InvasionTimeRemaining = Constants.DEFAULT_INVASION_TIME;
         // War Cry is cleared so a new challenge starts with the button ready to use for free.
         GS.WarCryTimeRemaining = 0;
 
@@ -861,7 +861,7 @@ public class InvasionScreenController : ScreenController {
 
         // our string is simpler than others
         Quadruple.Quad desiredQty = SBUtils.DesiredGivenMaxPossible(GS.Crystal.Count, LeftActionButtonController.BuyQtyController.BuyQtyInfo);
-        Quadruple.Quad cap = desiredQty * 20;
+        Quadruple.Quad cap = desiredQty * Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL;
 
         // the text
         string text = "Fusing [22FF22]" + desiredQty + "[-] " + (desiredQty == 1 ? GS.Crystal.UnitData.Name : GS.Crystal.UnitData.Plural) + " will permanently raise the amount of energy the HFL can store by [22FF22]" + NumberFormatting.MegaFormat(cap, forceUpdate : true, abbreviate:false) + " [-].";  
@@ -875,7 +875,7 @@ public class InvasionScreenController : ScreenController {
     private void FuseCrystal() {
         // how much to consume?
         Quadruple.Quad desiredQty = SBUtils.DesiredGivenMaxPossible(GS.Crystal.Count, LeftActionButtonController.BuyQtyController.BuyQtyInfo);
-        Quadruple.Quad cap = desiredQty * 20;
+        Quadruple.Quad cap = desiredQty * Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL;
 
         // do we have enough?
         if (desiredQty > GS.Crystal.Count) {
@@ -946,7 +946,7 @@ public class InvasionScreenController : ScreenController {
     // get our thaw data
     private Quadruple.Quad[] CalcThawCrystalInfo() {
         // what's our cap on charges
-        int chargesCap = (int) Quadruple.Quad.Min(GS.Crystal.Count, (selectedUnitItem.CachedUnitCap - selectedUnitItem.Count) / 500);
+        int chargesCap = (int) Quadruple.Quad.Min(GS.Crystal.Count, (selectedUnitItem.CachedUnitCap - selectedUnitItem.Count) / Constants.ENERGY_FROM_THAWING);
 
         // how much to consume?
         Quadruple.Quad desiredQty = SBUtils.DesiredGivenMaxPossible(chargesCap, RightActionButtonController.BuyQtyController.BuyQtyInfo);
@@ -955,7 +955,7 @@ public class InvasionScreenController : ScreenController {
         desiredQty = Quadruple.Quad.Min(chargesCap, desiredQty);
 
         // this is how much we'll get
-        Quadruple.Quad gained = 500 * desiredQty;
+        Quadruple.Quad gained = Constants.ENERGY_FROM_THAWING * desiredQty;
 
         // return it
         return new Quadruple.Quad[] {desiredQty, gained};
@@ -967,7 +967,7 @@ public class InvasionScreenController : ScreenController {
         string actionWord = GS.HFLLevel == 0 ? "Activate" : "Upgrade";
         string msg;
         if (GS.HFLLevel == 0) {
-            msg = (actionWord + " for [22FF22]" + GS.CostToUpgradeHFL + "[-] crystals to auto shoot down Invaders by using energy at [22FF22]" + 500 + "[-] per shot, can be upgraded to be more efficient.");
+            msg = (actionWord + " for [22FF22]" + GS.CostToUpgradeHFL + "[-] crystals to auto shoot down Invaders by using energy at [22FF22]" + Constants.DEFAULT_HFL_ENERGY_COST + "[-] per shot, can be upgraded to be more efficient.");
         }
         else {
             msg = actionWord + " the HFL for [22FF22]" + GS.CostToUpgradeHFL + "[-] crystals to reduce the Energy cost per shot from [22FF22]" + NumberFormatting.MegaFormat(GS.CostToShootHFL, abbreviate:false) + "[-] to [22FF22]" + NumberFormatting.MegaFormat(GS.CostToShootHFLForLevel(GS.HFLLevel + 1), abbreviate:false) + "[-] per shot.";
