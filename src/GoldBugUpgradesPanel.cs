@@ -61,7 +61,7 @@ public class GoldBugUpgradesPanel : CloseablePanel {
 			var upgradeCost = UpgradeCost();
 			var unspentGoldBugs = GS.UnspentGoldBugs();
 			// The colour prefix turns the price red when the player cannot afford it.
-			UpgradeCostLabel.text = (upgradeCost > unspentGoldBugs ? $"[FF5050]" : string.Empty) + NumberFormatting.MegaFormat(upgradeCost);
+			UpgradeCostLabel.text = (upgradeCost > unspentGoldBugs ? Constants.RED_TEXT : string.Empty) + NumberFormatting.MegaFormat(upgradeCost);
 			UpgradeButton.gameObject.SetActive(true);
 			UpgradeButton.isEnabled = upgradeCost <= unspentGoldBugs;
 
@@ -110,9 +110,7 @@ public class GoldBugUpgradesPanel : CloseablePanel {
 	int UpgradeCost() {
 		var upgradeLevel = GS.GoldBugUpgrades[(int)selectedGoldBugUpgradeData.UpgradeType];
 		// 10, 20, 30, 40, 50...
-		var upgradeCost = (upgradeLevel + 1) * 10;
-
-		return upgradeCost;
+		return (upgradeLevel + 1) * Constants.GOLD_BUG_UPGRADE_COST_STEP;
 	}
 
 	public void UpgradeButtonPressed() {
