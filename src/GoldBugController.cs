@@ -61,7 +61,7 @@ public class GoldBugController : PooledObject
         bool isFirstBug = gameState.PlayerStats[(int)PLAYER_STAT_TYPE.GOLD_BUGS_CAPTURED] == 0;
 
         Singleton<GameController>.Instance.AddGoldBugCapture();
-        Singleton<GlobalUIController>.Instance.SpawnFloatingLabel("+1", "skitter_goldenbug"
+        Singleton<GlobalUIController>.Instance.SpawnFloatingLabel("+1", Constants.ICON_GOLD_BUG
             , UIButton.current.transform, Constants.GOLD_COLOR);
 
         // grant reward OR show ad
