@@ -58,7 +58,7 @@ public class IntroPanelController : MonoBehaviour {
 		AudioController.PlaySelectSFX();
 		var subject = "Game save failed to load";
 		// The raw obscured save string is attached unchanged to the report email.
-		var rawSave = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("Swarm-Simulator.savegame");
+		var rawSave = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString(Constants.LOCAL_SAVE_NAME);
 		var body = $"Game save auto-included below, please don't edit it!\n\n{rawSave}";
 		Singleton<GameController>.Instance.EmailNorlaFen(subject, body);
 	}
