@@ -36,10 +36,10 @@ public class GoldBugUpgradesPanel : CloseablePanel {
 
 	public void ButtonSelected() {
 		AudioController.PlaySelectSFX();
-		var catItem = UIButton.current.GetComponent<GoldBugUpgradeitemController>();
+		var upgradeItem = UIButton.current.GetComponent<GoldBugUpgradeitemController>();
 		// Throws if the tapped button has no GoldBugUpgradeitemController; the result is null when
 		// GameData has no matching entry.
-		selectedGoldBugUpgradeData = GameData.GoldBugUpgrades.Find(i => i.UpgradeType == catItem.GoldBugUpgrade);
+		selectedGoldBugUpgradeData = GameData.GoldBugUpgrades.Find(i => i.UpgradeType == upgradeItem.GoldBugUpgrade);
 		currentButton = UIButton.current;
 		UpdateUI();
 	}
