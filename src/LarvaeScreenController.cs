@@ -58,7 +58,7 @@ public class LarvaeScreenController : ScreenController {
         if (ScreenItemControllers.Find(i => i.UnitItem == ui) != null) {
             return;
         }
-        LarvaeScreenItemController sic = (LarvaeScreenItemController) ScreenItemControllerPrefab.GetPooledInstance<LarvaeScreenItemController>(Singleton<GlobalUIController>.Instance.ScreenItemsGrid.transform);
+        LarvaeScreenItemController sic = ScreenItemControllerPrefab.GetPooledInstance<LarvaeScreenItemController>(Singleton<GlobalUIController>.Instance.ScreenItemsGrid.transform);
         // A zero-padded name, for example 7 becomes "007", keeps sibling order matching the unit
         // type order.
         sic.gameObject.name = ((int) ui.UnitType).ToString("d3");
@@ -266,7 +266,7 @@ public class LarvaeScreenController : ScreenController {
             // The line appears one level early, because level 79 is the last before the first
             // eligible expansion at 80. The amount shown is recomputed with the same seed the
             // purchase will use.
-            if (selectedUnitItem.ExpansionUpgrade.Count >= 80 - 1) {
+            if (selectedUnitItem.ExpansionUpgrade.Count >= Constants.MIN_EXPANSIONS_LEVEL_TO_GRANT_MUTAGEN - 1) {
                 sb.Append("\n");
                 sb.Append("[22FF22]");
                 sb.Append(NumberFormatting.MegaFormat(MutagenGrantProbability()*100f));
@@ -274,12 +274,12 @@ public class LarvaeScreenController : ScreenController {
                 sb.Append("[-]");
                 sb.Append(" chance to gain ");
                 sb.Append("[22FF22]");
-                sb.Append(NumberFormatting.MegaFormat(RollMutagenForLevel(selectedUnitItem.ExpansionUpgrade.Count + 1, 80, 1.12f).Mutagen, false, true));
+                sb.Append(NumberFormatting.MegaFormat(RollMutagenForLevel(selectedUnitItem.ExpansionUpgrade.Count + 1, Constants.MIN_EXPANSIONS_LEVEL_TO_GRANT_MUTAGEN, Constants.EXPANSIONS_MUTAGEN_FACTOR).Mutagen, false, true));
                 sb.Append("[-]");
                 sb.Append(" mutagen next expansion.");
             }
             // Hatcheries become eligible at level 40, so the line appears from level 39.
-            if (selectedUnitItem.HatcheryUpgrade.Count >= 40 - 1) {
+            if (selectedUnitItem.HatcheryUpgrade.Count >= Constants.MIN_HATCHERIES_LEVEL_TO_GRANT_MUTAGEN - 1) {
                 sb.Append("\n");
                 sb.Append("[22FF22]");
                 sb.Append(NumberFormatting.MegaFormat(MutagenGrantProbability()*100f));
@@ -287,7 +287,7 @@ public class LarvaeScreenController : ScreenController {
                 sb.Append("[-]");
                 sb.Append(" chance to gain ");
                 sb.Append("[22FF22]");
-                sb.Append(NumberFormatting.MegaFormat(RollMutagenForLevel(selectedUnitItem.HatcheryUpgrade.Count + 1, 40, 1.2544f).Mutagen, false, true));
+                sb.Append(NumberFormatting.MegaFormat(RollMutagenForLevel(selectedUnitItem.HatcheryUpgrade.Count + 1, Constants.MIN_HATCHERIES_LEVEL_TO_GRANT_MUTAGEN, Constants.HATCHERIES_MUTAGEN_FACTOR).Mutagen, false, true));
                 sb.Append("[-]");
                 sb.Append(" mutagen next hatchery.");
             }
@@ -352,20 +352,19 @@ public class LarvaeScreenController : ScreenController {
             // A random spread between 0.9 and 1.1; the second NextDouble comes from the same
             // seeded sequence, so it is deterministic too.
             double f = 0.9d + (f_r * (1.1d - 0.9d));
-            mutagenGrant = Quadruple.Quad.Ceil(base_grant * (Quadruple.Quad) f);
+            mutagenGrant = Quadruple.Quad.Ceil(base_grant * f);
         }
         return new MutagenRoll(mutagenGrant, granted);
     }
 
     Quadruple.Quad BaseMutagenGrant(int upgradeLevel, float qtyfactor) {
-        return Quadruple.Quad.Pow(qtyfactor, (int) upgradeLevel);
+        return Quadruple.Quad.Pow(qtyfactor, upgradeLevel);
     }
 
     float MutagenGrantProbability() {
         // Base 20% chance, multiplied by the frequency mutation benefit; with a benefit of 1 the
         // probability is 0.2.
-        float prob = (float) (0.2f * frequencyMutationUnitItem.Benefit());
-        return prob;
+        return (float) (0.2f * frequencyMutationUnitItem.Benefit());
     }
 
     void UpdateHatcheriesUI() {
@@ -377,13 +376,13 @@ public class LarvaeScreenController : ScreenController {
         else {
             int maxPossibleLevels = selectedUnitItem.MaxPossibleHatcheriesUpgrades();
             // A single purchase is capped at 1000 levels.
-            int desiredLevels = (int) Quadruple.Quad.Min((Quadruple.Quad) 1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, LeftActionButtonController.BuyQtyController.BuyQtyInfo, (Quadruple.Quad) selectedUnitItem.HatcheryUpgrade.Count));
+            int desiredLevels = (int) Quadruple.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.HatcheryUpgrade.Count));
             bool affordable = maxPossibleLevels >= desiredLevels && desiredLevels > 0;
-            Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, 300d, selectedUnitItem.HatcheryUpgrade.Count, 10d, 0, 1d);
+            Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, LarvaeUnitItem.HATCHERY_STARTING_COST, selectedUnitItem.HatcheryUpgrade.Count, LarvaeUnitItem.HATCHERY_RATIO, 0, 1d);
             LeftActionButtonController.UpdateUI(new AffordableQty(desiredLevels, affordable, AFFORDABLE_PREFIX_TYPE.PLUS), new AffordableQty(desiredCost, affordable, AFFORDABLE_PREFIX_TYPE.PLUS));
             // progress
-            Quadruple.Quad thisLevelCost = SBUtils.UpgradeCost(1, 300d, selectedUnitItem.HatcheryUpgrade.Count, 10d, maxPossibleLevels, 1d);
-            Quadruple.Quad maxPossibleCost = SBUtils.UpgradeCost(maxPossibleLevels, 300d, selectedUnitItem.HatcheryUpgrade.Count, 10d, 0, 1d);
+            Quadruple.Quad thisLevelCost = SBUtils.UpgradeCost(1, LarvaeUnitItem.HATCHERY_STARTING_COST, selectedUnitItem.HatcheryUpgrade.Count, LarvaeUnitItem.HATCHERY_RATIO, maxPossibleLevels, 1d);
+            Quadruple.Quad maxPossibleCost = SBUtils.UpgradeCost(maxPossibleLevels, LarvaeUnitItem.HATCHERY_STARTING_COST, selectedUnitItem.HatcheryUpgrade.Count, LarvaeUnitItem.HATCHERY_RATIO, 0, 1d);
             // Progress is measured from the meat left after buying every affordable level, towards
             // the cost of the next level.
             LeftActionButtonController.UpdateProgress(GS.Meat.Count - maxPossibleCost, thisLevelCost, GS.Meat.TotalProductionPerSecond);
@@ -392,14 +391,14 @@ public class LarvaeScreenController : ScreenController {
 
     public void HatcheriesButtonPressed() {
         int maxPossibleLevels = selectedUnitItem.MaxPossibleHatcheriesUpgrades();
-        int desiredLevels = (int) Quadruple.Quad.Min((Quadruple.Quad) 1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, LeftActionButtonController.BuyQtyController.BuyQtyInfo, (Quadruple.Quad) selectedUnitItem.HatcheryUpgrade.Count));
-        Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, 300d, selectedUnitItem.HatcheryUpgrade.Count, 10d, 0, 1d);
+        int desiredLevels = (int) Quadruple.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.HatcheryUpgrade.Count));
+        Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, LarvaeUnitItem.HATCHERY_STARTING_COST, selectedUnitItem.HatcheryUpgrade.Count, LarvaeUnitItem.HATCHERY_RATIO, 0, 1d);
         if (maxPossibleLevels < desiredLevels || desiredLevels == 0) {
             AudioController.PlayErrorSFX();
         }
         else {
             AudioController.PlaySelectSFX();
-            GrantMutagenIfEarned(selectedUnitItem.HatcheryUpgrade.Count, desiredLevels, 40, 1.2544f);
+            GrantMutagenIfEarned(selectedUnitItem.HatcheryUpgrade.Count, desiredLevels, Constants.MIN_HATCHERIES_LEVEL_TO_GRANT_MUTAGEN, Constants.HATCHERIES_MUTAGEN_FACTOR);
             // purchase upgrade
             selectedUnitItem.HatcheryUpgrade.Count += desiredLevels;
             GS.Meat.Count -= desiredCost;
@@ -425,29 +424,29 @@ public class LarvaeScreenController : ScreenController {
         }
         else {
             int maxPossibleLevels = selectedUnitItem.MaxPossibleExpansionsUpgrades();
-            int desiredLevels = (int) Quadruple.Quad.Min((Quadruple.Quad) 1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, RightActionButtonController.BuyQtyController.BuyQtyInfo, (Quadruple.Quad) selectedUnitItem.ExpansionUpgrade.Count));
+            int desiredLevels = (int) Quadruple.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.ExpansionUpgrade.Count));
             bool affordable = maxPossibleLevels >= desiredLevels && desiredLevels > 0;
             // Expansions start at 10 territory and grow by 2.45 per level, against hatcheries' 300
             // meat and 10.
-            Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, 10d, selectedUnitItem.ExpansionUpgrade.Count, 2.45, 0, 1d);
+            Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, LarvaeUnitItem.EXPANSIONS_STARTING_COST, selectedUnitItem.ExpansionUpgrade.Count, LarvaeUnitItem.EXPANSIONS_RATIO, 0, 1d);
             RightActionButtonController.UpdateUI(new AffordableQty(desiredLevels, affordable, AFFORDABLE_PREFIX_TYPE.PLUS), new AffordableQty(desiredCost, affordable, AFFORDABLE_PREFIX_TYPE.PLUS));
             // progress
-            Quadruple.Quad thisLevelCost = SBUtils.UpgradeCost(1, 10d, selectedUnitItem.ExpansionUpgrade.Count, 2.45, maxPossibleLevels, 1d);
-            Quadruple.Quad maxPossibleCost = SBUtils.UpgradeCost(maxPossibleLevels, 10d, selectedUnitItem.ExpansionUpgrade.Count, 2.45, 0, 1d);
+            Quadruple.Quad thisLevelCost = SBUtils.UpgradeCost(1, LarvaeUnitItem.EXPANSIONS_STARTING_COST, selectedUnitItem.ExpansionUpgrade.Count, LarvaeUnitItem.EXPANSIONS_RATIO, maxPossibleLevels, 1d);
+            Quadruple.Quad maxPossibleCost = SBUtils.UpgradeCost(maxPossibleLevels, LarvaeUnitItem.EXPANSIONS_STARTING_COST, selectedUnitItem.ExpansionUpgrade.Count, LarvaeUnitItem.EXPANSIONS_RATIO, 0, 1d);
             RightActionButtonController.UpdateProgress(GS.Territory.Count - maxPossibleCost, thisLevelCost, GS.Territory.TotalProductionPerSecond);
         }
     }
 
     public void ExpansionsButtonPressed() {
         int maxPossibleLevels = selectedUnitItem.MaxPossibleExpansionsUpgrades();
-        int desiredLevels = (int) Quadruple.Quad.Min((Quadruple.Quad) 1000, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, RightActionButtonController.BuyQtyController.BuyQtyInfo, (Quadruple.Quad) selectedUnitItem.ExpansionUpgrade.Count));
-        Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, 10d, selectedUnitItem.ExpansionUpgrade.Count, 2.45, 0, 1d);
+        int desiredLevels = (int) Quadruple.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES, SBUtils.DesiredGivenMaxPossible(maxPossibleLevels, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.ExpansionUpgrade.Count));
+        Quadruple.Quad desiredCost = SBUtils.UpgradeCost(desiredLevels, LarvaeUnitItem.EXPANSIONS_STARTING_COST, selectedUnitItem.ExpansionUpgrade.Count, LarvaeUnitItem.EXPANSIONS_RATIO, 0, 1d);
         if (maxPossibleLevels < desiredLevels || desiredLevels == 0) {
             AudioController.PlayErrorSFX();
         }
         else {
             AudioController.PlaySelectSFX();
-            GrantMutagenIfEarned(selectedUnitItem.ExpansionUpgrade.Count, desiredLevels, 80, 1.12f);
+            GrantMutagenIfEarned(selectedUnitItem.ExpansionUpgrade.Count, desiredLevels, Constants.MIN_EXPANSIONS_LEVEL_TO_GRANT_MUTAGEN, Constants.EXPANSIONS_MUTAGEN_FACTOR);
             // purchase upgrade
             selectedUnitItem.ExpansionUpgrade.Count += desiredLevels;
             GS.AdjustPlayerStat(PLAYER_STAT_TYPE.EXPANSIONS_BUILT, desiredLevels);
@@ -473,12 +472,12 @@ public class LarvaeScreenController : ScreenController {
             if (this.ProgressButtonController != null) {
                 // Cocooning unlocks at a flat 3.33333e21 meat; the percentage is hidden once that
                 // amount is reached.
-                float progress = (float) (GS.Meat.Count / (Quadruple.Quad) 3.33333e21);
+                float progress = (float) (GS.Meat.Count / Constants.COCOONING_COST);
                 // progress label
                 sb.Length = 0;
                 sb.Append(NumberFormatting.MegaFormat(GS.Meat.Count, true, false));
                 sb.Append("/");
-                sb.Append(NumberFormatting.MegaFormat(3.33333e21, true, false));
+                sb.Append(NumberFormatting.MegaFormat(Constants.COCOONING_COST, true, false));
                 if (progress < 1f) {
                     sb.Append(" (");
                     sb.Append(NumberFormatting.MegaFormat(progress * 100));
@@ -498,7 +497,7 @@ public class LarvaeScreenController : ScreenController {
     }
 
     public void EnableCocooning() {
-        if (GS.Meat.Count < (Quadruple.Quad) 3.33333e21) {
+        if (GS.Meat.Count < Constants.COCOONING_COST) {
             AudioController.PlayErrorSFX();
         }
         else {

@@ -372,7 +372,7 @@ public class MeatScreenController : ScreenController
                     if (selectedUnitItem.UnitType != MEAT_UNIT_TYPE.DRONE)
                     {
                         unitCost = UnitCostToHatch(1);
-                        Q.Quad childUnitHatchablePerSec = (Q.Quad)selectedUnitItem.Child.TotalProductionPerSecond / unitCost;
+                        Q.Quad childUnitHatchablePerSec = selectedUnitItem.Child.TotalProductionPerSecond / unitCost;
                         unitHatchablePerSec = Q.Quad.Min(childUnitHatchablePerSec, unitHatchablePerSec);
                     }
 
@@ -410,13 +410,13 @@ public class MeatScreenController : ScreenController
                         // This is the share of larvae production consumed at the hatch rate. For
                         // example, a cost of 0.5, a rate of 4 per second and 10 larvae per second
                         // give 20%.
-                        sb.Append(NumberFormatting.MegaFormat(larvaeCost * unitHatchablePerSec / (Q.Quad)GS.Larvae.TotalProductionPerSecond * 100L, false, false));
+                        sb.Append(NumberFormatting.MegaFormat(larvaeCost * unitHatchablePerSec / GS.Larvae.TotalProductionPerSecond * 100L, false, false));
                         sb.Append("%");
                         sb.Append("[-]");
                         sb.Append(" of your larvae");
                         sb.Append((selectedUnitItem.UnitType == MEAT_UNIT_TYPE.DRONE ? " and " : ", "));
                         sb.Append("[22FF22]");
-                        sb.Append(NumberFormatting.MegaFormat(meatCost * unitHatchablePerSec / (Q.Quad)GS.Meat.TotalProductionPerSecond * 100L, false, false));
+                        sb.Append(NumberFormatting.MegaFormat(meatCost * unitHatchablePerSec / GS.Meat.TotalProductionPerSecond * 100L, false, false));
                         sb.Append("%");
                         sb.Append("[-]");
                         sb.Append(" of your meat");
@@ -429,7 +429,7 @@ public class MeatScreenController : ScreenController
                         {
                             sb.Append(" and ");
                             sb.Append("[22FF22]");
-                            sb.Append(NumberFormatting.MegaFormat(unitCost * unitHatchablePerSec / (Q.Quad)selectedUnitItem.Child.TotalProductionPerSecond * 100L, false, false));
+                            sb.Append(NumberFormatting.MegaFormat(unitCost * unitHatchablePerSec / selectedUnitItem.Child.TotalProductionPerSecond * 100L, false, false));
                             sb.Append("%");
                             sb.Append("[-]");
                             sb.Append(" of your ");
@@ -462,21 +462,21 @@ public class MeatScreenController : ScreenController
         if (RightActionButtonController == null)
             return;
 
-        int maxPossibleTwinUpgrades = selectedUnitItem.MaxPossibleFasterUpgrades();
+        int maxPossibleFasterUpgrades = selectedUnitItem.MaxPossibleFasterUpgrades();
         // This is capped at 1000 upgrades per purchase so the int cast and the cost calculation
         // stay bounded.
-        int buyQtyDesired = (int)Q.Quad.Min(1000L,
-            SBUtils.DesiredGivenMaxPossible(maxPossibleTwinUpgrades, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.FasterUpgrade.Count));
+        int buyQtyDesired = (int)Q.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES,
+            SBUtils.DesiredGivenMaxPossible(maxPossibleFasterUpgrades, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.FasterUpgrade.Count));
 
         Q.Quad cost = SBUtils.UpgradeCost(buyQtyDesired, 1d, selectedUnitItem.FasterUpgrade.Count, 666d, 0, 66d);
         // The faster cost is paid from the unit's own count, which is why costLarger is subtracted
         // from selectedUnitItem.Count below.
-        bool canBuy = maxPossibleTwinUpgrades >= buyQtyDesired && buyQtyDesired > 0;
+        bool canBuy = maxPossibleFasterUpgrades >= buyQtyDesired && buyQtyDesired > 0;
 
         RightActionButtonController.UpdateUI(new AffordableQty(buyQtyDesired, canBuy, AFFORDABLE_PREFIX_TYPE.PLUS), new AffordableQty(cost, canBuy, AFFORDABLE_PREFIX_TYPE.PLUS));
 
-        Q.Quad costLesser = SBUtils.UpgradeCost(1d, 1d, selectedUnitItem.FasterUpgrade.Count, 666d, maxPossibleTwinUpgrades, 66d);
-        Q.Quad costLarger = SBUtils.UpgradeCost(maxPossibleTwinUpgrades, 1d, selectedUnitItem.FasterUpgrade.Count, 666d, 0, 66d);
+        Q.Quad costLesser = SBUtils.UpgradeCost(1d, 1d, selectedUnitItem.FasterUpgrade.Count, 666d, maxPossibleFasterUpgrades, 66d);
+        Q.Quad costLarger = SBUtils.UpgradeCost(maxPossibleFasterUpgrades, 1d, selectedUnitItem.FasterUpgrade.Count, 666d, 0, 66d);
 
         // The progress bar shows how far the remaining count is toward affording the next single
         // upgrade, using the unit's own production rate.
@@ -484,11 +484,11 @@ public class MeatScreenController : ScreenController
     }
     public void FasterButtonPressed()
     {
-        int maxPossibleTwinUpgrades = selectedUnitItem.MaxPossibleFasterUpgrades();
-        int buyQtyDesired = (int)Q.Quad.Min(1000L,
-            SBUtils.DesiredGivenMaxPossible(maxPossibleTwinUpgrades, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.FasterUpgrade.Count));
+        int maxPossibleFasterUpgrades = selectedUnitItem.MaxPossibleFasterUpgrades();
+        int buyQtyDesired = (int)Q.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES,
+            SBUtils.DesiredGivenMaxPossible(maxPossibleFasterUpgrades, RightActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.FasterUpgrade.Count));
 
-        if (maxPossibleTwinUpgrades < buyQtyDesired || buyQtyDesired == 0)
+        if (maxPossibleFasterUpgrades < buyQtyDesired || buyQtyDesired == 0)
         {
             AudioController.PlayErrorSFX();
             return;
@@ -538,7 +538,7 @@ public class MeatScreenController : ScreenController
             return;
 
         int maxPossibleTwinUpgrades = selectedUnitItem.MaxPossibleTwinUpgrades();
-        int buyQtyDesired = (int)Q.Quad.Min(1000L,
+        int buyQtyDesired = (int)Q.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES,
             SBUtils.DesiredGivenMaxPossible(maxPossibleTwinUpgrades, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.TwinsUpgrade.Count));
 
         // Twins upgrades are paid in Parent units, using the unit's own TwinsCostRatio.
@@ -558,7 +558,7 @@ public class MeatScreenController : ScreenController
     public void TwinsButtonPressed()
     {
         int maxPossibleTwinUpgrades = selectedUnitItem.MaxPossibleTwinUpgrades();
-        int buyQtyDesired = (int)Q.Quad.Min(1000L,
+        int buyQtyDesired = (int)Q.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES,
             SBUtils.DesiredGivenMaxPossible(maxPossibleTwinUpgrades, LeftActionButtonController.BuyQtyController.BuyQtyInfo, selectedUnitItem.TwinsUpgrade.Count));
 
         if (maxPossibleTwinUpgrades < buyQtyDesired || buyQtyDesired == 0)
@@ -761,13 +761,13 @@ public class MeatScreenController : ScreenController
         // This buys 100% of what is affordable, independent of the button's own buy-quantity
         // preference.
         ScreenButtonBuyQtyInfo qtyInfo = new ScreenButtonBuyQtyInfo(BUY_QTY_PREFERENCE.PERCENTAGE, BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, 100, 100);
-        int maxPossibleTwinUpgrades = unitItem.MaxPossibleFasterUpgrades();
-        int buyQtyDesired = (int)Q.Quad.Min(1000L,
-            SBUtils.DesiredGivenMaxPossible(maxPossibleTwinUpgrades, qtyInfo, unitItem.FasterUpgrade.Count));
+        int maxPossibleFasterUpgrades = unitItem.MaxPossibleFasterUpgrades();
+        int buyQtyDesired = (int)Q.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES,
+            SBUtils.DesiredGivenMaxPossible(maxPossibleFasterUpgrades, qtyInfo, unitItem.FasterUpgrade.Count));
 
         // A unit that cannot afford even one upgrade is skipped silently and adds nothing to the
         // notification text.
-        bool canBuy = maxPossibleTwinUpgrades >= buyQtyDesired && buyQtyDesired > 0;
+        bool canBuy = maxPossibleFasterUpgrades >= buyQtyDesired && buyQtyDesired > 0;
         if (canBuy)
         {
             BuyFasterUpgradesForUnit(unitItem, buyQtyDesired);
@@ -808,7 +808,7 @@ public class MeatScreenController : ScreenController
     {
         ScreenButtonBuyQtyInfo qtyInfo = new ScreenButtonBuyQtyInfo(BUY_QTY_PREFERENCE.PERCENTAGE, BUY_QTY_PREFERENCE.CUSTOM_PERCENTAGE, 100, 100);
         int maxPossibleTwinUpgrades = unitItem.MaxPossibleTwinUpgrades();
-        int buyQtyDesired = (int)Q.Quad.Min(1000L,
+        int buyQtyDesired = (int)Q.Quad.Min(Constants.MAX_POSSIBLE_UPGRADES,
             SBUtils.DesiredGivenMaxPossible(maxPossibleTwinUpgrades, qtyInfo, unitItem.TwinsUpgrade.Count));
 
         bool canBuy = maxPossibleTwinUpgrades >= buyQtyDesired && buyQtyDesired > 0;
