@@ -94,10 +94,10 @@ public class InvasionBugController : PooledObject
     {
         // if Host Fire Laser not unlocked don't animate the HFL cursor
         GameState gameState = Singleton<DataController>.Instance.GS;
-        InvasionUnitItem hfl = gameState.InvasionUnits.Find(i => i.UnitType == INVASION_UNIT_TYPE.HFL);
+        InvasionUnitItem hostFireLaser = gameState.InvasionUnits.Find(i => i.UnitType == INVASION_UNIT_TYPE.HFL);
         // The target cursor only shows if the laser is unlocked and there are enough units to pay
         // for a shot right now.
-        if(gameState.HFLLevel > 0 && hfl.Count >= gameState.CostToShootHFL)
+        if(gameState.HFLLevel > 0 && hostFireLaser.Count >= gameState.CostToShootHFL)
         {
             this.TargetTweenRotation.enabled = true;
             this.TargetTweenScale.enabled = true;
@@ -116,10 +116,10 @@ public class InvasionBugController : PooledObject
     private void TryToShootHFL()
     {
         GameState gameState = Singleton<DataController>.Instance.GS;
-        InvasionUnitItem hfl = gameState.InvasionUnits.Find(i => i.UnitType == INVASION_UNIT_TYPE.HFL);
+        InvasionUnitItem hostFireLaser = gameState.InvasionUnits.Find(i => i.UnitType == INVASION_UNIT_TYPE.HFL);
         // Count is checked again because it may have dropped during the two-second aim delay; if
         // short, the target just fades away.
-        if (hfl.Count >= gameState.CostToShootHFL)
+        if (hostFireLaser.Count >= gameState.CostToShootHFL)
         {
             AudioController.PlayShootSFX();
             
