@@ -1029,7 +1029,7 @@ public class GameState
 
         Quad cap = hfl.CachedUnitCap > 0
             ? hfl.CachedUnitCap
-            : Constants.DEFAULT_MAX_HFL_ENERGY + Stat(PLAYER_STAT_TYPE.HFL_CRYSTALS_FUSED) * 20;
+            : Constants.DEFAULT_MAX_HFL_ENERGY + Stat(PLAYER_STAT_TYPE.HFL_CRYSTALS_FUSED) * Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL;
         if (hfl.Count >= cap)
         {
             return 0f;
