@@ -20,7 +20,6 @@ public class ConfirmCloudLoadPanelController : CloseablePanel
         var contentsBuilder = new StringBuilder();
         contentsBuilder.Append("Hello! It looks like you might have a cloud save with more progress than your current game:\n\n");
         contentsBuilder.Append(string.Format("Cloud Crystals Earned: {0} Current: {1}\n", NumberFormatting.MegaFormat(cloudGameState.Crystal.Count, true, false), NumberFormatting.MegaFormat(GS.Crystal.Count, true, false)));
-        // The PlayerStats indexes 67, 39 and 66 must match the stats named in each label.
         contentsBuilder.Append(string.Format("Cloud Shards Collected: {0} Current: {1}\n", NumberFormatting.MegaFormat(cloudGameState.PlayerStats[(int)PLAYER_STAT_TYPE.SHARDS_EARNED], true, false), NumberFormatting.MegaFormat(GS.PlayerStats[(int)PLAYER_STAT_TYPE.SHARDS_EARNED], true, false)));
         contentsBuilder.Append(string.Format("Cloud Ascensions: {0} Current: {1}\n", NumberFormatting.MegaFormat(cloudGameState.PlayerStats[(int)PLAYER_STAT_TYPE.ASCENSIONS], true, false), NumberFormatting.MegaFormat(GS.PlayerStats[(int)PLAYER_STAT_TYPE.ASCENSIONS], true, false)));
         contentsBuilder.Append(string.Format("Cloud Gold Bugs Collected: {0} Current: {1}\n", NumberFormatting.MegaFormat(cloudGameState.PlayerStats[(int)PLAYER_STAT_TYPE.GOLD_BUGS_CAPTURED], true, false), NumberFormatting.MegaFormat(GS.PlayerStats[(int)PLAYER_STAT_TYPE.GOLD_BUGS_CAPTURED], true, false)));

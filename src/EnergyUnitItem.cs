@@ -246,8 +246,8 @@ public class EnergyUnitItem : UnitItem, ISerializable
         if (UnitType == ENERGY_UNIT_TYPE.CRYSTAL) Singleton<GlobalUIController>.Instance.UpdateCrystalUI();
     }
     /// <summary>
-    /// Cap = 10000 × the nightbug bonus (1 when no nightbugs) + stat 70 × 20 + 2000 for each energy
-    /// invasion unit defeated or upgraded. For example, with no nightbugs, stat 5 and 2 such units:
+    /// Cap = 10000 × the nightbug bonus (1 when no nightbugs) + crystals fused × 20 + 2000 for each energy
+    /// invasion unit defeated or upgraded. For example, with no nightbugs, 5 crystals fused and 2 such units:
     /// 10000 + 100 + 4000 = 14100. Call this again after any of those inputs change.
     /// </summary>
     public void UpdateCachedCap()
@@ -259,7 +259,7 @@ public class EnergyUnitItem : UnitItem, ISerializable
                     
         CachedUnitCap =
             Constants.DEFAULT_MAX_ENERGY * unitBenefit +
-            GS.PlayerStats[70] * Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL +
+            GS.PlayerStats[(int)PLAYER_STAT_TYPE.CRYSTALS_FUSED] * Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL +
             Constants.ENERGY_STORAGE_PER_ENERGY_SWARM_LORD_DEFEATED * GS.InvasionUnits.Count(i => i.DefeatedOrUpgradedCount > 0 && ((InvasionUnitData)i.UnitData).ResourceType == RESOURCE_TYPE.ENERGY);
     }
     public override void UpdateSingleProductionPerSecond()

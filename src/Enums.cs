@@ -154,9 +154,7 @@ public enum PLAYER_PREFERENCE
 
 /// <summary>
 /// Index into GameState.PlayerStats. NONE is 0, the value a unit's stat field starts at before it
-/// is worked out. Some reads use the numbers directly: 39 ascensions, 40 crystals earned, 66 gold
-/// bugs captured, 67 shards earned, 70 crystals fused, 72 HFL crystals fused. The members after
-/// HFL_ENERGY_USED name the same stat as an earlier member.
+/// is worked out. The members after HFL_ENERGY_USED name the same stat as an earlier member.
 /// </summary>
 public enum PLAYER_STAT_TYPE
 {

@@ -481,7 +481,7 @@ public class GameController : Singleton<GameController> {
     public void UpdateWarperBuffedBenefit() {
         var warperUpgrade = GameData.GoldBugUpgrades.Find(i => i.UpgradeType == GOLD_BUG_UPGRADE.ALCHEMY);
         // Slot 0 of GoldBugUpgrades is read as the alchemy level.
-        ObscuredInt alchemyLevel = DataController.Instance.GS.GoldBugUpgrades[0];
+        ObscuredInt alchemyLevel = DataController.Instance.GS.GoldBugUpgrades[(int)GOLD_BUG_UPGRADE.ALCHEMY];
         warperBuffedBenefit = warperElixir.ElixirData.ElixirBenefit *
                               (1f + alchemyLevel * warperUpgrade.Benefit);
     }

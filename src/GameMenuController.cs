@@ -112,9 +112,8 @@ public class GameMenuController : Singleton<GameMenuController>
 		this.AddPlayerStatItem(PLAYER_STAT_TYPE.CONDUIT_ELIXIRS_CONSUMED);
 		this.AddPlayerStatItem(PLAYER_STAT_TYPE.WARPER_ELIXIRS_CONSUMED);
 		this.sb.Append("\n");
-		// Index 39 is read directly; the ascension game time line shows only when that entry is
-		// positive.
-		if (GS.PlayerStats[39] > 0L)
+		// The ascension game time line shows only once the player has ascended.
+		if (GS.PlayerStats[(int)PLAYER_STAT_TYPE.ASCENSIONS] > 0L)
 		{
 			this.AddPlayerStatItem(PLAYER_STAT_TYPE.GAME_TIME_ELAPSED_THIS_ASCENSION);
 		}

@@ -449,7 +449,7 @@ public class GlobalUIController : Singleton<GlobalUIController> {
     }
     
     public void UpdateCrystalUI() {
-        if (GS.PlayerStats[40] > 0) {
+        if (GS.PlayerStats[(int)PLAYER_STAT_TYPE.CRYSTAL_EARNED] > 0) {
             CrystalUI.SetActive(true);
             CrystalCountLabel.text = NumberFormatting.MegaFormat(GS.Crystal.Count);
             
@@ -472,10 +472,10 @@ public class GlobalUIController : Singleton<GlobalUIController> {
     }
 
     public void UpdateGoldBugUI() {
-        if (GS.PlayerStats[66] > 0) {
+        if (GS.PlayerStats[(int)PLAYER_STAT_TYPE.GOLD_BUGS_CAPTURED] > 0) {
             GoldBugUI.SetActive(true);
             GoldBugCountLabel.text = NumberFormatting.MegaFormat(GS.UnspentGoldBugs(), false);
-            int maxGoldBugs = GS.GoldBugUpgrades[3] + Constants.DEFAULT_MAX_GOLD_BUGS_PER_DAY;
+            int maxGoldBugs = GS.GoldBugUpgrades[(int)GOLD_BUG_UPGRADE.SCARAB_KING] + Constants.DEFAULT_MAX_GOLD_BUGS_PER_DAY;
             int goldbugsLeft = maxGoldBugs - GS.AdsWatched.Count;
             GoldBugsRemainingLabel.text = Math.Max(0, goldbugsLeft) + "/" + maxGoldBugs;
             

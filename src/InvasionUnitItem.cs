@@ -303,7 +303,7 @@ public class InvasionUnitItem : UnitItem, ISerializable
     {
         if (UnitType == INVASION_UNIT_TYPE.HFL)
         {
-            // Base cap of 10,000 plus 20 per point of player stat 72; for example, 500 points
+            // Base cap of 10,000 plus 20 per HFL crystal fused; for example, 500 crystals
             // gives a cap of 20,000.
             CachedUnitCap = Constants.DEFAULT_MAX_HFL_ENERGY + GS.PlayerStats[(int)PLAYER_STAT_TYPE.HFL_CRYSTALS_FUSED] * Constants.ENERGY_CAP_RAISE_PER_FUSED_CRYSTAL;
         }

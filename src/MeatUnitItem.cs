@@ -51,7 +51,7 @@ public class MeatUnitItem : UnitItem, System.Runtime.Serialization.ISerializable
                     ret = GS.Larvae.HatcheryUpgrade.Count > 0 || (GS.Mutagen.AscensionUpgrade.Count > 0 && Child.Count > 0);
                     break;
                 case MEAT_UNIT_TYPE.NEST:
-                    ret = GS.MeatUnits[1].TwinsUpgrade.Count > 0 || (GS.Mutagen.AscensionUpgrade.Count > 0 && Child.Count > 0);
+                    ret = GS.MeatUnits[(int)MEAT_UNIT_TYPE.DRONE].TwinsUpgrade.Count > 0 || (GS.Mutagen.AscensionUpgrade.Count > 0 && Child.Count > 0);
                     break;
                 default:
                     // Only tiers above NEST reach this branch, so Child.Child always exists here.

@@ -125,7 +125,7 @@ public abstract class ScreenController : Singleton<ScreenController>
     public void UpdateEntomologistBonus()
     {
         // Index 2 of GoldBugUpgrades is read as the entomologist level.
-        ObscuredInt entomologistLevel = GS.GoldBugUpgrades[2];
+        ObscuredInt entomologistLevel = GS.GoldBugUpgrades[(int)GOLD_BUG_UPGRADE.ENTOMOLOGIST];
         GoldBugUpgradeData entomologistData = GameData.GoldBugUpgrades.Find(i =>
             i.UpgradeType == GOLD_BUG_UPGRADE.ENTOMOLOGIST);
         // The multiplier is 1 plus level times benefit. For example, level 3 with benefit 0.5

@@ -445,14 +445,14 @@ public class TutorialController : Singleton<TutorialController>
 
           break;
         case DIALOG_TRIGGER_CONDITION.FIRST_NEXUS_BOUGHT:
-          spawnDialog = GS.EnergyUnits[0].Count >= 1;
+          spawnDialog = GS.EnergyUnits[(int) ENERGY_UNIT_TYPE.NEXUS].Count >= 1;
           if (spawnDialog)
           {
             SpawnDialog(DIALOG_SEQUENCE.FIRST_NEXUS_BOUGHT);
           }
           break;
         case DIALOG_TRIGGER_CONDITION.THIRD_NEXUS_BOUGHT:
-          spawnDialog = GS.EnergyUnits[0].Count >= 3;
+          spawnDialog = GS.EnergyUnits[(int) ENERGY_UNIT_TYPE.NEXUS].Count >= 3;
           if (spawnDialog)
           {
             SpawnDialog(DIALOG_SEQUENCE.THIRD_NEXUS_BOUGHT);
@@ -460,7 +460,7 @@ public class TutorialController : Singleton<TutorialController>
 
           break;
         case DIALOG_TRIGGER_CONDITION.FOURTH_NEXUS_BOUGHT:
-          spawnDialog = GS.EnergyUnits[0].Count >= 4;
+          spawnDialog = GS.EnergyUnits[(int) ENERGY_UNIT_TYPE.NEXUS].Count >= 4;
           if (spawnDialog)
           {
             SpawnDialog(DIALOG_SEQUENCE.FOURTH_NEXUS_BOUGHT);
@@ -468,7 +468,7 @@ public class TutorialController : Singleton<TutorialController>
 
           break;
         case DIALOG_TRIGGER_CONDITION.FIFTH_NEXUS_BOUGHT:
-          spawnDialog = GS.EnergyUnits[0].Count >= 5;
+          spawnDialog = GS.EnergyUnits[(int) ENERGY_UNIT_TYPE.NEXUS].Count >= 5;
           if (spawnDialog)
           {
             SpawnDialog(DIALOG_SEQUENCE.FIFTH_NEXUS_BOUGHT);
