@@ -33,7 +33,7 @@ public class GameController : Singleton<GameController> {
     public IntroPanelController IntroPanelController;
     public float TimeToNextInvaderSpawn;
     public float SecondsIdle;
-    public float AverageFPS = 0.0333f;
+    public float AverageFrameTime = 0.0333f;
 
     private bool offlineTimeCheckComplete;
     private bool versionCheckPassed;
@@ -184,9 +184,9 @@ public class GameController : Singleton<GameController> {
                 for (int a = 0; a < pipCount; a++) sb.Append(".");
                 IntroPanelController.StatusLabel.text = sb.ToString();
                 if (!renderTextureTestCompleted && totalTime > 2f) {
-                    // AverageFPS stores seconds per frame, so 1 / 0.04 = 25 fps. The threshold
+                    // 1 / 0.04 s per frame = 25 fps. The threshold
                     // passes only when the result is strictly above 25.
-                    fps = 1f / AverageFPS;
+                    fps = 1f / AverageFrameTime;
                     Debug.Log("Average FPS for render tex test: " + fps);
                     var useHiResRT = fps > 25f;
                     GlobalUIController.Instance.UseHiResRenderTexture = useHiResRT;
@@ -197,7 +197,7 @@ public class GameController : Singleton<GameController> {
                 }
 
                 if (!shadowsAndLightsTestCompleted && totalTime > 3.5f) {
-                    fps = 1f / AverageFPS;
+                    fps = 1f / AverageFrameTime;
                     Debug.Log("Average FPS for shadows/lights test: " + fps);
                     var lotsOfGraphicsOptionsOK = fps > 25f;
                     GS.SetIntPlayerPref(PLAYER_PREFERENCE.ENABLE_ALL_GRAPHICS_OPTIONS, lotsOfGraphicsOptionsOK ? 1 : 0);
@@ -207,7 +207,7 @@ public class GameController : Singleton<GameController> {
                 }
             }
 
-            fps = 1f / AverageFPS;
+            fps = 1f / AverageFrameTime;
             Debug.Log("Average FPS for 3d backgrounds test: " + fps);
             var enable3DBackgrounds = fps > 25f;
             GlobalUIController.Instance.Enable3DBackgrounds = enable3DBackgrounds;
@@ -359,7 +359,7 @@ public class GameController : Singleton<GameController> {
         // Exponential moving average of frame time with weight 0.05, so a run of slow frames moves
         // it only gradually. It is read before deltaTime is refreshed, which means it trails the
         // newest frame by one.
-        AverageFPS += (deltaTime - AverageFPS) * .05f;
+        AverageFrameTime += (deltaTime - AverageFrameTime) * .05f;
         deltaTime = Time.unscaledDeltaTime;
         // last tick could be triggered by a research in shop so check pause state
         if (PauseProgress) return;

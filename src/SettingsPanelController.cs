@@ -43,10 +43,9 @@ public class SettingsPanelController : CloseablePanel
         if (timeSinceFPSUpdate > 0.5f)
         {
             timeSinceFPSUpdate = 0;
-            // AverageFPS is divided into one, so it is treated as a frame time, not a rate: an
-            // average of 0.016 shows "62.50 FPS". If the value is zero the label shows "Infinity
-            // FPS" instead of throwing.
-            FPSLabel.text = (1f / Singleton<GameController>.Instance.AverageFPS).ToString("F2") + " FPS";
+            // An average frame time of 0.016 shows "62.50 FPS". If the value is zero the label
+            // shows "Infinity FPS" instead of throwing.
+            FPSLabel.text = (1f / Singleton<GameController>.Instance.AverageFrameTime).ToString("F2") + " FPS";
         }
     }
 
