@@ -17,8 +17,8 @@ public class AchievementNotificationController : NotificationController
         AchievementNameLabel.text = ai.AD.AchievementName;
         PointsGrantedLabel.text = ai.AD.AchievementPointsGranted + string.Empty;
         RequirementLabel.text = ai.AD.FormattedRequirementDescription();
-        // The crystal reward line is shown only after the first nexus dialog has been finished. Until then it is
-        // hidden, even though points are granted.
+        // The crystal reward line is shown only after the first nexus dialog has been finished.
+        // Until then it is hidden, even though points are granted.
         if (Singleton<DataController>.Instance.GS.DialogsFinished.Contains((int)DIALOG_SEQUENCE.FIRST_NEXUS_BOUGHT))
         {
             CrystalLabel.text = "+" + ai.AD.AchievementPointsGranted;

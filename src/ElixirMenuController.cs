@@ -25,8 +25,8 @@ public class ElixirMenuController : Singleton<ElixirMenuController>, IActionMenu
 
 	public void SetElixirsMenuButtonState()
 	{
-		// The button shows once the first elixir dialog has started or any elixir has a positive count, so it
-		// can stay visible at zero stock after that dialog.
+		// The button shows once the first elixir dialog has started or any elixir has a positive
+		// count, so it can stay visible at zero stock after that dialog.
 		this.ElixirsMenuButton.SetActive(GS.DialogsStarted.Contains((int)DIALOG_SEQUENCE.FIRST_ELIXIR) || GS.ElixirItems.FindAll((ElixirItem i) => i.Count > 0).Count > 0);
 	}
 

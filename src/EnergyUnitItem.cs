@@ -246,9 +246,9 @@ public class EnergyUnitItem : UnitItem, ISerializable
         if (UnitType == ENERGY_UNIT_TYPE.CRYSTAL) Singleton<GlobalUIController>.Instance.UpdateCrystalUI();
     }
     /// <summary>
-    /// Cap = 10000 × the nightbug bonus (1 when no nightbugs) + crystals fused × 20 + 2000 for each energy
-    /// invasion unit defeated or upgraded. For example, with no nightbugs, 5 crystals fused and 2 such units:
-    /// 10000 + 100 + 4000 = 14100. Call this again after any of those inputs change.
+    /// Cap = 10000 × the nightbug bonus (1 when no nightbugs) + crystals fused × 20 + 2000 for each
+    /// energy invasion unit defeated or upgraded. For example, with no nightbugs, 5 crystals fused and
+    /// 2 such units: 10000 + 100 + 4000 = 14100. Call this again after any of those inputs change.
     /// </summary>
     public void UpdateCachedCap()
     {
