@@ -76,7 +76,7 @@ public class ElixirMenuController : Singleton<ElixirMenuController>, IActionMenu
 			while (enumerator.MoveNext())
 			{
 				ElixirItem current = enumerator.Current;
-				actionItems.Add(new ElixirRadialMenuActionItem(new Action(this.RadialButtonPressed), current));
+				actionItems.Add(new ElixirRadialMenuActionItem(this.RadialButtonPressed, current));
 			}
 		}
 		// Relies on UIButton.current, so this must run from an NGUI button callback; the menu is
@@ -84,7 +84,7 @@ public class ElixirMenuController : Singleton<ElixirMenuController>, IActionMenu
 		this.radialMenuController.Init(UIButton.current.GetComponent<UIWidget>(), actionItems);
 		// RadialMenuClosed clears the reference, which lets the next press open a fresh pooled
 		// menu.
-		this.radialMenuController.OpenMenu(new Action(this.RadialMenuClosed));
+		this.radialMenuController.OpenMenu(this.RadialMenuClosed);
 	}
 
 	private void RadialButtonPressed()

@@ -38,13 +38,13 @@ public class GameMenuController : Singleton<GameMenuController>
 		// The order of this list sets the order of the buttons in the radial.
 		List<GameMenuRadialMenuActionItem> actionItems = new List<GameMenuRadialMenuActionItem>
 		{
-			new GameMenuRadialMenuActionItem(new Action(this.OpenSettings), GAME_MENU_ITEM.SETTINGS),
-			new GameMenuRadialMenuActionItem(new Action(this.OpenAchievements), GAME_MENU_ITEM.ACHIEVEMENTS),
-			new GameMenuRadialMenuActionItem(new Action(this.OpenLeaderboards), GAME_MENU_ITEM.LEADERBOARDS),
-			new GameMenuRadialMenuActionItem(new Action(this.OpenStats), GAME_MENU_ITEM.STATS)
+			new GameMenuRadialMenuActionItem(this.OpenSettings, GAME_MENU_ITEM.SETTINGS),
+			new GameMenuRadialMenuActionItem(this.OpenAchievements, GAME_MENU_ITEM.ACHIEVEMENTS),
+			new GameMenuRadialMenuActionItem(this.OpenLeaderboards, GAME_MENU_ITEM.LEADERBOARDS),
+			new GameMenuRadialMenuActionItem(this.OpenStats, GAME_MENU_ITEM.STATS)
 		};
 		this.radialMenuController.Init(UIButton.current.GetComponent<UIWidget>(), actionItems);
-		this.radialMenuController.OpenMenu(new Action(this.RadialMenuClosed));
+		this.radialMenuController.OpenMenu(this.RadialMenuClosed);
 	}
 
 	public void RadialButtonPressed()
