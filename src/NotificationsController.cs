@@ -380,7 +380,7 @@ Minor fixes for skinny aspect ratio devices, elixirs not getting removed on impo
 
 [22FF22]v1[-] - Mar. 27th
 Global launch! Free crystals for all the beta testers! Love the game? Please take a minute to rate it on the app store!",
-                      "updatenotes");;
+                      "updatenotes");
         }
     }
 }
