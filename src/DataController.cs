@@ -781,8 +781,8 @@ public class DataController : Singleton<DataController>
         for (int i = unit + 1; i < unitCounts.Count; i++)
         {
             int n = i - unit;
-            // velocityProduct carries the running product of velocities, so each term multiplies in only one
-            // new one.
+            // velocityProduct carries the running product of velocities, so each term multiplies in
+            // only one new one.
             velocityProduct *= unitVelocities[i];
             count += (velocityProduct * unitCounts[i] * Quad.Pow((double)deltaTime, n) / Factorial(n));
         }
